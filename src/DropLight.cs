@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public sealed class DropLight : Drop
+{
+    public int Amount;
+
+}

@@ -1,0 +1,75 @@
+using System;
+using SmartLocalization;
+using UnityEngine;
+
+/// <summary>
+/// Single-button message popup; ExitGame closes it while it is shown.
+/// </summary>
+public class Popup_OK : View
+{	
+    private const string TEXT = "Text";
+    
+	[SerializeField]
+	private UILabel m_Text;
+	[SerializeField]
+	private UIButton m_ConfirmButton;
+	[SerializeField]
+	private GameObject m_Fade;
+	private Action m_Closed;
+	
+    private static Popup_OK Screen;
+	
+	protected override void OnConfirm()
+	{
+		Close();
+	}
+
+	private void Awake ()
+	{
+		Screen = this;
+		gameObject.SetActive (false);
+	}	
+	
+    public static void Show (string text, Action ClosedAction = null, bool showConfirmButton = true, bool showFade = true)
+    {
+		Screen.m_Text.text = text;
+			if (ClosedAction != null)
+				Screen.m_Closed += ClosedAction;
+			Screen.m_ConfirmButton.SetActiveSafe (showConfirmButton);
+			Screen.m_Fade.SetActiveSafe(showFade);
+			Screen.gameObject.SetActive (true);
+			// Subscribes on each Show; Close removes one subscription.
+			Game.Instance.ExitGame += OnExitGame;
+		}
+
+		public static void Hide ()
+		{
+			Screen.gameObject.SetActive (false);
+		}
+
+		public static bool IsActive ()
+		{
+			return Screen != null && Screen.gameObject.activeSelf;
+		}
+
+		public void Close ()
+		{
+			Game.Instance.ExitGame -= OnExitGame;
+			gameObject.SetActive (false);
+
+		}
+		private static void OnExitGame()
+		{
+			Screen.Close ();
+		}
+	
+	/// <summary>
+	/// Any close runs the callbacks once and clears them.
+	/// </summary>
+	public void OnDisable ()
+	{
+		if (m_Closed != null)
+			m_Closed ();
+		m_Closed = null;
+	}
+}

@@ -1,0 +1,177 @@
+using UnityEngine;
+using System.Collections.Generic;
+using SmartLocalization;
+using Story;
+
+/// <summary>
+/// Lists chapters and their unlocked events; picking an event fades to the book spread and plays
+/// it.
+/// </summary>
+public class Screen_BookChapterSelect : GUIScreen
+{
+    private GameObject chapterLineTemplate;
+    private GameObject eventLineTemplate;
+    private System.Action _Finished;
+    
+    private Dictionary<string, UIButton> _ChapterLines;
+    private string _SelectedEventName = string.Empty;
+    private Screen_BookSpread m_BookSpreadScreen;
+ 
+    private Screen_BookSpread BookSpreadScreen
+    {
+        get
+        {
+            if (m_BookSpreadScreen == null)
+            {
+                m_BookSpreadScreen = (Screen_BookSpread)FindScreen ("Screen_BookSpread");
+            }
+            return m_BookSpreadScreen;
+        }
+    }
+
+    public override string GetScreenName()
+    {
+        return "Screen_BookChapterSelect";
+    }
+
+    protected override void Awake()
+    {
+		base.Awake();
+        chapterLineTemplate = transform.FindChild("DragScroll").FindChild("ScrollView").FindChild("ChapterLine").gameObject;
+        eventLineTemplate = transform.FindChild("DragScroll").FindChild("ScrollView").FindChild("EventLine").gameObject;
+        chapterLineTemplate.SetActive(false);
+        eventLineTemplate.SetActive(false);
+        MissionManager.DoBook += OnDoBook;
+    }
+
+    protected override void OnDestroy()
+    {
+        MissionManager.DoBook -= OnDoBook;
+        base.OnDestroy();
+    }
+
+    private void OnEnable()
+    {
+        // Rows are built only on first enable; later enables only refresh which events are
+        // enabled.
+        if (_ChapterLines == null)
+        {
+            _ChapterLines = new Dictionary<string, UIButton>();
+            float y = 0;
+            foreach (Book.Chapter item in Book.Get().Chapters)
+            {
+                GameObject row = (GameObject)Instantiate(chapterLineTemplate);
+                row.transform.parent = chapterLineTemplate.transform.parent;
+                row.transform.localScale = chapterLineTemplate.transform.localScale;
+                row.transform.localPosition = chapterLineTemplate.transform.localPosition + new Vector3 (0, y, 0);
+                row.name = "Chapter - " + item.Name;
+                row.SetActive(true); 
+                
+                UILabel text = row.GetComponent<UILabel>();
+                text.text = LanguageManager.Instance.GetTextValue(item.Name);
+                // Each chapter or event label pushes later rows down by its height.
+                y -= text.height;
+
+                foreach (Book.Event story in item.Events)
+                {
+                    // Events locked on first build get no row.
+                    if (!story.Unlocked) continue;
+                    GameObject nRow = (GameObject)Instantiate(eventLineTemplate);
+                    nRow.transform.parent = eventLineTemplate.transform.parent;
+                    nRow.transform.localScale = eventLineTemplate.transform.localScale;
+                    // Event rows sit one chapter label height higher than y, closing the gap made
+                    // by subtracting it just before.
+                    nRow.transform.localPosition = eventLineTemplate.transform.localPosition + new Vector3 (0, y + text.height, 0);
+                    nRow.name = story.Name;                    
+                    nRow.SetActive(true);
+
+                    UILabel nText = nRow.GetComponent<UILabel>();
+                    nText.text = LanguageManager.Instance.GetTextValue(story.Name);
+                    UIButton nButton = nRow.GetComponent<UIButton>();
+                    // Keys are event names, so duplicate names across chapters throw here.
+                    _ChapterLines.Add(story.Name, nButton);
+                    y -= nText.height;
+                }
+            }
+        }
+        else
+        {
+            foreach (Book.Chapter item in Book.Get().Chapters)
+            {
+                foreach (Book.Event story in item.Events)
+                {
+                    // Looks up every event, including ones that had no row on first build; a
+                    // missing key throws.
+                    _ChapterLines[story.Name].isEnabled = story.Unlocked;
+                }
+            }
+        }
+    }
+    
+    public void OnEventLineClicked()
+    {
+        UILabel label = UIButton.current.gameObject.GetComponent<UILabel>();
+        // The row was named after its event, so the label object's name is the event key.
+        _SelectedEventName = label.name;
+        FadingScreen.FadeDelegate.OnFadeInEnd += EventLineClickedOnFadeInDelegate;
+        StartTransition ("Screen_BookSpread");
+    }
+
+    private void EventLineClickedOnFadeInDelegate ()
+    {
+        // Each fade handler unsubscribes itself so it runs only for this transition.
+        FadingScreen.FadeDelegate.OnFadeInEnd -= EventLineClickedOnFadeInDelegate;
+        BookSpreadScreen.PlayEvent(_SelectedEventName, true);
+    }
+
+    public void OnPlayButtonClicked()
+    {
+        Game.PlayIntro(true);
+        // The play button opens the spread only when the first event is unlocked; otherwise only
+        // PlayIntro runs.
+        if (Book.Get().Chapters[0].Events[0].Unlocked)
+        {
+            FadingScreen.FadeDelegate.OnFadeInEnd += PlayButtonClickedOnFadeInDelegate;
+            SwitchTo ("Screen_BookSpread");
+        }
+    }
+
+    public void OnBackButtonClicked()
+    {
+        if (Tutorial.CurrentState == Tutorial.State.EquipStellisia_Equip ||
+            Tutorial.CurrentState == Tutorial.State.EquipStellisia_Map ||
+            Tutorial.CurrentState == Tutorial.State.PlayMission02)
+        {
+            StartTransition("Map01_01_GreenMeadow");
+        }
+        else
+        {
+            StartTransition("Screen_StarMeadow");
+        }
+    }
+
+    private void PlayButtonClickedOnFadeInDelegate ()
+    {
+        FadingScreen.FadeDelegate.OnFadeInEnd -= PlayButtonClickedOnFadeInDelegate;
+        BookSpreadScreen.PlayEvent(0, 0, true);
+    }
+
+
+    private void OnDoBook (Story.BookEvent bookEvent, System.Action BookDone)
+    {
+        _SelectedEventName = bookEvent.EventName;
+        // Callbacks add up until the book event finishes playing, then they are cleared.
+        _Finished += BookDone;
+        FadingScreen.FadeDelegate.OnFadeInEnd += EventLineOnDoBookFadeInDelegate;
+        // The event is unlocked before the transition, so the list shows it when next enabled.
+        Book.UnlockEvent (bookEvent.EventName);
+        StartTransition ("Screen_BookSpread");
+    }
+
+    private void EventLineOnDoBookFadeInDelegate ()
+    {
+        FadingScreen.FadeDelegate.OnFadeInEnd -= EventLineOnDoBookFadeInDelegate;
+        BookSpreadScreen.PlayEvent(_SelectedEventName, false, _Finished);
+		_Finished = null;
+    }
+}
