@@ -4,7 +4,8 @@ using UnityEngine;
 	/// Scrolls a row of tiled sprite children leftwards, moving the leftmost tile to the far end
 	/// each time one full tile width has scrolled past.
 	/// </summary>
-	public sealed class BackgroundMover : MonoBehaviour {
+	public sealed class BackgroundInfiniteMover : MonoBehaviour {
+		public static bool Active = true;
 		public Sprite[] layerTextures;
 		int textureShifts = 1;
 		private float offset, textureWidth;
@@ -42,6 +43,7 @@ using UnityEngine;
         // Update is called once per frame
         void LateUpdate()
         {
+            if (!Active) return;
             offset -= speed * Time.deltaTime;
 
             // Width is scaled by localScale.x; with width 10 and scale 2, a tile is recycled every

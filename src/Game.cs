@@ -616,7 +616,7 @@ public class Game : Singleton<Game>
 
         // Start here, allows version checking.
         MouseGamepadController.Enabled = true;
-        while (Popup_CheckVersion.CheckProgress != Popup_CheckVersion.State.NotStarted
+        while (Popup_CheckVersion.CheckProgress != Popup_CheckVersion.State.Disabled
             && (Popup_CheckVersion.CheckProgress == Popup_CheckVersion.State.Fetching
             || Popup_CheckVersion.CheckProgress == Popup_CheckVersion.State.ConnectionError))
         {
@@ -769,7 +769,7 @@ public class Game : Singleton<Game>
                 break;
 
             case Constants.Language.Czech:
-                LanguageManager.Instance.ChangeLanguage("en");
+                LanguageManager.Instance.ChangeLanguage("cs-CZ");
                 break;
         }
 

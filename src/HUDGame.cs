@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using InGameGui;
 using UnityEngine;
-using GUI;
 
 /// <summary>
 /// Drives the in-flight HUD each frame: timer, rolling score, health and light charge bars with
@@ -161,7 +159,7 @@ public class HUDGame : MonoBehaviour
 
 		// Uses m_Player without a null check, which relies on the early return above having run
 		// while it was still null.
-		this.m_LightChargeBar.fillAmount = Mathf.SmoothDamp(m_LightChargeBar.fillAmount, m_Player.LightCharge / Player.MaxLightCharge, ref this.m_LightChargeVelocity, 13 * Time.deltaTime);
+		this.m_LightChargeBar.fillAmount = Mathf.SmoothDamp(m_LightChargeBar.fillAmount, m_Player.LightCharge / Player.MAX_LIGHTCHARGE, ref this.m_LightChargeVelocity, 13 * Time.deltaTime);
 
 
 		PositionSpark(m_HealthBar.fillAmount, m_HealthBar, m_HealthBarSpark);

@@ -15,7 +15,7 @@ public class MissionConfig : ScriptableObject
 		public int Light;
 	}
 
-    public MissionType Type;
+    public Constants.MissionType Type;
 	public string Caption;
 	public string Description;
     

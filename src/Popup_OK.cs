@@ -30,13 +30,13 @@ public class Popup_OK : View
 		gameObject.SetActive (false);
 	}	
 	
-    public static void Show (string text, Action ClosedAction = null, bool showConfirmButton = true, bool showFade = true)
+    public static void Show (string text, Action ClosedAction = null, bool interruptable = true, bool inAnimation = true)
     {
 		Screen.m_Text.text = text;
 			if (ClosedAction != null)
 				Screen.m_Closed += ClosedAction;
-			Screen.m_ConfirmButton.SetActiveSafe (showConfirmButton);
-			Screen.m_Fade.SetActiveSafe(showFade);
+			Screen.m_ConfirmButton.SetActiveSafe (interruptable);
+			Screen.m_Fade.SetActiveSafe(inAnimation);
 			Screen.gameObject.SetActive (true);
 			// Subscribes on each Show; Close removes one subscription.
 			Game.Instance.ExitGame += OnExitGame;

@@ -465,7 +465,7 @@ public class Popup_Reward : View
 	{
 		// Mission progress is saved only for the Mission type. User data and spells are always
 		// saved.
-		if (Game.CurrentMission.Type == MissionManager.MissionType.Mission)
+		if (Game.CurrentMission.Type == Constants.MissionType.Mission)
 		{
 			Save();
 		}
@@ -476,9 +476,9 @@ public class Popup_Reward : View
 		ServiceCloud.Save();
 		gameObject.SetActive(false);
 
-		(Game.Achievements[(int)Achievements.Achievement.ID.KillEnemies] as Achievements.AchievementIncremental).Increment(Game.MissionResult.EnemiesKilled);
-		(Game.Achievements[(int)Achievements.Achievement.ID.SpellGreenUsed] as Achievements.AchievementIncremental).Increment(Game.MissionResult.GreenSpellCasts);
-		(Game.Achievements[(int)Achievements.Achievement.ID.SpellBlueUsed] as Achievements.AchievementIncremental).Increment(Game.MissionResult.BlueSpellCasts);
+		(Game.Achievements[(int)E_Achievement.SPARK_OF_LIGHT] as Achievements.AchievementIncremental).Increment(Game.MissionResult.EnemiesKilled);
+		(Game.Achievements[(int)E_Achievement.GREEN_MAGIC_APPRENTICE] as Achievements.AchievementIncremental).Increment(Game.MissionResult.GreenSpellCasts);
+		(Game.Achievements[(int)E_Achievement.BLUE_MAGIC_APPRENTICE] as Achievements.AchievementIncremental).Increment(Game.MissionResult.BlueSpellCasts);
 
 		if(!Game.MissionResult.PlayerDead)
 		{
@@ -487,10 +487,10 @@ public class Popup_Reward : View
 			if(isPrimaryObjFinsihedBefore || m_PrimaryObjMet)
 			{
 				//Mission special
-				(Game.Achievements[(int)Achievements.Achievement.ID.Flight_OneTry] as Achievements.AchievementMission).TryUnlock(Game.CurrentMission.name);
-				(Game.Achievements[(int)Achievements.Achievement.ID.Flight_NoPickup] as Achievements.AchievementMission).TryUnlock(Game.CurrentMission.name);
-				(Game.Achievements[(int)Achievements.Achievement.ID.Flight_NoShotted] as Achievements.AchievementMission).TryUnlock(Game.CurrentMission.name);
-				(Game.Achievements[(int)Achievements.Achievement.ID.Flight_NoShield] as Achievements.AchievementMission).TryUnlock(Game.CurrentMission.name);
+				(Game.Achievements[(int)E_Achievement.ANNELORE] as Achievements.AchievementMission).TryUnlock(Game.CurrentMission.name);
+				(Game.Achievements[(int)E_Achievement.SEFARINA] as Achievements.AchievementMission).TryUnlock(Game.CurrentMission.name);
+				(Game.Achievements[(int)E_Achievement.LIBERATOR_OF_BERYL_SHIRE] as Achievements.AchievementMission).TryUnlock(Game.CurrentMission.name);
+				(Game.Achievements[(int)E_Achievement.LIBERATOR_OF_INDIGO_MOUNTAINS] as Achievements.AchievementMission).TryUnlock(Game.CurrentMission.name);
 			}
 		}
 	}

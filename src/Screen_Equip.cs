@@ -79,7 +79,7 @@ public class Screen_Equip : GUIScreen {
 
 		// Category starts as Invalid on first open; later openings keep the last category the
 		// player viewed.
-		if (m_ActiveCategory == Item.Category.Invalid) {
+		if (m_ActiveCategory == Item.Category.None) {
 			m_ActiveCategory = Item.Category.Weapon;
 		}
 
@@ -259,7 +259,7 @@ public class Screen_Equip : GUIScreen {
 	
 	private void SelectCategory(Item.Category category) {
 		// Invalid is ignored so the current category and selection stay unchanged.
-		if (category == Item.Category.Invalid) {
+		if (category == Item.Category.None) {
 			return;
 		}
 
@@ -352,9 +352,9 @@ public class Screen_Equip : GUIScreen {
 	}
 
 	private void CheckTutorial() {
-		// Any tutorial state other than NotStarted counts, so arrows reappear whenever no weapon
+		// Any tutorial state other than Finished counts, so arrows reappear whenever no weapon
 		// is equipped in the Weapon category.
-		bool showTutorialArrows = Tutorial.CurrentState != Tutorial.States.NotStarted &&
+		bool showTutorialArrows = Tutorial.CurrentState != Tutorial.State.Finished &&
 									Game.User.Equip.Weapon == null &&
 									m_ActiveCategory == Item.Category.Weapon;
 

@@ -274,7 +274,7 @@ public class Screen_Lightweaver : GUIScreen {
             
       // The item's current quality must be strictly below the lightweaver's rank; equal quality is
       // refused.
-      if(m_ActiveItem.Item.CurrentRank.Quality >= Game.Lightweaver.Rank) {
+      if((int)m_ActiveItem.Item.CurrentRank.Quality >= Game.Lightweaver.Rank) {
         string content = LanguageManager.Instance.GetTextValue("Worker.Lightweaver.RankTooLow");
         Popup_OK.Show(content);
         return;

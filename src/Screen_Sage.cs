@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Soomla.Store;
-using Game;
 using Soomla;
 using SmartLocalization;
 
@@ -88,8 +87,8 @@ public class Screen_Sage : GUIScreen
 		// handlers never fire on a hidden screen.
 		SoomlaStore.StartIabServiceInBg();
 		
-		Sage.PurchaseSuccess += onMarketPurchase;
-		Sage.PurchaseCancelled += onMarketPurchaseCancelled;
+		Game.Sage.PurchaseSuccess += onMarketPurchase;
+		Game.Sage.PurchaseCancelled += onMarketPurchaseCancelled;
 
 		m_RightSide.SetActive(true);
 		m_VIPDetails.SetActive(false);
@@ -99,8 +98,8 @@ public class Screen_Sage : GUIScreen
 	{
 		SoomlaStore.StopIabServiceInBg();
 
-		Sage.PurchaseSuccess -= onMarketPurchase;
-		Sage.PurchaseCancelled -= onMarketPurchaseCancelled;
+		Game.Sage.PurchaseSuccess -= onMarketPurchase;
+		Game.Sage.PurchaseCancelled -= onMarketPurchaseCancelled;
 	}
 	
 	/// <summary>
@@ -232,7 +231,7 @@ public class Screen_Sage : GUIScreen
 		m_ShowCount = false;
 		m_VIPGuide.gameObject.SetActive(false);
 		
-		m_AvailablePacks = ShopData.VIPPacks;
+		m_AvailablePacks = Game.ShopData.VIPPacks;
 		GenerateItems();
 	}
 
@@ -264,9 +263,9 @@ public class Screen_Sage : GUIScreen
 	/// </summary>
 	private void OpenVIPDetails()
 	{
-		if((ShopData.VIPPacks.Count > 0) && (ShopData.VIPPacks[0].Content.SunStones > 0))
+		if((Game.ShopData.VIPPacks.Count > 0) && (Game.ShopData.VIPPacks[0].Content.SunStones > 0))
 		{
-			m_VIPSunstoneAmount.text = "+ " + ShopData.VIPPacks[0].Content.SunStones + " $S";
+			m_VIPSunstoneAmount.text = "+ " + Game.ShopData.VIPPacks[0].Content.SunStones + " $S";
 			m_VIPSunstoneAmount.SetActiveSafe(true);
 		}
 		else
@@ -362,7 +361,7 @@ public class Screen_Sage : GUIScreen
 	{
 		if(StoreInventory.CanAfford(m_SelectedPack.ShopID))
 		{
-			Sage.Buy(m_SelectedPack);
+			Game.Sage.Buy(m_SelectedPack);
 		}
 		else
 		{
@@ -375,14 +374,14 @@ public class Screen_Sage : GUIScreen
 	{
 		// The price is checked before deducting, so the balance never goes negative here. A price
 		// equal to the balance is allowed.
-		if (m_SelectedPack.SunStonePrice > User.SunStones)
+		if (m_SelectedPack.SunStonePrice > Game.User.SunStones)
 		{
 			Popup_OK.Show("Not enough sunstones", null, interruptable: true, inAnimation: true);
 			purchasingEnbaled = true;
 			return;
 		}
-		User.TakeSunStones(m_SelectedPack.SunStonePrice);
-		Sage.GivePack(m_SelectedPack);
+		Game.User.TakeSunStones(m_SelectedPack.SunStonePrice);
+		Game.Sage.GivePack(m_SelectedPack);
 
 		string info = "Shop.OnPurchased";
 		info =  LanguageManager.Instance.GetTextValue(info);
@@ -479,7 +478,7 @@ public class Screen_Sage : GUIScreen
 		}
 		
 		bool vipUnlocked = StoreInventory.GetItemBalance("vip_membership") > 0;
-		bool noEnergyOpposition = (User.DoubleLight && User.NoEnergy == true);
+		bool noEnergyOpposition = (Game.User.DoubleLight && Game.User.NoEnergy == true);
 		m_PermanentPacksButton.SetActiveSafe(!vipUnlocked && !noEnergyOpposition);
 		m_VIPPacksButton.SetActiveSafe(!vipUnlocked);
 

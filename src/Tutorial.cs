@@ -12,12 +12,15 @@ public class Tutorial
         EquipStellisia_Map, //Mission01.TutStart - not complete, Show message 'Equip stellisia
         EquipStellisia_Equip, //On Equip, Show message 'Go to Map'
         PlayMission02,//Mission01.TutStart completed; Show message 'PlayMission02'
+        OpenFloatingIslands,//never set; Screen_StarMeadow keeps the map button enabled up to here
         BuildLightweaver,//Mission01.Story1 completed; Show message 'Build Lightweaver'
         SpeedUpLightweaver,//8 minutes pass - Message 'Speed up building'
         VisitLighrweaver,//Lightweaver built, Star show Message 'Visit Lightweaver'
         PlayMission03,//Lightweaver mission 02; that unlock mission 'Visit sage'
         WaitForSage,//Hide 'Visit sage' message, until Sage will be unlocked from Map
+        FenrenexTutorialShown,//never set; Screen_StarMeadow keeps the Fenrenex closed before it and opens the Sage after it
         BuildSage,//Lightweaver mission 03; Show 'Build Sage'
+        NotAvailable = Finished, None = Finished, Completed = Finished,//the screens' names for "no tutorial step"
     }
 
     public const string Story1 = "BS_Story01";
@@ -67,9 +70,9 @@ public class Tutorial
         MissionManager.MissionState mission4State = Game.Missions.GetSavedMissionState(Story3);
         MissionManager.MissionState mission5State = Game.Missions.GetSavedMissionState(VisitSageMission);
 
-        // Story1 is finished but Story2 is not yet closed or finished: the player must equip a
+        // Story1 is finished or closed but Story2 is not yet closed or finished: the player must equip a
         // weapon and then play mission 02.
-        if ((mission1State == MissionManager.MissionState.Finished || mission1State == MissionManager.MissionState.Finished) &&
+        if ((mission1State == MissionManager.MissionState.Closed || mission1State == MissionManager.MissionState.Finished) &&
             (mission2State != MissionManager.MissionState.Closed && mission2State != MissionManager.MissionState.Finished))
         {
             if (Game.User.Equip.Weapon == null)

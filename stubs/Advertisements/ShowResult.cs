@@ -1,0 +1,13 @@
+// Stand-in for Unity Ads' ShowResult: how an ad ended.
+namespace UnityEngine.Advertisements
+{
+	/// <summary>
+	/// How an ad ended.
+	/// </summary>
+	public enum ShowResult
+	{
+		Failed,
+		Skipped,
+		Finished,
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for Stan's Android Native AndroidMessage: a native message box that is not shown.
+/// <summary>
+/// A native message box with an OK button. Nothing is shown.
+/// </summary>
+public class AndroidMessage
+{
+	public string title;
+	public string message;
+
+	/// <summary>
+	/// Creates the message box.
+	/// </summary>
+	public static AndroidMessage Create(string title, string message)
+	{
+		AndroidMessage popup = new AndroidMessage();
+		popup.title = title;
+		popup.message = message;
+		return popup;
+	}
+}

@@ -1,0 +1,115 @@
+// Stand-in for Unity's 2D physics, enough for the game's triggers: circle colliders; pairs that begin to overlap
+// get OnTriggerEnter2D on both sides each frame; OverlapCircleAll and RaycastAll test the same colliders.
+// 3D physics has no colliders here: its ray casts find nothing.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger = true;
+        public Vector2 offset;
+
+        internal virtual float WorldRadius { get { return 0f; } }
+
+        internal Vector3 WorldCenter { get { Vector3 c = transform.TransformPoint(offset); c.z = 0f; return c; } }
+
+        internal bool Live { get { return !m_Destroyed && m_Enabled && m_GameObject.m_InScene && m_GameObject.activeInHierarchy; } }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+
+        internal override float WorldRadius
+        {
+            get
+            {
+                Vector3 s = transform.lossyScale;
+                return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
+            }
+        }
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider;
+        public float distance;
+
+        public Transform transform { get { return collider == null ? null : collider.transform; } }
+    }
+
+    public static class Physics2D
+    {
+        private static HashSet<(Collider2D, Collider2D)> s_Touching = new HashSet<(Collider2D, Collider2D)>();
+
+        private static List<Collider2D> Colliders()
+        {
+            return Runtime.SceneObjects().Where(go => go.activeInHierarchy)
+                .SelectMany(go => go.m_Components.OfType<Collider2D>()).Where(c => c.Live).ToList();
+        }
+
+        private static bool Overlap(Collider2D a, Collider2D b)
+        {
+            float r = a.WorldRadius + b.WorldRadius;
+            return (a.WorldCenter - b.WorldCenter).sqrMagnitude <= r * r;
+        }
+
+        /// <summary>Sends OnTriggerEnter2D to both sides of each pair that began to overlap since the last frame.</summary>
+        internal static void Step()
+        {
+            List<Collider2D> all = Colliders();
+            var touching = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < all.Count; i++)
+                for (int j = i + 1; j < all.Count; j++)
+                {
+                    Collider2D a = all[i], b = all[j];
+                    if (a.m_GameObject == b.m_GameObject || !Overlap(a, b)) continue;
+                    touching.Add((a, b));
+                    if (s_Touching.Contains((a, b))) continue;
+                    foreach (MonoBehaviour m in a.m_GameObject.GetComponents<MonoBehaviour>()) if (a.Live && b.Live) Runtime.Send(m, "OnTriggerEnter2D", b);
+                    foreach (MonoBehaviour m in b.m_GameObject.GetComponents<MonoBehaviour>()) if (a.Live && b.Live) Runtime.Send(m, "OnTriggerEnter2D", a);
+                }
+            s_Touching = touching;
+        }
+
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
+        {
+            return Colliders().Where(c => (c.WorldCenter - (Vector3)point).magnitude <= radius + c.WorldRadius).ToArray();
+        }
+
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
+        {
+            Vector3 d = ((Vector3)direction).normalized;
+            var hits = new List<RaycastHit2D>();
+            foreach (Collider2D c in Colliders())
+            {
+                Vector3 to = c.WorldCenter - (Vector3)origin;
+                float along = Vector3.Dot(to, d);
+                float r = c.WorldRadius;
+                float off2 = to.sqrMagnitude - along * along;
+                if (off2 > r * r) continue;
+                float enter = along - Mathf.Sqrt(r * r - off2);
+                if (enter < -2f * r || enter > distance) continue;
+                hits.Add(new RaycastHit2D { collider = c, distance = Mathf.Max(0f, enter) });
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider;
+    }
+
+    public static class Physics
+    {
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance) { return new RaycastHit[0]; }
+    }
+}
