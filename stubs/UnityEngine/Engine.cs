@@ -43,16 +43,6 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Forgets every object, asset and pending work, for a new start in the same process.</summary>
-        public static void Reset()
-        {
-            Runtime.Clear();
-            Serializer.Clear();
-            Exceptions.Clear();
-            QuitRequested = false;
-            Time.timeScale = 1f;
-        }
-
         /// <summary>Sets an input axis, as a player's stick or button would.</summary>
         public static void SetAxis(string name, float value) { Input.s_Axes[name] = value; }
 

@@ -344,6 +344,12 @@ namespace UnityEngine
         }
 
         public float height { get { return m_Height; } }
+
+        /// <summary>True when the point is inside; the right and top edges are outside, as in Unity.</summary>
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= m_XMin && point.x < m_XMin + m_Width && point.y >= m_YMin && point.y < m_YMin + m_Height;
+        }
     }
 
     /// <summary>

@@ -23,11 +23,6 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) { s_Objects.Add(go); }
 
-        internal static void Clear()
-        {
-            s_Objects.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_PendingDestroy.Clear(); s_PendingLoads.Clear();
-        }
-
         #region Messages
 
         private static MethodInfo Find(Type type, string name)

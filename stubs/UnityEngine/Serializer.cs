@@ -17,8 +17,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 
-        internal static void Clear() { s_Assets.Clear(); }
-
         #region Loading
 
         internal static Object Load(string path, Type type)
@@ -27,7 +25,7 @@ namespace UnityEngine
             {
                 string file = Path.Combine(Engine.DataPath, path + ".json");
                 if (File.Exists(file)) asset = Read(path, JsonDocument.Parse(File.ReadAllText(file)).RootElement);
-                else if (IsArt(type)) s_Assets[path] = asset = Create(type, Path.GetFileName(path));
+                else if (IsArt(type)) s_Assets[path] = asset = Create(type == typeof(Texture) ? typeof(Texture2D) : type, Path.GetFileName(path));
             }
             if (asset is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
             return type.IsInstanceOfType(asset) ? asset : null;
@@ -180,7 +178,7 @@ namespace UnityEngine
         /// <summary>A field Unity would serialize: public or [SerializeField], not static, readonly, [NonSerialized] or a delegate.</summary>
         private static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+            if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
