@@ -20,11 +20,6 @@ public sealed class MeadowFirefliesSpawnController : MonoBehaviour
 
 	#endregion
 
-	void Awake()
-	{
-		s_Instance = this;
-	}
-
 	/// <summary>
 	/// Drifts each firefly along its direction and turns it back towards the parent's origin once it leaves the radius.
 	/// </summary>
@@ -51,6 +46,10 @@ public sealed class MeadowFirefliesSpawnController : MonoBehaviour
 	{
 		DespawnFireflies();
 
+		// Looked up on use, so the screen may be enabled before the controller wakes.
+		if (s_Instance == null)
+			s_Instance = FindObjectOfType<MeadowFirefliesSpawnController>();
+
 		if (parent == null)
 			parent = s_Instance.transform;
 
@@ -64,7 +63,7 @@ public sealed class MeadowFirefliesSpawnController : MonoBehaviour
 			Transform t = firefly.transform;
 			t.parent = parent;
 			t.localScale = Vector3.one * scale;
-			t.localPosition = (Vector3)(Random.insideUnitCircle * radius);
+			t.localPosition = (Vector3)Random.insideUnitCircle * radius;
 			s_Fireflies.Add(t);
 			s_Directions.Add(((Vector3)Random.insideUnitCircle).normalized);
 		}

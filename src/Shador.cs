@@ -98,7 +98,7 @@ public sealed class Shador : NPC {
 
 		// Once the boss has moved left past the boss marker it stops moving and holds there.
 		if( m_Transform.position.x < Markers.BossPosition.x )
-			m_MovementController.OnDeactivated();
+			( ( IActorComponent )m_MovementController ).OnDeactivated();
 	}
 
 	public override void TakeDamage( float damage )

@@ -61,6 +61,7 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         internal bool m_Enabled = true;
+        internal bool m_OnEnabled;
 
         public bool enabled
         {
@@ -70,7 +71,7 @@ namespace UnityEngine
                 if (m_Enabled == value) return;
                 m_Enabled = value;
                 if (m_GameObject != null && m_GameObject.m_InScene && m_Awoken && m_GameObject.activeInHierarchy)
-                    Runtime.Send(this, value ? "OnEnable" : "OnDisable");
+                    Runtime.SetEnabled(this, value);
             }
         }
 

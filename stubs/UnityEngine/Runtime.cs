@@ -60,13 +60,21 @@ namespace UnityEngine
 
         private static void Wake(Component c)
         {
-            if (c.m_Destroyed || !(c is MonoBehaviour b)) return;
+            if (c.m_Destroyed || !(c is MonoBehaviour b) || !b.m_GameObject.activeInHierarchy) return;
             if (!b.m_Awoken)
             {
                 b.m_Awoken = true;
                 Send(b, "Awake");
             }
-            if (b.m_Enabled && !b.m_Destroyed && b.m_GameObject.activeInHierarchy) Send(b, "OnEnable");
+            if (b.m_Enabled && !b.m_Destroyed && b.m_GameObject.activeInHierarchy) SetEnabled(b, true);
+        }
+
+        /// <summary>Sends OnEnable or OnDisable when the behaviour's live state changes; OnDisable only after an OnEnable.</summary>
+        internal static void SetEnabled(Behaviour b, bool value)
+        {
+            if (b.m_OnEnabled == value) return;
+            b.m_OnEnabled = value;
+            Send(b, value ? "OnEnable" : "OnDisable");
         }
 
         /// <summary>Sends Awake/OnEnable or OnDisable down the hierarchy when an object's active state in the hierarchy changes.</summary>
@@ -80,7 +88,7 @@ namespace UnityEngine
         private static void DisableHierarchy(GameObject go)
         {
             foreach (Component c in go.m_Components.ToList())
-                if (c is MonoBehaviour b && b.m_Awoken && b.m_Enabled) Send(b, "OnDisable");
+                if (c is MonoBehaviour b) SetEnabled(b, false);
             StopCoroutines(go);
             foreach (Transform child in go.transform.m_Children.ToList())
                 if (child.gameObject.m_ActiveSelf) DisableHierarchy(child.gameObject);
@@ -147,7 +155,7 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour b)
             {
-                if (disable && b.m_Awoken && b.m_Enabled && b.m_GameObject.activeInHierarchy) Send(b, "OnDisable");
+                if (disable) SetEnabled(b, false);
                 if (b.m_Awoken) Send(b, "OnDestroy");
                 StopCoroutines(b, x => true);
             }

@@ -66,7 +66,7 @@ namespace UnityEngine
         {
             if (!s_Types.TryGetValue(name, out Type type))
             {
-                var all = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).ToList();
+                var all = new[] { Assembly.Load("Assembly-CSharp"), typeof(Object).Assembly }.SelectMany(a => a.GetTypes()).ToList();
                 type = all.FirstOrDefault(t => t.FullName == name) ?? all.FirstOrDefault(t => t.Name == name)
                     ?? throw new InvalidOperationException("Unknown type in data: " + name);
                 s_Types[name] = type;
@@ -140,7 +140,7 @@ namespace UnityEngine
                 return list;
             }
             Type concrete = e.ValueKind == JsonValueKind.Object && e.TryGetProperty("$type", out JsonElement tn) ? FindType(tn.GetString()) : t;
-            object value = Activator.CreateInstance(concrete, true);
+            object value = New(concrete);
             if (e.ValueKind == JsonValueKind.Array)
             {
                 FieldInfo[] fields = concrete.GetFields(FIELDS);
@@ -163,11 +163,23 @@ namespace UnityEngine
                 return inline;
             }
             string path = e.GetString();
-            if (!path.StartsWith("/")) return Load(path, t) ?? throw new InvalidOperationException("Missing asset " + path + " (" + t.Name + ")");
+            if (!path.StartsWith("/"))
+            {
+                Object asset = Load(path, t);
+                if (asset == null) Debug.LogWarning("Missing asset " + path + " (" + t.Name + ")");
+                return asset;
+            }
             Transform found = path == "/" ? prefab.transform : prefab.transform.Find(path.Substring(1));
             if (found == null) throw new InvalidOperationException("No object " + path + " in prefab " + prefab.name);
             if (t == typeof(GameObject)) return found.gameObject;
             return found.gameObject.GetComponent(t);
+        }
+
+        /// <summary>As Unity, a class without a parameterless constructor is made without running one.</summary>
+        private static object New(Type t)
+        {
+            return t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
         }
 
         private static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
@@ -208,7 +220,7 @@ namespace UnityEngine
                 else if (IsList(t)) f.SetValue(target, Activator.CreateInstance(t));
                 else if (IsSerializableClass(t))
                 {
-                    object value = Activator.CreateInstance(t, true);
+                    object value = New(t);
                     Defaults(value, depth + 1);
                     f.SetValue(target, value);
                 }
@@ -289,7 +301,7 @@ namespace UnityEngine
             }
             if (IsSerializableClass(v.GetType()) && depth < 8)
             {
-                object copy = Activator.CreateInstance(v.GetType(), true);
+                object copy = New(v.GetType());
                 foreach (FieldInfo f in SerializedFields(v.GetType())) f.SetValue(copy, CopyValue(f.GetValue(v), map, depth + 1));
                 return copy;
             }
