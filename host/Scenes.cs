@@ -1,5 +1,8 @@
-// The four scenes' root objects, as Unity's scene files would hold them: each root is a prefab under Resources/Scenes.
-using System.Collections.Generic;
+// The four scenes' root objects, as Unity's scene files would hold them: each scene is a folder under
+// Resources/Scenes named after it, and each root object a prefab in that folder, created in file-name order.
+using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -8,19 +11,14 @@ namespace Host
     {
         public const string START = "StartGame Scene";
 
-        private static readonly Dictionary<string, string[]> s_Roots = new Dictionary<string, string[]>
-        {
-            { START, new[] { "Scenes/Game" } },
-            { "MainMenu Scene", new string[0] },
-            { "Loading Scene", new string[0] },
-            { "Flight Scene", new string[0] },
-        };
-
         /// <summary>Creates the root objects of the scene being loaded.</summary>
         public static void Create(string sceneName)
         {
             Debug.Log("Host: scene '" + sceneName + "' loaded");
-            foreach (string root in s_Roots[sceneName]) Engine.Spawn(root);
+            string folder = Path.Combine(Engine.DataPath, "Scenes", sceneName);
+            if (!Directory.Exists(folder)) return;
+            foreach (string file in Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                Engine.Spawn("Scenes/" + sceneName + "/" + Path.GetFileNameWithoutExtension(file));
         }
     }
 }
