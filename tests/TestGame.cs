@@ -24,6 +24,17 @@ public static class TestGame
         Host.Program.Boot(Save, Cloud);
     }
 
+    /// <summary>Boots once to get a profile, closes the given missions through the game's own API, and boots again into the menu.</summary>
+    public static void BootToMenu(params string[] closedMissions)
+    {
+        Boot();
+        RunUntil(() => Game.Missions != null);
+        foreach (string mission in closedMissions)
+            Game.Missions.SetSavedMissionState(mission, MissionManager.MissionState.Closed);
+        Boot(Save, Cloud);
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>() != null && UnityEngine.Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f);
+    }
+
     public static string NewFolder()
     {
         string path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
