@@ -108,7 +108,9 @@ public class Popup_BuySunstones : View
 
 		foreach (ShopData.ShopPack pack in Game.ShopData.SunstonePacks)
 		{
-			if (!ShopData.IsPackAvailable(pack))
+			// As on the shop screen: every UnlockedBy balance positive, no LockedBy balance positive.
+			if (!ShopData.IsPackAvailable(pack) || Array.Exists(pack.UnlockedBy, id => StoreInventory.GetItemBalance(id) == 0)
+			    || Array.Exists(pack.LockedBy, id => StoreInventory.GetItemBalance(id) > 0))
 				continue;
 			GameObject row = NGUITools.AddChild(m_PacksGrid.gameObject, m_PackPrefab.gameObject);
 			row.SetActive(true);

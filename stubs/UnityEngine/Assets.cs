@@ -7,8 +7,13 @@ namespace UnityEngine
     /// <summary>A 2D image; art only.</summary>
     public class Sprite : Object { }
 
-    /// <summary>A sound; art only.</summary>
-    public class AudioClip : Object { }
+    /// <summary>A sound; art only. Its length in seconds is 0 unless its asset file sets it.</summary>
+    public class AudioClip : Object
+    {
+        [SerializeField] private float m_Length;
+
+        public float length { get { return m_Length; } }
+    }
 
     /// <summary>A font; art only.</summary>
     public class Font : Object { }

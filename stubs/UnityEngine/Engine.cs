@@ -38,9 +38,7 @@ namespace UnityEngine
         /// <summary>Creates a scene root object from a prefab under Resources, named as in the scene.</summary>
         public static GameObject Spawn(string prefabPath)
         {
-            GameObject go = Object.Instantiate(Resources.Load<GameObject>(prefabPath));
-            go.name = Path.GetFileName(prefabPath);
-            return go;
+            return (GameObject)Serializer.Instantiate(Resources.Load<GameObject>(prefabPath), null, null, Path.GetFileName(prefabPath));
         }
 
         /// <summary>Sets an input axis, as a player's stick or button would.</summary>

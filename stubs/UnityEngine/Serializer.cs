@@ -230,7 +230,7 @@ namespace UnityEngine
         #endregion
         #region Cloning
 
-        internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
+        internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation, string name = null)
         {
             if (original is GameObject || original is Component)
             {
@@ -239,7 +239,7 @@ namespace UnityEngine
                 GameObject root = CloneObject(source, null, map);
                 foreach (var pair in map.ToList())
                     if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map);
-                root.name = source.name + "(Clone)";
+                root.name = name ?? source.name + "(Clone)";
                 if (position.HasValue) root.transform.position = position.Value;
                 if (rotation.HasValue) root.transform.rotation = rotation.Value;
                 Runtime.AddToScene(root);
