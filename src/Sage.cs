@@ -36,8 +36,11 @@ public class Sage : RankedWorker
 	{
 		base.Init ();
 
-		// Subscribed on each Init call, so calling Init twice would deliver every purchase event
-		// twice.
+		// Init runs again on a cloud restore: the old subscriptions are dropped first, so each
+		// purchase event is delivered once.
+		StoreEvents.OnMarketPurchase -= onMarketPurchase;
+		StoreEvents.OnItemPurchased -= onItemPurchase;
+		StoreEvents.OnMarketPurchaseCancelled -= onMarketPurchaseCancelled;
 		StoreEvents.OnMarketPurchase += onMarketPurchase;
 		StoreEvents.OnItemPurchased += onItemPurchase;
 		StoreEvents.OnMarketPurchaseCancelled += onMarketPurchaseCancelled; 
