@@ -458,7 +458,17 @@ public class ShellTests
 
         Screen_Settings settings = OpenSettings();
         Press("DpadY");
-        Assert.Same(settings.transform.Find("CloudLoadButton").gameObject, UICamera.selectedObject);
+        GameObject cloudButton = settings.transform.Find("CloudLoadButton").gameObject;
+        Assert.Same(cloudButton, UICamera.selectedObject);
+
+        // The cursor over a widget's collider selects it.
+        UICamera.selectedObject = null;
+        Engine.SetAxis("Horizontal", 1f);
+        Engine.Frame(Host.Program.FRAME);
+        Engine.SetAxis("Horizontal", 0f);
+        cursor.transform.position = cloudButton.transform.position;
+        Engine.Frame(Host.Program.FRAME);
+        Assert.Same(cloudButton, UICamera.selectedObject);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for Unity's 2D physics, enough for the game's triggers: circle colliders; pairs that begin to overlap
 // get OnTriggerEnter2D on both sides each frame; OverlapCircleAll and RaycastAll test the same colliders.
-// 3D physics has no colliders here: its ray casts find nothing.
+// 3D colliders are boxes of a given size around their object, for the ray casts that find UI widgets.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -101,15 +101,39 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
+        public Vector3 size = Vector3.one;
     }
 
     public struct RaycastHit
     {
         public Collider collider;
+        public float distance;
     }
 
     public static class Physics
     {
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance) { return new RaycastHit[0]; }
+        /// <summary>The boxes that the ray enters within the distance, nearest first.</summary>
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
+        {
+            var hits = new List<RaycastHit>();
+            foreach (Collider c in Runtime.SceneObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.m_Components.OfType<Collider>()))
+            {
+                if (!c.enabled) continue;
+                Vector3 center = c.transform.position, s = c.transform.lossyScale;
+                float[] o = { origin.x - center.x, origin.y - center.y, origin.z - center.z };
+                float[] d = { direction.x, direction.y, direction.z };
+                float[] half = { Mathf.Abs(c.size.x * s.x) / 2f, Mathf.Abs(c.size.y * s.y) / 2f, Mathf.Abs(c.size.z * s.z) / 2f };
+                float enter = 0f, exit = maxDistance;
+                for (int i = 0; i < 3 && enter <= exit; i++)
+                {
+                    if (d[i] == 0f) { if (Mathf.Abs(o[i]) > half[i]) exit = -1f; continue; }
+                    float t1 = (-half[i] - o[i]) / d[i], t2 = (half[i] - o[i]) / d[i];
+                    enter = Mathf.Max(enter, Mathf.Min(t1, t2));
+                    exit = Mathf.Min(exit, Mathf.Max(t1, t2));
+                }
+                if (enter <= exit) hits.Add(new RaycastHit { collider = c, distance = enter });
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
     }
 }
