@@ -39,6 +39,12 @@ public abstract class Actor : MonoBehaviour, IActor
     [SerializeField]
     protected Renderer m_MainRenderer;
 
+    /// <summary>
+    /// Set on prefabs (drops are Neutral); agents, bullets and spells set it in code.
+    /// </summary>
+    [SerializeField]
+    private ActorClan m_Clan;
+
     #endregion
 
     protected Transform m_Transform;
@@ -54,7 +60,11 @@ public abstract class Actor : MonoBehaviour, IActor
 
     #region Properties
 
-    public ActorClan Clan { get; set; }
+    public ActorClan Clan
+    {
+        get { return m_Clan; }
+        set { m_Clan = value; }
+    }
 
     public Transform Transform
     {

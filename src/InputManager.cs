@@ -472,7 +472,7 @@ public class InputManager : MonoBehaviour {
 	{
 		get
 		{
-			return (_GamepadFirePressed || RightMousePressed) && Active;
+			return (_GamepadFireDown || RightMousePressed) && Active;
 		}
 	}
 

@@ -251,8 +251,10 @@ public class MissionManager
 		}
 
 		// Only one active ID is kept. If another event starts before the callback runs, the
-		// callback closes that later event.
-		m_ActiveEventID = chapter.ID + "." + storyEvent.ID;
+		// callback closes that later event. A clan unlock has no callback and closes at once, so
+		// it does not take the ID from an event still shown.
+		if (storyEvent.Type != Event.UnlockClan)
+			m_ActiveEventID = chapter.ID + "." + storyEvent.ID;
 		switch (storyEvent.Type)
 		{
 			case Event.Book:
@@ -266,6 +268,7 @@ public class MissionManager
 				break;
             case Event.UnlockClan:
                 CheckUnlockClanEvent(storyEvent.UnlockClanEvent);
+                SetSavedMissionState(chapter.ID + "." + storyEvent.ID, MissionState.Closed);
                 break;
 		}
 	}
@@ -298,9 +301,6 @@ public class MissionManager
 		DoChangeScene(changeSceneEvent, OnEventFinished);
 	}
 
-    /// <summary>
-    /// This event never calls OnEventFinished, so it stays Available and runs again on every check.
-    /// </summary>
     private void CheckUnlockClanEvent(UnlockClanEvent unlockClanEvent)
     {
         Game.Spells.UnlockClan(unlockClanEvent.Clan);

@@ -139,6 +139,19 @@ public class Popup_Reward : View
 		m_RecivedText = LanguageManager.Instance.GetTextValue(RECIEVED_SL_KEY);
 		m_UnlockedText = LanguageManager.Instance.GetTextValue(UNLOCK_SL_KEY);
 		m_SunstoneText = LanguageManager.Instance.GetTextValue(SUNSTONES_SL_KEY);
+
+		// Back from a flight, the menu opens on the screen the mission was started from, and the
+		// rewards are shown once it is in view.
+		if (Game.MissionResult.HasSomethingToClaim)
+		{
+			FadingScreen.FadeDelegate.OnFadeInEnd += OnMenuShown;
+		}
+	}
+
+	void OnMenuShown()
+	{
+		FadingScreen.FadeDelegate.OnFadeInEnd -= OnMenuShown;
+		Show();
 	}
 
 	void OnEnable()

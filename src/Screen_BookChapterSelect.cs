@@ -74,8 +74,6 @@ public class Screen_BookChapterSelect : GUIScreen
 
                 foreach (Book.Event story in item.Events)
                 {
-                    // Events locked on first build get no row.
-                    if (!story.Unlocked) continue;
                     GameObject nRow = (GameObject)Instantiate(eventLineTemplate);
                     nRow.transform.parent = eventLineTemplate.transform.parent;
                     nRow.transform.localScale = eventLineTemplate.transform.localScale;
@@ -88,6 +86,8 @@ public class Screen_BookChapterSelect : GUIScreen
                     UILabel nText = nRow.GetComponent<UILabel>();
                     nText.text = LanguageManager.Instance.GetTextValue(story.Name);
                     UIButton nButton = nRow.GetComponent<UIButton>();
+                    // Every event gets a row, enabled once it is unlocked, as later enables expect.
+                    nButton.isEnabled = story.Unlocked;
                     // Keys are event names, so duplicate names across chapters throw here.
                     _ChapterLines.Add(story.Name, nButton);
                     y -= nText.height;
@@ -100,8 +100,6 @@ public class Screen_BookChapterSelect : GUIScreen
             {
                 foreach (Book.Event story in item.Events)
                 {
-                    // Looks up every event, including ones that had no row on first build; a
-                    // missing key throws.
                     _ChapterLines[story.Name].isEnabled = story.Unlocked;
                 }
             }

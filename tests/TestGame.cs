@@ -66,17 +66,17 @@ public static class TestGame
         if (s_Start == null)
         {
             s_Start = new System.Collections.Generic.List<(FieldInfo, object)>();
+            var types = new System.Collections.Generic.List<Type>();
             foreach (Assembly a in new[] { typeof(Engine).Assembly, typeof(Game).Assembly })
             {
-                var types = a.GetTypes().Where(t => !t.IsGenericTypeDefinition).ToList();
+                types.AddRange(a.GetTypes().Where(t => !t.IsGenericTypeDefinition));
                 types.AddRange(a.GetTypes().SelectMany(Bases).Where(t => t.IsGenericType && !t.IsGenericTypeDefinition));
-                foreach (Type t in types.Distinct())
-                {
-                    System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.IsLiteral) s_Start.Add((f, f.GetValue(null)));
-                }
             }
+            types = types.Distinct().ToList();
+            foreach (Type t in types) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            foreach (Type t in types)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral) s_Start.Add((f, f.GetValue(null)));
             return;
         }
         foreach ((FieldInfo f, object value) in s_Start)
