@@ -298,8 +298,6 @@ public class FlightTests
     [Fact]
     public void FlightWon_EnemiesShotDropPickedObjectivesMet()
     {
-        // Seeded, as the stand-in allows, so spawn points and loot rolls are the same on every run.
-        typeof(UnityEngine.Random).GetField("s_Random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(7));
         Player p = Fly();
         bool succeed = false;
         ObjectiveManager.MissionSucceed += () => succeed = true;

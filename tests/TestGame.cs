@@ -19,6 +19,7 @@ public static class TestGame
     public static void Boot(string save = null, string cloud = null)
     {
         ResetStatics();
+        Engine.SeedRandom(7);
         Save = save ?? NewFolder();
         Cloud = cloud ?? NewFolder();
         Host.Program.Boot(Save, Cloud);

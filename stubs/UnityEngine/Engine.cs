@@ -41,6 +41,9 @@ namespace UnityEngine
             return (GameObject)Serializer.Instantiate(Resources.Load<GameObject>(prefabPath), null, null, Path.GetFileName(prefabPath));
         }
 
+        /// <summary>Seeds Random, so that a run can be repeated.</summary>
+        public static void SeedRandom(int seed) { Random.s_Random = new System.Random(seed); }
+
         /// <summary>Sets an input axis, as a player's stick or button would.</summary>
         public static void SetAxis(string name, float value) { Input.s_Axes[name] = value; }
 
