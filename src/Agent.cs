@@ -195,13 +195,14 @@ public abstract class Agent : Actor
 
         HandleRenderers(true);
 
+        // Magic items first: a magic weapon gets its stats in Activate, before it enters.
+        HandleMagicItems(true);
+
         if (m_Weapon != null)
         {
             m_Weapon.Clan = Clan;
             m_Weapon.OnEnter();
         }
-
-        HandleMagicItems(true);
 
         // Enemies and followers fire by themselves; the player and fly-by agents are started by
         // their callers.

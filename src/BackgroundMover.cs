@@ -63,9 +63,7 @@ using UnityEngine;
             }
 
             Vector3 newPosition = m_Transform.position;
-            // offset is cumulative but added each frame, so the background speeds up over time
-            // instead of moving at a steady speed.
-            newPosition.x += offset;
+            newPosition.x -= speed * Time.deltaTime;
 
             m_Transform.position = newPosition;
         }

@@ -22,6 +22,7 @@ public sealed class ChargingBullet : Bullet3D
     protected override void Awake()
     {
         base.Awake();
+        m_KillAfterCollision = false;
         m_IsActive = ChargedOnStart;
     }
 
@@ -57,6 +58,11 @@ public sealed class ChargingBullet : Bullet3D
 
     protected override bool OnCollision(Actor other)
     {
+        if (!m_IsActive)
+        {
+            return false;
+        }
+
         bool result = base.OnCollision(other);
 
         if (!result)

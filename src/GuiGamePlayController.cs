@@ -17,6 +17,7 @@ public class GuiGamePlayController : MonoBehaviour
 
     public static GuiGamePlayController Instance;
     private bool m_WaitForFlyout;
+    private FlightController.TimeModifier m_Pause;
 
     #region Unity
 
@@ -116,6 +117,10 @@ public class GuiGamePlayController : MonoBehaviour
     public void OnBackButtonPressed()
     {
         m_PausedScreen.SetActiveSafe( !m_PausedScreen.gameObject.activeSelf );
+        if( m_PausedScreen.gameObject.activeSelf )
+            m_Pause = FlightController.AddTimeModifier( 0f, true, true );
+        else
+            FlightController.RemoveTimeModifier( m_Pause );
     }
 
     #endregion Events

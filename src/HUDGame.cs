@@ -148,6 +148,14 @@ public class HUDGame : MonoBehaviour
 
 		AnimateHealthBar(m_Player, m_HealthBar, m_HealthBarLabel);
 
+		Agent boss = FlightController.ActorManager.ActiveActors.Find(a => a is Agent && ((Agent)a).IsBoss) as Agent;
+		m_BossAvatar.transform.parent.gameObject.SetActive(boss != null);
+		if (boss != null)
+		{
+			m_BossName.text = boss.Name;
+			AnimateHealthBar(boss, m_BossHealthBar, m_BossHealthBarLabel);
+		}
+
 		if (FlightController.ObjectiveManager.PrimaryObjective != null)
 		{
 			m_PrimaryObjectiveLabel.text = FlightController.ObjectiveManager.PrimaryObjective.ToString();

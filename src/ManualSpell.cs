@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-public abstract class ManualSpell : MonoBehaviour, IMagicItem
+public abstract class ManualSpell : Actor, IMagicItem, IActorItem
 {
 	[SerializeField] private GameObject SpellPrefab;
 	[SerializeField] private float FlyInTime;
@@ -34,6 +34,11 @@ public abstract class ManualSpell : MonoBehaviour, IMagicItem
 		set { transform.position = value; }
 	}
 
+	void IActorItem.ActivateItem() { ActivateSpell(); }
+	void IActorItem.DeactivateItem() { ((IMagicItem)this).Deactivate(); }
+	void IActorItem.EnableItem() { }
+	void IActorItem.DisableItem() { }
+
 	protected virtual void Activate(Vector3 position)
 	{
 	}
@@ -44,8 +49,9 @@ public abstract class ManualSpell : MonoBehaviour, IMagicItem
 		StartCoroutine(m_FireRoutine);
 	}
 
-	protected virtual void Awake()
+	protected override void Awake()
 	{
+		base.Awake();
 		_spell = (GameObject)GameObject.Instantiate(SpellPrefab);
 		_spell.transform.position = Position;
 		_renderer = _spell.GetComponent<SpriteRenderer>();
@@ -60,11 +66,11 @@ public abstract class ManualSpell : MonoBehaviour, IMagicItem
 		SetRendererAlpha(0);
 	}
 
-	protected virtual void OnDestroy()
+	protected override void OnDestroy()
 	{
 	}
 
-	protected virtual void Start()
+	protected override void Start()
 	{
 	}
 
