@@ -179,10 +179,14 @@ public class FlightAbilityTests
         GameObject ray = eye.transform.Find("Beam/Ray").gameObject;
         TestGame.RunUntil(() => eye.transform.Find("Beam/Recharge").gameObject.activeSelf, 1f);
         TestGame.RunUntil(() => ray.activeSelf, 1f);
+        Enemy moth = Spawn<Enemy>("Enemies/DarkMoth", Ahead(3), true);
+        moth.StopFiring();
         List<float> hits = Hits(p);
         TestGame.Run(0.5f);
         Assert.InRange(hits.Sum(), 9f, 11f); // 20 per second along the beam
+        Assert.Equal(moth.m_InnerData.StartHitPoints, moth.Health); // on the beam's own side
         eye.TakeDamage(eye.Health);
+        moth.TakeDamage(moth.Health);
         Assert.False(ray.activeSelf);
 
         Enemy mage = Spawn<Enemy>("Enemies/DarkMage", Ahead(6, 3), true);

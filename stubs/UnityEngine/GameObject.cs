@@ -11,6 +11,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_InScene;
         internal bool m_DontDestroy;
+        internal int m_Layer;
         private Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }

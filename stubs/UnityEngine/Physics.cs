@@ -83,7 +83,7 @@ namespace UnityEngine
         {
             Vector3 d = ((Vector3)direction).normalized;
             var hits = new List<RaycastHit2D>();
-            foreach (Collider2D c in Colliders())
+            foreach (Collider2D c in Colliders().Where(c => (layerMask & (1 << c.m_GameObject.m_Layer)) != 0))
             {
                 Vector3 to = c.WorldCenter - (Vector3)origin;
                 float along = Vector3.Dot(to, d);

@@ -78,6 +78,7 @@ namespace UnityEngine
         {
             var go = new GameObject(node.TryGetProperty("name", out JsonElement n) ? n.GetString() : "GameObject", false);
             if (node.TryGetProperty("active", out JsonElement active)) go.m_ActiveSelf = active.GetBoolean();
+            if (node.TryGetProperty("layer", out JsonElement layer)) go.m_Layer = layer.GetInt32();
             go.transform.SetParent(parent);
             if (node.TryGetProperty("position", out JsonElement p)) go.transform.localPosition = (Vector3)Convert(p, typeof(Vector3), null);
             if (node.TryGetProperty("scale", out JsonElement s)) go.transform.localScale = (Vector3)Convert(s, typeof(Vector3), null);
@@ -252,7 +253,7 @@ namespace UnityEngine
 
         private static GameObject CloneObject(GameObject source, Transform parent, Dictionary<object, object> map)
         {
-            var go = new GameObject(source.name, false) { m_ActiveSelf = source.m_ActiveSelf };
+            var go = new GameObject(source.name, false) { m_ActiveSelf = source.m_ActiveSelf, m_Layer = source.m_Layer };
             go.transform.SetParent(parent);
             go.transform.localPosition = source.transform.localPosition;
             go.transform.localRotation = source.transform.localRotation;
