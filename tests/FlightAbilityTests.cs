@@ -4,59 +4,12 @@ using System.Linq;
 using SmartLocalization;
 using UnityEngine;
 using Xunit;
+using static FlightKit;
 
 /// <summary>J45 (the other bullet kinds), J46, J47, J50, J53, J54, J59-J61 and the flight spell bar, then the rules they rest on.</summary>
 public class FlightAbilityTests
 {
-    static Player P { get { return FlightController.ActorManager.Player; } }
-
-    /// <summary>Boots a new save into its first flight; prepare runs while the Loading Scene shows, before the Flight Scene is built.</summary>
-    static Player Fly(Action prepare = null)
-    {
-        TestGame.Boot();
-        TestGame.RunUntil(() => Application.loadedLevelName == "Loading Scene");
-        prepare?.Invoke();
-        TestGame.RunUntil(() => Application.loadedLevelName == "Flight Scene" && FlightController.ActorManager != null && P != null && !P.BodyControllStollen);
-        return P;
-    }
-
     static void Unlock(E_FireFlyClan clan, string spell) { SpellData.Spell s = Game.Spells.GetSpell(clan, spell); s.PartsFound = s.PartsRequired; }
-
-    /// <summary>Spawns a prefab as a wave does (no wave index), with no loot; frozen ones hold still and hold fire.</summary>
-    static T Spawn<T>(string prefab, Vector3 at, bool frozen = false) where T : Actor
-    {
-        var wave = new WaveConfig.WaveData { _ActorPrefab = Resources.Load<GameObject>("Prefabs/" + prefab), _PathPrefab = Resources.Load<GameObject>("Prefabs/Paths/Wobble"), Index = -1 };
-        wave.PreCachePrefabs(FlightController.ActorContainer);
-        T actor = wave._ActorPrefabs[0].GetComponent<T>();
-        if (actor is Agent a) { a.m_InnerData.GuaranteeDrops.Clear(); a.m_InnerData.DropInfo.Clear(); }
-        int stack = 0;
-        WaveConfig.Spawn(wave, at, ref stack, out bool done);
-        if (frozen) (actor as Agent).FreezeAgent(60);
-        return actor;
-    }
-
-    /// <summary>Fires one bullet of the prefab from a fresh BulletConfig, as a weapon's FireConfig does.</summary>
-    static Bullet Shoot(string bullet, Actor.ActorClan clan, Vector3 at, float damage = 10f, float rangeDamage = 10f)
-    {
-        var config = ScriptableObject.CreateInstance<BulletConfig>();
-        config._Bullets = new[] { new BulletConfig.BulletData() };
-        config.InitBulletConfig(Resources.Load<GameObject>("Prefabs/Bullets/" + bullet));
-        config.SpawnBullets(at, clan, new WeaponBase.WeaponData { Damage = damage, RangeDamage = rangeDamage, Owner = P }, null);
-        return Live<Bullet>().First(b => b.name.StartsWith(bullet) && (b.Transform.position - at).magnitude < 0.5f);
-    }
-
-    static Drop Place(string drop, Vector3 at)
-    {
-        var d = UnityEngine.Object.Instantiate(Resources.Load<Drop>("Prefabs/Drops/" + drop));
-        d.Transform.position = at;
-        d.OnEnter();
-        return d;
-    }
-
-    static List<T> Live<T>() where T : Actor
-    {
-        return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(a => !a.IsInactive && !(a is Agent g && g.IsDead)).ToList();
-    }
 
     /// <summary>The damage the actor takes from now on, hit by hit (health regeneration would blur a health difference).</summary>
     static List<float> Hits(Actor actor)
@@ -66,14 +19,13 @@ public class FlightAbilityTests
         return hits;
     }
 
-    static T Gui<T>(string path) where T : Component { return GameObject.Find("GuiGamePlayController").transform.Find(path).GetComponent<T>(); }
 
     static GuiGamePlayController Buttons { get { return GuiGamePlayController.Instance; } }
 
     /// <summary>Without input the player sinks to the bottom of the gameplay screen and glides there.</summary>
     static Player Settle(Player p) { TestGame.Run(2.5f); return p; }
 
-    static Vector3 Ahead(float x, float y = 0) { return P.Transform.position + new Vector3(x, y, 0); }
+    static Vector3 Ahead(float x, float y = 0) { return Pilot.Transform.position + new Vector3(x, y, 0); }
 
     #region Jobs
 
@@ -91,7 +43,7 @@ public class FlightAbilityTests
         }
 
         Enemy hit = Spawn<Enemy>("Enemies/DarkMoth", Ahead(5), true), near = Spawn<Enemy>("Enemies/DarkMoth", Ahead(5, 1.5f), true), far = Spawn<Enemy>("Enemies/DarkMoth", Ahead(5, 4), true);
-        Bullet bomb = Shoot("ExplosiveBullet", Actor.ActorClan.Friendly, hit.Transform.position - new Vector3(1.2f, 0, 0), 10f, 12f);
+        Bullet bomb = Shoot("ExplosiveBullet", Actor.ActorClan.Friendly, hit.Transform.position - new Vector3(1.2f, 0, 0), rangeDamage: 12f);
         TestGame.RunUntil(() => near.Health < 30, 1f);
         Assert.Equal(new[] { 6f, 18f, 30f }, new[] { hit.Health, near.Health, far.Health }); // the hit, then the blast within its radius
         TestGame.Run(0.05f);

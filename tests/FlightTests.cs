@@ -5,62 +5,11 @@ using System.Reflection;
 using SmartLocalization;
 using UnityEngine;
 using Xunit;
+using static FlightKit;
 
 /// <summary>J42-J45, J48, J49, J51, J52, J55-J58: the first mission flown in the Flight Scene, then the rules they rest on.</summary>
 public class FlightTests
 {
-    static Player Player { get { return FlightController.ActorManager.Player; } }
-
-    /// <summary>Boots a new save into the first mission; with flyIn, runs until the player has control.</summary>
-    static Player Fly(bool flyIn = true)
-    {
-        TestGame.Boot();
-        TestGame.RunUntil(() => Application.loadedLevelName == "Flight Scene" && FlightController.ActorManager != null && Player != null);
-        if (flyIn) TestGame.RunUntil(() => !Player.BodyControllStollen);
-        return Player;
-    }
-
-    /// <summary>Spawns an enemy as a wave does (no wave index); its loot lists are emptied unless keepLoot.</summary>
-    static Enemy Spawn(string prefab, Vector3 at, bool keepLoot = false)
-    {
-        var wave = new WaveConfig.WaveData { _ActorPrefab = Resources.Load<GameObject>("Prefabs/Enemies/" + prefab), _PathPrefab = Resources.Load<GameObject>("Prefabs/Paths/Wobble"), Index = -1 };
-        wave.PreCachePrefabs(FlightController.ActorContainer);
-        var enemy = wave._ActorPrefabs[0].GetComponent<Enemy>();
-        if (!keepLoot) { enemy.m_InnerData.GuaranteeDrops.Clear(); enemy.m_InnerData.DropInfo.Clear(); }
-        int stack = 0;
-        WaveConfig.Spawn(wave, at, ref stack, out bool done);
-        return enemy;
-    }
-
-    /// <summary>Fires one bullet of the prefab from a fresh BulletConfig, as a weapon's FireConfig does.</summary>
-    static Bullet Shoot(string bullet, Actor.ActorClan clan, Vector3 at, float damage = 10f, float crit = 0f)
-    {
-        var config = ScriptableObject.CreateInstance<BulletConfig>();
-        config._Bullets = new[] { new BulletConfig.BulletData() };
-        config.InitBulletConfig(Resources.Load<GameObject>("Prefabs/Bullets/" + bullet));
-        config.SpawnBullets(at, clan, new WeaponBase.WeaponData { Damage = damage, RangeDamage = damage, CriticalChance = crit, Owner = Player }, null);
-        return Live<Bullet>().First(b => b.name.StartsWith(bullet) && (b.Transform.position - at).magnitude < 0.5f);
-    }
-
-    /// <summary>Places a pooled drop, as LootController does.</summary>
-    static Drop Place(string drop, Vector3 at)
-    {
-        var d = UnityEngine.Object.Instantiate(Resources.Load<Drop>("Prefabs/Drops/" + drop));
-        d.Transform.position = at;
-        d.OnEnter();
-        return d;
-    }
-
-    static List<T> Live<T>() where T : Actor
-    {
-        return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(a => !a.IsInactive && !(a is Agent g && g.IsDead)).ToList();
-    }
-
-    static T Gui<T>(string path) where T : Component
-    {
-        return GameObject.Find("GuiGamePlayController").transform.Find(path).GetComponent<T>();
-    }
-
     static void Hit(Agent agent) { agent.TakeDamage(agent.Health); }
 
     #region Jobs
@@ -68,7 +17,7 @@ public class FlightTests
     [Fact]
     public void J42_StartUpBuildsTheSceneAndFliesThePlayerIn()
     {
-        Player p = Fly(false);
+        Player p = Fly(flyIn: false);
         Assert.True(p.BodyControllStollen);
         foreach (string c in new[] { "Paths", "Actors", "Bullets", "Drops" }) Assert.NotNull(GameObject.Find(c));
         Assert.Equal(5f, FlightController.App.ScreenHeight3D);
@@ -120,7 +69,7 @@ public class FlightTests
     public void J45_BulletsHitHostilesAndReturnToTheirPool()
     {
         Player p = Fly();
-        Enemy e = Spawn("DarkMoth", p.Transform.position + new Vector3(4, 0, 0));
+        Enemy e = Spawn<Enemy>("Enemies/DarkMoth", p.Transform.position + new Vector3(4, 0, 0));
         Bullet3D light = (Bullet3D)Shoot("LightBullet", Actor.ActorClan.Friendly, e.Transform.position - new Vector3(1, 0, 0));
         TestGame.RunUntil(() => e.Health < 30, 1f);
         Assert.Equal(20f, e.Health);
@@ -139,7 +88,7 @@ public class FlightTests
     [Fact]
     public void J48_WavesSpawnOnTimeAndFinish()
     {
-        Fly(false);
+        Fly(flyIn: false);
         bool finished = false;
         WaveController.WaveFinished += () => finished = true;
         TestGame.RunUntil(() => FlightController.ActorManager.EnemyCount == 1, 3f);
@@ -158,7 +107,7 @@ public class FlightTests
     public void J49_EnemiesDriftAlongTheirPathAndLeave()
     {
         Fly();
-        Enemy e = Spawn("DarkFirefly", new Vector3(8, 1, 0));
+        Enemy e = Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(8, 1, 0));
         var ys = new List<float>();
         float t0 = Time.time;
         for (int i = 0; i < 70; i++) { Engine.Frame(Host.Program.FRAME); ys.Add(e.Transform.position.y); }
@@ -214,8 +163,8 @@ public class FlightTests
         Fly();
         var texts = new List<string>();
         FlightController.ScoreManager.OnEventHappend += texts.Add;
-        Hit(Spawn("DarkFirefly", new Vector3(5, 2, 0)));
-        Hit(Spawn("DarkFirefly", new Vector3(5, -2, 0)));
+        Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(5, 2, 0)));
+        Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(5, -2, 0)));
         ScoreManager s = FlightController.ScoreManager;
         Assert.Equal(10 + 10 * 2, s.GetScoreForAction(ScoreManager.ActionType.DarkFireflyDefeat));
         Assert.Equal(2 + 2, s.GetScoreForAction(ScoreManager.ActionType.DamageDealt));
@@ -228,7 +177,7 @@ public class FlightTests
     [Fact]
     public void J56_ObjectivesComeFromTheMissionAndResolveAtTheEnd()
     {
-        Fly(false);
+        Fly(flyIn: false);
         ObjectiveManager om = FlightController.ObjectiveManager;
         Assert.Same(Game.CurrentMission.PrimaryObjective.Objective, om.PrimaryObjective);
         Assert.Same(Game.CurrentMission.SecondaryObjective1.Objective, om.SecondaryObjective1);
@@ -239,9 +188,9 @@ public class FlightTests
         TestGame.RunUntil(() => succeed > 0, 25f);
         Assert.Equal(1, secondaryFailed); // no enemy killed; no damage taken, so DontTakeDamage succeeds
         Assert.Equal(MissionObjective.ObjectiveState.Succeed, om.SecondaryObjective2.Evaluate());
-        float x = Player.Transform.position.x;
+        float x = Pilot.Transform.position.x;
         TestGame.Run(1f);
-        Assert.True(Player.Transform.position.x > x + 1f); // flies out
+        Assert.True(Pilot.Transform.position.x > x + 1f); // flies out
     }
 
     [Fact]
@@ -274,7 +223,7 @@ public class FlightTests
         Assert.Equal("0:08", Gui<UILabel>("HUD/Timer").text);
         p.TakeDamage(15);
         p.LightCharge = -5;
-        Hit(Spawn("DarkFirefly", new Vector3(5, 0, 0)));
+        Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(5, 0, 0)));
         TestGame.Run(2f);
         Assert.Equal("0:06", Gui<UILabel>("HUD/Timer").text);
         Assert.Equal(FlightController.ScoreManager.GetTotalScore().ToString(), Gui<UILabel>("HUD/Score").text);
@@ -342,7 +291,7 @@ public class FlightTests
         Assert.Null(FlightController.ActorManager.Player);
         Assert.Equal(MissionObjective.ObjectiveState.Failed, FlightController.ObjectiveManager.PrimaryObjective.Evaluate());
         TestGame.RunUntil(() => Application.loadedLevelName == "Loading Scene", 2f); // first run: flown again, no score
-        TestGame.RunUntil(() => Application.loadedLevelName == "Flight Scene" && Player != null, 5f);
+        TestGame.RunUntil(() => Application.loadedLevelName == "Flight Scene" && Pilot != null, 5f);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -357,7 +306,7 @@ public class FlightTests
         BonusValues stats = Game.User.GetUserStats();
         float damage = 10 + p.m_WeaponSettings.Damage + stats.Damage.All + stats.Damage.Normal;
         damage += damage * (stats.DamagePercent.All + stats.DamagePercent.Normal) * 0.01f;
-        Enemy e = Spawn("DarkMoth", p.Transform.position + new Vector3(2.5f, 0, 0));
+        Enemy e = Spawn<Enemy>("Enemies/DarkMoth", p.Transform.position + new Vector3(2.5f, 0, 0));
         e.m_InnerData.StartHitPoints = 1000;
         e.Health = 1000;
         Engine.SetAxis("Fire", 1); TestGame.Run(0.05f); Engine.SetAxis("Fire", 0);
@@ -377,7 +326,7 @@ public class FlightTests
     public void Collisions_OnlyHostileSidesCount()
     {
         Player p = Fly();
-        Enemy e = Spawn("DarkMoth", p.Transform.position + new Vector3(3, 0, 0));
+        Enemy e = Spawn<Enemy>("Enemies/DarkMoth", p.Transform.position + new Vector3(3, 0, 0));
         float hp = p.Health, ehp = e.Health;
         Bullet own = Shoot("DarkBullet", Actor.ActorClan.Friendly, p.Transform.position);  // friendly through the player
         Bullet theirs = Shoot("DarkBullet", Actor.ActorClan.Hostile, e.Transform.position); // hostile through the enemy
@@ -397,7 +346,7 @@ public class FlightTests
         Fly();
         LootController loot = FlightController.LootController;
         loot.SetGuaranteePercentage(0);
-        Enemy e = Spawn("DarkFirefly", new Vector3(4, 0, 0));
+        Enemy e = Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(4, 0, 0));
         e.m_InnerData.DropInfo.Add(new DropData { Chance = 0, LootItems = new List<Drop> { Resources.Load<Drop>("Prefabs/Drops/DropHealth") } });
         e.m_InnerData.DropInfo.Add(new DropData { Chance = 100, LootItems = new List<Drop> { Resources.Load<Drop>("Prefabs/Drops/DropLightcharge") } });
         e.m_InnerData.GuaranteeDrops.Add(Resources.Load<Drop>("Prefabs/Drops/DropLight"));
@@ -405,7 +354,7 @@ public class FlightTests
         Assert.Equal(new[] { "DropLightcharge" }, Live<Drop>().Select(d => d.name.Replace("(Clone)", "")));
 
         loot.SetGuaranteePercentage(50); // 50 now, 100 at the next kill: the guarantee drops then
-        Enemy g = Spawn("DarkFirefly", new Vector3(4, 2, 0));
+        Enemy g = Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(4, 2, 0));
         g.m_InnerData.GuaranteeDrops.Add(Resources.Load<Drop>("Prefabs/Drops/DropLight"));
         Hit(g);
         Assert.Single(Live<Drop>(), d => d is DropLight);
@@ -417,11 +366,11 @@ public class FlightTests
         Fly();
         var texts = new List<string>();
         FlightController.ScoreManager.OnEventHappend += texts.Add;
-        for (int i = 0; i < 7; i++) Hit(Spawn("DarkFirefly", new Vector3(6, -3 + i, 0)));
+        for (int i = 0; i < 7; i++) Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(6, -3 + i, 0)));
         Assert.Equal(10 * (1 + 2 + 3 + 5 + 5 + 5 + 7), FlightController.ScoreManager.GetScoreForAction(ScoreManager.ActionType.DarkFireflyDefeat));
         Assert.Equal(new[] { "DoubleHit", "TripleHit", "FeelTheLight", "Divine" }.Select(k => LanguageManager.Instance.GetTextValue("ScoreManager." + k)), texts);
         TestGame.Run(1.6f);
-        Hit(Spawn("DarkFirefly", new Vector3(6, 0, 0)));
+        Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(6, 0, 0)));
         Assert.Equal(290, FlightController.ScoreManager.GetScoreForAction(ScoreManager.ActionType.DarkFireflyDefeat));
     }
 
@@ -429,7 +378,7 @@ public class FlightTests
     public void Objectives_EachTypeResolvesAsItsRuleSays()
     {
         Player p = Fly();
-        Enemy moth = Spawn("DarkMoth", new Vector3(6, 0, 0)), fly = Spawn("DarkFirefly", new Vector3(6, 2, 0));
+        Enemy moth = Spawn<Enemy>("Enemies/DarkMoth", new Vector3(6, 0, 0)), fly = Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(6, 2, 0));
         Drop light = Place("DropLight", new Vector3(6, -3, 0));
         var S = MissionObjective.ObjectiveState.Succeed; var F = MissionObjective.ObjectiveState.Failed; var I = MissionObjective.ObjectiveState.InProgess;
         T New<T>(Action<T> set = null) where T : MissionObjective { var o = ScriptableObject.CreateInstance<T>(); set?.Invoke(o); o.Reset(); return o; }
