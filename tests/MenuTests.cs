@@ -24,6 +24,9 @@ public class MenuTests
         hud.OnSettingsButtonClicked();
         TestGame.Run(1f);
         Assert.Equal("Screen_Settings", GUIScreen.ActiveScreenName);
+        Assert.True(hud.transform.Find("BackButton").gameObject.activeSelf);
+        foreach (string button in new[] { "SettingsButton", "EquipButton", "BookButton" })
+            Assert.False(hud.transform.Find(button).gameObject.activeSelf, button);
         hud.OnBackButtonClicked();
         TestGame.RunUntil(() => Object.FindObjectOfType<Screen_StarMeadow>() != null);
         Assert.Empty(Engine.Exceptions);

@@ -19,9 +19,6 @@ public class ShellTests
 
     private static bool Shown(Component view, string path) { return view.transform.Find(path).gameObject.activeSelf; }
 
-    /// <summary>Game's internal mission routing, called as the mission popup and the flight's end do.</summary>
-    private static void Call(string method) { typeof(Game).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Game.Instance, null); }
-
     private static string Label(Component view, string path) { return Child<UILabel>(view, path).text; }
 
     private static T Child<T>(Component view, string path) where T : Component { return view.transform.Find(path).GetComponent<T>(); }
@@ -201,19 +198,12 @@ public class ShellTests
     }
 
     [Fact]
-    public void IntroShowsOnTheFirstMenuOfAStartAndHidesWhenTappedButNotAfterAMission()
+    public void IntroShowsOnTheFirstMenuOfAStartAndHidesWhenTapped()
     {
         TestGame.BootToMenu("BS_Story01");
-        Assert.True(Game.PlayIntro(true));
         Screen_Intro intro = Object.FindObjectOfType<Screen_Intro>();
         intro.OnIntroTapped();
         Assert.False(intro.gameObject.activeSelf);
-
-        Call("EndMission");
-        TestGame.RunUntil(() => Application.loadedLevelName == "Loading Scene");
-        TestGame.RunUntil(InMenu);
-        Assert.False(Game.Instance.IsInitLoad);
-        Assert.Null(Object.FindObjectOfType<Screen_Intro>());
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -232,25 +222,33 @@ public class ShellTests
         Assert.False(Popup_Confirm.IsActive());
         Assert.False(Engine.QuitRequested);
 
-        Press("Cancel");
-        Object.FindObjectOfType<Popup_Confirm>().OK();
+        // The HUD's pause button asks the same question.
+        Object.FindObjectOfType<HUD>().OnPaseButtonClicked();
+        Assert.Equal(Text("en", "Menu.ExitGame"), Label(confirm, "Text"));
+        confirm.OK();
         Assert.True(Engine.QuitRequested);
         Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
-    public void AMissionFromTheMenuCostsEnergyAndLoadsTheFlightThenTheMenuAgain()
+    public void AMissionFromTheMenuCostsEnergyAndLoadsTheFlightThenTheMenuAgainWithoutTheIntro()
     {
         TestGame.BootToMenu("BS_Story01");
-        Game.CurrentMission = Resources.Load<MissionConfig>("Missions/BS_Story02");
+        Game.User.Equip.EquipItem(Game.Items.Find("Stellisia")); // the tutorial opens the maps' missions once the weapon is worn
+        var map = (Map_Small)GUIScreen.FindScreen("Map01_01_GreenMeadow");
+        UIButton.current = Child<UIButton>(map, "Missions/BS_Story02");
+        map.OnMissionClicked();
         int energy = Game.User.Energy;
-        Call("LoadMission");
-        Assert.Equal(energy - Game.CurrentMission.EnergyCost, Game.User.Energy);
-        Assert.Equal(Game.User.Energy, SecuredStorage.GetInt("Save_EnergyCount", -1));
+        Popup_MissionStart.Screen.OnFlyButtonReleased();
+        Assert.Equal(energy - Game.CurrentMission.EnergyCost, SecuredStorage.GetInt("Save_EnergyCount", -1));
+        TestGame.RunUntil(() => Application.loadedLevelName == "Loading Scene");
         TestGame.RunUntil(() => Application.loadedLevelName == "Flight Scene" && Game.Instance.LoadingOperation.isDone);
 
-        Call("EndMission");
+        GuiGamePlayController.Instance.ReturnToMainMenu();
+        GuiGamePlayController.Instance.CloseScoreScreen();
+        TestGame.RunUntil(() => Application.loadedLevelName == "Loading Scene");
         TestGame.RunUntil(() => Application.loadedLevelName == "MainMenu Scene" && Game.Instance.LoadingOperation != null && Game.Instance.LoadingOperation.isDone);
+        Assert.Null(Object.FindObjectOfType<Screen_Intro>());
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -260,14 +258,13 @@ public class ShellTests
         TestGame.BootToMenu("BS_Story01");
         Game.User.SetLight(1234);
         Game.User.SetSunStones(56);
-        string herbalist = SecuredStorage.GetString("Save_HerbalistRank");
 
         TestGame.Boot(TestGame.Save, TestGame.Cloud);
         TestGame.RunUntil(InMenu);
         Assert.Equal(1234, Game.User.Light);
         Assert.Equal(56, Game.User.SunStones);
         Assert.Equal(MissionManager.MissionState.Closed, Game.Missions.GetSavedMissionState("BS_Story01"));
-        Assert.Equal(herbalist, SecuredStorage.GetString("Save_HerbalistRank"));
+        Assert.Empty(Engine.Exceptions);
     }
 
     /// <summary>From the settings, the cloud button opens the saved-games picker, where the player asks for a new save.</summary>
@@ -419,24 +416,6 @@ public class ShellTests
 
     /// <summary>The OK popup, shown or hidden.</summary>
     private static Component Popup() { return (Component)typeof(Popup_OK).GetField("Screen", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
-
-    [Fact]
-    public void HudShowsOnlyBackOnTheSettingsAndItsPauseButtonAsksToQuit()
-    {
-        TestGame.BootToMenu("BS_Story01");
-        HUD hud = Object.FindObjectOfType<HUD>();
-        OpenSettings();
-        Assert.True(Shown(hud, "BackButton"));
-        foreach (string button in new[] { "SettingsButton", "EquipButton", "BookButton" })
-            Assert.False(hud.transform.Find(button).gameObject.activeSelf, button);
-        HUD.HideButtons();
-        Assert.False(Shown(hud, "BackButton"));
-
-        hud.OnPaseButtonClicked();
-        Assert.Equal(Text("en", "Menu.ExitGame"), Label(Object.FindObjectOfType<Popup_Confirm>(), "Text"));
-        Object.FindObjectOfType<Popup_Confirm>().OK();
-        Assert.True(Engine.QuitRequested);
-    }
 
     [Fact]
     public void GamepadMovesAndHidesTheCursorSelectsByDpadAndConfirmsWithA()

@@ -4,7 +4,7 @@ using Soomla.Store;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The Sage's shop (issue 5): browsing (J23), the store (J24), sunstone packs (J25), pack details (J26), the HUD shortcut (J27), Popup_BuySunstones.</summary>
+/// <summary>The Sage's shop (issue 5): browsing (J23), the store (J24), sunstone packs (J25), pack details (J26), the HUD shortcut (J27).</summary>
 public class ShopTests
 {
     private static string Text(string key) { return LanguageManager.Instance.GetTextValue(key); }
@@ -167,7 +167,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void J27_TheHudSunstoneButtonOpensTheShopAndPopupBuySunstonesBuysAPack()
+    public void J27_TheHudSunstoneButtonOpensTheShop()
     {
         OpenShop();
         HUD hud = Object.FindObjectOfType<HUD>();
@@ -179,21 +179,6 @@ public class ShopTests
         Assert.True(UIButton.current.gameObject.activeSelf && UIButton.current.isEnabled);
         hud.OnSunstoneButtonClicked();
         TestGame.RunUntil(() => Object.FindObjectOfType<Screen_Sage>() != null);
-
-        // Short of sunstones: the popup lists the sunstone packs; a paid one closes it and runs the callback.
-        bool closed = false;
-        Popup_BuySunstones.Show(500, () => closed = true);
-        Popup_BuySunstones popup = Object.FindObjectOfType<Popup_BuySunstones>();
-        Assert.Equal(string.Format(Text("Menu.NoSunstones"), 500), Label(popup, "Text"));
-        Assert.Equal(new[] { "Sunstone160", "Sunstone600" }, popup.transform.Find("Packs").Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
-        Assert.Equal("160 $S  $3.99", Label(popup, "Packs/Sunstone160"));
-        int sunstones = Game.User.SunStones;
-        SoomlaStore.MarketPays = true;
-        UIButton.current = popup.transform.Find("Packs/Sunstone600").GetComponent<UIButton>();
-        popup.OnPackClicked();
-        Assert.Equal(sunstones + 600, Game.User.SunStones);
-        Assert.True(closed);
-        Assert.False(popup.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 

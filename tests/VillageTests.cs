@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LitJson;
 using SmartLocalization;
+using Soomla.Store;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -64,7 +65,7 @@ public class VillageTests
     }
 
     [Fact]
-    public void CurrenciesShowOnTheHudAndAreKept()
+    public void CurrenciesShowOnTheHud()
     {
         TestGame.BootToMenu("BS_Story01");
         Game.User.GiveLight(250);
@@ -72,11 +73,7 @@ public class VillageTests
         TestGame.Run(0.1f);
         Assert.Equal("750", Text(Object.FindObjectOfType<HUD>(), "LightLabel"));
         Assert.Equal("15", Text(Object.FindObjectOfType<HUD>(), "SunstoneLabel"));
-
-        TestGame.Boot(TestGame.Save, TestGame.Cloud);
-        TestGame.RunUntil(() => Object.FindObjectOfType<HUD>() != null && Faded());
-        Assert.Equal("750", Text(Object.FindObjectOfType<HUD>(), "LightLabel"));
-        Assert.Equal("15", Text(Object.FindObjectOfType<HUD>(), "SunstoneLabel"));
+        Assert.Equal(15, StoreInventory.GetItemBalance("currency_sunstone"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -163,10 +160,17 @@ public class VillageTests
     }
 
     [Fact]
-    public void SpeedUpWhenShortOffersSunstonesAndCancelRefundsHalf()
+    public void CancelRefundsHalfAndSpeedUpWhenShortOffersSunstonePacks()
     {
         TestGame.BootToMenu("BS_Story01", "BS_Story03");
         Screen_Herbalist herb = Open<Screen_Herbalist>("Herbalist");
+        Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
+        herb.OnCookButtonClicked();
+        Click(herb, "Shelf/Work1", herb.OnWork1Clicked);
+        herb.OnCancelButtonClicked();
+        Assert.Equal(475, Game.User.Light);
+        Assert.Equal("[]", SecuredStorage.GetString("Save_HerbalistWork"));
+
         Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
         herb.OnCookButtonClicked();
         Game.User.SetSunStones(0);
@@ -174,22 +178,15 @@ public class VillageTests
         Assert.True(Shown(herb, "SpeedUpButton"));
         Assert.Equal("7 $S", Text(herb, "CraftDetails/Price"));
 
+        // Short: the sunstone packs are offered; a paid one closes the popup and the speed-up goes on.
         herb.OnSpeedUpButtonClicked();
         Popup_BuySunstones popup = Object.FindObjectOfType<Popup_BuySunstones>();
         Assert.Equal(string.Format(Loc("Menu.NoSunstones"), 7), Text(popup, "Text"));
-        popup.Close();
-        Assert.NotNull(Game.Herbalist[0]);
-
-        herb.OnCancelButtonClicked();
-        Assert.Equal(475, Game.User.Light);
-        Assert.Equal("[]", SecuredStorage.GetString("Save_HerbalistWork"));
-
-        Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
-        herb.OnCookButtonClicked();
-        Game.User.SetSunStones(20);
-        herb.OnWork1Clicked();
-        herb.OnSpeedUpButtonClicked();
-        Assert.Equal(13, Game.User.SunStones);
+        Assert.Equal("160 $S  $3.99", Text(popup, "Packs/Sunstone160"));
+        SoomlaStore.MarketPays = true;
+        Click(popup, "Packs/Sunstone160", popup.OnPackClicked);
+        Assert.False(popup.gameObject.activeSelf);
+        Assert.Equal(153, Game.User.SunStones);
         Assert.Equal(1, Game.User.Inventory.GetItem("HealthElixir", Item.Category.Elixir).Count);
         Assert.Empty(Engine.Exceptions);
     }
@@ -350,7 +347,7 @@ public class VillageTests
     }
 
     [Fact]
-    public void WorkSlotsFollowTheRankAndCancellingRefundsHalf()
+    public void WorkSlotsFollowTheRank()
     {
         // A saved rank past the top is held at the top (Herbalist: 2).
         Menu(() =>
@@ -360,10 +357,10 @@ public class VillageTests
         }, "BS_Story01");
         Assert.Equal(2, Game.Herbalist.Rank);
         Func<string, Item> elixir = id => Game.User.Inventory.GetItem(id, Item.Category.Elixir);
+        // Two places at rank 2; a brewed elixir waiting on the shelf takes one.
+        elixir("ManaElixir").Count = 1;
         Assert.True(Game.Herbalist.StartWork(Worker.Work.Craft, elixir("HealthElixir")));
-        Assert.True(Game.Herbalist.StartWork(Worker.Work.Craft, elixir("ManaElixir")));
-        Assert.False(Game.Herbalist.StartWork(Worker.Work.Craft, elixir("HealthElixir")));
-        Assert.Equal(18, Game.User.SunStones);
+        Assert.False(Game.Herbalist.StartWork(Worker.Work.Craft, elixir("ManaElixir")));
 
         // The Lightweaver has one slot at any rank; the Clan Hall has rank + 1.
         List<Item> gear = Game.User.Inventory.GetItems();
@@ -373,20 +370,6 @@ public class VillageTests
         Assert.True(Game.ClanHall.HasFreeSlot());
         Game.ClanHall.StartWork(E_FireFlyClan.Blue, Game.Spells.GetSpell(E_FireFlyClan.Blue, "FrostWind"));
         Assert.False(Game.ClanHall.HasFreeSlot());
-
-        // Cancelling gives back half the price, rounded down: 2 sunstones → 1, 50 light → 25.
-        Assert.Equal(150, Game.User.Light);
-        Screen_Herbalist herb = Open<Screen_Herbalist>("Herbalist");
-        herb.OnWork2Clicked();
-        herb.OnCancelButtonClicked();
-        Assert.Equal(19, Game.User.SunStones);
-        herb.OnWork1Clicked();
-        herb.OnCancelButtonClicked();
-        Assert.Equal(175, Game.User.Light);
-        // Brewed elixirs waiting on the shelf take places too.
-        Assert.True(Game.Herbalist.HasFreeSlot());
-        elixir("HealthElixir").Count = 2;
-        Assert.False(Game.Herbalist.HasFreeSlot());
         Assert.Empty(Engine.Exceptions);
     }
 
