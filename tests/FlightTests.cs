@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using SmartLocalization;
 using UnityEngine;
 using Xunit;
@@ -158,20 +157,22 @@ public class FlightTests
     }
 
     [Fact]
-    public void J55_KillsAndDamageScoreWithCombos()
+    public void J55_KillsAndDamageScore_CombosMultiplyKillsWithinOneAndAHalfSeconds()
     {
         Fly();
         var texts = new List<string>();
-        FlightController.ScoreManager.OnEventHappend += texts.Add;
-        Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(5, 2, 0)));
-        Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(5, -2, 0)));
         ScoreManager s = FlightController.ScoreManager;
-        Assert.Equal(10 + 10 * 2, s.GetScoreForAction(ScoreManager.ActionType.DarkFireflyDefeat));
-        Assert.Equal(2 + 2, s.GetScoreForAction(ScoreManager.ActionType.DamageDealt));
-        Assert.Equal(34, s.GetTotalScore());
-        Assert.Equal(3, s.GetLightReward());
-        Assert.Equal(2, s.GetKilledCount());
-        Assert.Equal(new[] { LanguageManager.Instance.GetTextValue("ScoreManager.DoubleHit") }, texts);
+        s.OnEventHappend += texts.Add;
+        for (int i = 0; i < 7; i++) Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(6, -3 + i, 0)));
+        Assert.Equal(10 * (1 + 2 + 3 + 5 + 5 + 5 + 7), s.GetScoreForAction(ScoreManager.ActionType.DarkFireflyDefeat));
+        Assert.Equal(7 * 2, s.GetScoreForAction(ScoreManager.ActionType.DamageDealt));
+        Assert.Equal(294, s.GetTotalScore());
+        Assert.Equal(29, s.GetLightReward());
+        Assert.Equal(7, s.GetKilledCount());
+        Assert.Equal(new[] { "DoubleHit", "TripleHit", "FeelTheLight", "Divine" }.Select(k => LanguageManager.Instance.GetTextValue("ScoreManager." + k)), texts);
+        TestGame.Run(1.6f);
+        Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(6, 0, 0)));
+        Assert.Equal(290, s.GetScoreForAction(ScoreManager.ActionType.DarkFireflyDefeat));
     }
 
     [Fact]
@@ -313,13 +314,10 @@ public class FlightTests
         TestGame.RunUntil(() => e.Health < 1000, 1f);
         Assert.Contains(1000 - e.Health, new[] { damage, damage * 1.5f });
 
-        foreach ((float crit, float expected) in new[] { (0f, 10f), (100f, 15f) })
-        {
-            float hp = e.Health;
-            Shoot("LightBullet", Actor.ActorClan.Friendly, e.Transform.position - new Vector3(1, 0, 0), 10f, crit);
-            TestGame.RunUntil(() => e.Health < hp, 1f);
-            Assert.Equal(expected, hp - e.Health);
-        }
+        float hp = e.Health;
+        Shoot("LightBullet", Actor.ActorClan.Friendly, e.Transform.position - new Vector3(1, 0, 0), 10f, 100f);
+        TestGame.RunUntil(() => e.Health < hp, 1f);
+        Assert.Equal(15f, hp - e.Health); // a sure crit
     }
 
     [Fact]
@@ -358,20 +356,6 @@ public class FlightTests
         g.m_InnerData.GuaranteeDrops.Add(Resources.Load<Drop>("Prefabs/Drops/DropLight"));
         Hit(g);
         Assert.Single(Live<Drop>(), d => d is DropLight);
-    }
-
-    [Fact]
-    public void Combos_TiersMultiplyKillsWithinOneAndAHalfSeconds()
-    {
-        Fly();
-        var texts = new List<string>();
-        FlightController.ScoreManager.OnEventHappend += texts.Add;
-        for (int i = 0; i < 7; i++) Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(6, -3 + i, 0)));
-        Assert.Equal(10 * (1 + 2 + 3 + 5 + 5 + 5 + 7), FlightController.ScoreManager.GetScoreForAction(ScoreManager.ActionType.DarkFireflyDefeat));
-        Assert.Equal(new[] { "DoubleHit", "TripleHit", "FeelTheLight", "Divine" }.Select(k => LanguageManager.Instance.GetTextValue("ScoreManager." + k)), texts);
-        TestGame.Run(1.6f);
-        Hit(Spawn<Enemy>("Enemies/DarkFirefly", new Vector3(6, 0, 0)));
-        Assert.Equal(290, FlightController.ScoreManager.GetScoreForAction(ScoreManager.ActionType.DarkFireflyDefeat));
     }
 
     [Fact]

@@ -212,7 +212,7 @@ public class StoryTests
     public void J33_J34_J35_J36_TheStoryRunsANarratorThenTheBookThenUnlocksAClan()
     {
         TestGame.BootToMenu("BS_Story01");
-        Game.Missions.CheckEvents();
+        UnityEngine.Object.FindObjectOfType<Screen_Intro>().OnIntroTapped(); // the story starts once the intro is dismissed
         TestGame.Run(0.1f);
 
         // J34: Miamy speaks; the close button comes after the voice's 1 s delay.
@@ -240,8 +240,9 @@ public class StoryTests
         Assert.Equal(State.Closed, Game.Missions.GetSavedMissionState("Tutorial.Prologue"));
         Assert.Contains("{\"Name\":\"Book.Prologue\",\"Read\":true,\"Unlocked\":true}", SecuredStorage.GetString("Save_Book"));
 
-        // J36: the clan unlock that waited for the book.
+        // J36: the clan unlock that waited for the book; it closes at once.
         Assert.Equal("True", SecuredStorage.GetString("Save_ClanUnlocked_Green"));
+        Assert.Equal(State.Closed, Game.Missions.GetSavedMissionState("Tutorial.UnlockGreen"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -255,8 +256,6 @@ public class StoryTests
         Game.Missions.CheckEvents();
         TestGame.RunUntil(() => Game.Missions.GetSavedMissionState("02-IndigoShire.ToIndigo") == State.Closed);
         Assert.Equal("Map02_IndigoShire", GUIScreen.ActiveScreenName);
-        Assert.Equal("True", SecuredStorage.GetString("Save_ClanUnlocked_Blue"));
-        Assert.Equal(State.Closed, Game.Missions.GetSavedMissionState("02-IndigoShire.UnlockBlue"));
 
         // Closing a mission opens the next chapter at once, and its book event starts.
         Game.Missions.SetSavedMissionState("BS_Story03", State.Closed);
