@@ -6,8 +6,6 @@ namespace UnityEngine.Advertisements
 	/// </summary>
 	public enum ShowResult
 	{
-		Failed,
-		Skipped,
 		Finished,
 	}
 }

@@ -4,17 +4,11 @@
 /// </summary>
 public class AndroidMessage
 {
-	public string title;
-	public string message;
-
 	/// <summary>
 	/// Creates the message box.
 	/// </summary>
 	public static AndroidMessage Create(string title, string message)
 	{
-		AndroidMessage popup = new AndroidMessage();
-		popup.title = title;
-		popup.message = message;
-		return popup;
+		return new AndroidMessage();
 	}
 }

@@ -5,6 +5,4 @@
 public enum GPAchievementState
 {
 	STATE_UNLOCKED,
-	STATE_REVEALED,
-	STATE_HIDDEN,
 }

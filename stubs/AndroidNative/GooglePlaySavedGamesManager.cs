@@ -62,10 +62,7 @@ public class GooglePlaySavedGamesManager : SA_Singleton<GooglePlaySavedGamesMana
 			return;
 		}
 
-		GP_Snapshot snapshot = new GP_Snapshot();
-		snapshot.meta = ReadMeta(file);
-		snapshot.bytes = File.ReadAllBytes(file);
-		ActionGameSaveLoaded(new GP_SpanshotLoadResult(true, "Success", snapshot));
+		ActionGameSaveLoaded(new GP_SpanshotLoadResult(true, "Success", ReadSnapshot(file)));
 	}
 
 	/// <summary>
@@ -85,10 +82,17 @@ public class GooglePlaySavedGamesManager : SA_Singleton<GooglePlaySavedGamesMana
 		Directory.CreateDirectory(UnityEngine.Engine.CloudPath);
 		string file = FilePath(title);
 		File.WriteAllBytes(file, data);
+		return ReadSnapshot(file);
+	}
 
+	/// <summary>
+	/// The saved game in the file: its data and description.
+	/// </summary>
+	private static GP_Snapshot ReadSnapshot(string file)
+	{
 		GP_Snapshot snapshot = new GP_Snapshot();
 		snapshot.meta = ReadMeta(file);
-		snapshot.bytes = data;
+		snapshot.bytes = File.ReadAllBytes(file);
 		return snapshot;
 	}
 

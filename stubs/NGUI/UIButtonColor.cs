@@ -1,8 +1,8 @@
-// Stand-in for NGUI's UIButtonColor: keeps whether it is enabled and its visual state.
+// Stand-in for NGUI's UIButtonColor: keeps whether it is enabled; nothing is tinted.
 using UnityEngine;
 
 /// <summary>
-/// Tints a widget by the button state. Keeps isEnabled and the last state set; nothing is tinted.
+/// Tints a widget by the button state. Keeps isEnabled; nothing is tinted.
 /// </summary>
 public class UIButtonColor : MonoBehaviour
 {
@@ -13,12 +13,9 @@ public class UIButtonColor : MonoBehaviour
 	{
 		Normal,
 		Hover,
-		Pressed,
-		Disabled,
 	}
 
 	private bool m_IsEnabled = true;
-	private State m_State = State.Normal;
 
 	/// <summary>
 	/// Whether the button can be clicked.
@@ -34,6 +31,5 @@ public class UIButtonColor : MonoBehaviour
 	/// </summary>
 	public virtual void SetState(State state, bool immediate)
 	{
-		m_State = state;
 	}
 }

@@ -2,15 +2,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Marks an object reachable by key navigation. Receives OnKey and does nothing with it: no other
-/// object is drawn to move the selection to.
+/// Marks an object reachable by key navigation. It has no OnKey receiver: no other object is drawn
+/// to move the selection to, and a message without a receiver is dropped.
 /// </summary>
 public class UIKeyNavigation : MonoBehaviour
 {
-	/// <summary>
-	/// A key or d-pad press sent to the selected object.
-	/// </summary>
-	private void OnKey(KeyCode key)
-	{
-	}
 }

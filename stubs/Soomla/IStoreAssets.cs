@@ -2,14 +2,12 @@
 namespace Soomla.Store
 {
 	/// <summary>
-	/// The store's catalogue: currencies, goods, currency packs and categories.
+	/// The store's catalogue: currencies, goods and currency packs.
 	/// </summary>
 	public interface IStoreAssets
 	{
-		int GetVersion();
 		VirtualCurrency[] GetCurrencies();
 		VirtualGood[] GetGoods();
 		VirtualCurrencyPack[] GetCurrencyPacks();
-		VirtualCategory[] GetCategories();
 	}
 }

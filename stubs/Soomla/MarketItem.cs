@@ -8,7 +8,6 @@ namespace Soomla.Store
 	/// </summary>
 	public class MarketItem
 	{
-		public string ProductId;
 		public double Price;
 
 		/// <summary>
@@ -18,7 +17,6 @@ namespace Soomla.Store
 
 		public MarketItem(string productId, double price)
 		{
-			ProductId = productId;
 			Price = price;
 			MarketPriceAndCurrency = "$" + price.ToString("0.00", CultureInfo.InvariantCulture);
 		}

@@ -4,17 +4,12 @@ using System.Collections.Generic;
 namespace Soomla.Store
 {
 	/// <summary>
-	/// A named group of goods, by item id.
+	/// A named group of goods, by item id. The store here has no use for it, so nothing is kept.
 	/// </summary>
 	public class VirtualCategory
 	{
-		public string Name;
-		public List<string> GoodItemIds;
-
 		public VirtualCategory(string name, List<string> goodItemIds)
 		{
-			Name = name;
-			GoodItemIds = goodItemIds;
 		}
 	}
 }

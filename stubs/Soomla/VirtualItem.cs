@@ -10,13 +10,11 @@ namespace Soomla.Store
 		private const string BALANCE_KEY_PREFIX = "soomla.balance.";
 
 		public string Name;
-		public string Description;
 		public string ItemId;
 
 		protected VirtualItem(string name, string description, string itemId)
 		{
 			Name = name;
-			Description = description;
 			ItemId = itemId;
 		}
 

@@ -75,7 +75,8 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject.activeInHierarchy; } }
+        /// <summary>Enabled, not destroyed, and on a scene object that is active in the hierarchy.</summary>
+        internal bool Live { get { return !m_Destroyed && m_Enabled && m_GameObject.m_InScene && m_GameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -88,7 +89,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            var routine = (IEnumerator)Runtime.Invoke(this, methodName, value == null ? new object[0] : new[] { value });
+            var routine = (IEnumerator)Runtime.Send(this, methodName, value);
             return Runtime.StartCoroutine(this, routine, methodName);
         }
 

@@ -375,7 +375,6 @@ namespace UnityEngine
     /// </summary>
     public enum Space
     {
-        World = 0,
-        Self = 1
+        World = 0
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Object: names, the "fake null" after Destroy, deferred Destroy, Instantiate and the scene queries.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -53,14 +52,7 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            var found = new List<Object>();
-            foreach (GameObject go in Runtime.SceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.m_Components)
-                    if (type.IsInstanceOfType(c) && !c.m_Destroyed) found.Add(c);
-            }
-            return found.ToArray();
+            return Runtime.ActiveComponents<Component>().Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed).ToArray<Object>();
         }
     }
 }

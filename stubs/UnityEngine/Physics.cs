@@ -8,14 +8,9 @@ namespace UnityEngine
 {
     public class Collider2D : Behaviour
     {
-        public bool isTrigger = true;
-        public Vector2 offset;
-
         internal virtual float WorldRadius { get { return 0f; } }
 
-        internal Vector3 WorldCenter { get { Vector3 c = transform.TransformPoint(offset); c.z = 0f; return c; } }
-
-        internal bool Live { get { return !m_Destroyed && m_Enabled && m_GameObject.m_InScene && m_GameObject.activeInHierarchy; } }
+        internal Vector3 WorldCenter { get { Vector3 c = transform.position; c.z = 0f; return c; } }
     }
 
     public class CircleCollider2D : Collider2D
@@ -46,8 +41,7 @@ namespace UnityEngine
 
         private static List<Collider2D> Colliders()
         {
-            return Runtime.SceneObjects().Where(go => go.activeInHierarchy)
-                .SelectMany(go => go.m_Components.OfType<Collider2D>()).Where(c => c.Live).ToList();
+            return Runtime.ActiveComponents<Collider2D>().Where(c => c.Live).ToList();
         }
 
         private static bool Overlap(Collider2D a, Collider2D b)
@@ -116,7 +110,7 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
         {
             var hits = new List<RaycastHit>();
-            foreach (Collider c in Runtime.SceneObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.m_Components.OfType<Collider>()))
+            foreach (Collider c in Runtime.ActiveComponents<Collider>())
             {
                 if (!c.enabled) continue;
                 Vector3 center = c.transform.position, s = c.transform.lossyScale;

@@ -59,7 +59,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A particle effect: keeps whether it plays.
+    /// A particle effect: keeps its timings; plays nothing.
     /// </summary>
     public class ParticleSystem : Component
     {
@@ -69,13 +69,9 @@ namespace UnityEngine
         /// <summary>Seconds one cycle of the effect lasts.</summary>
         public float duration = 1f;
 
-        private bool m_IsPlaying;
+        public void Play() { }
 
-        public bool isPlaying { get { return m_IsPlaying; } }
-
-        public void Play() { m_IsPlaying = true; }
-
-        public void Stop() { m_IsPlaying = false; }
+        public void Stop() { }
 
         /// <summary>Removes the particles alive: there are none here.</summary>
         public void Clear() { }
@@ -165,17 +161,12 @@ namespace UnityEngine
 
     public enum FullScreenMovieControlMode
     {
-        Full = 0,
-        Minimal = 1,
         CancelOnInput = 2,
         Hidden = 3
     }
 
     public enum FullScreenMovieScalingMode
     {
-        None = 0,
-        AspectFit = 1,
-        AspectFill = 2,
-        Fill = 3
+        AspectFit = 1
     }
 }

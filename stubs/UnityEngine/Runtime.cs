@@ -23,6 +23,12 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) { s_Objects.Add(go); }
 
+        /// <summary>The components of type T on the active scene objects.</summary>
+        internal static List<T> ActiveComponents<T>()
+        {
+            return s_Objects.Where(go => go.activeInHierarchy).SelectMany(go => go.m_Components.OfType<T>()).ToList();
+        }
+
         #region Messages
 
         private static MethodInfo Find(Type type, string name)
@@ -34,19 +40,13 @@ namespace UnityEngine
             return s_Methods[(type, name)] = m;
         }
 
-        /// <summary>Calls a message by name, whatever its access; an exception is logged as Unity does, and play goes on.</summary>
-        internal static void Send(Object c, string name, object arg = null)
+        /// <summary>Calls a message by name, whatever its access, and returns its result; a missing receiver is fine.
+        /// An exception is logged as Unity does, and play goes on.</summary>
+        internal static object Send(Object c, string name, object arg = null)
         {
             MethodInfo m = Find(c.GetType(), name);
-            if (m == null) return;
-            try { m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-        }
-
-        internal static object Invoke(Component c, string name, object[] args)
-        {
-            MethodInfo m = Find(c.GetType(), name);
-            try { return m.Invoke(c, m.GetParameters().Length == 0 ? null : args); }
+            if (m == null) return null;
+            try { return m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         }
 
@@ -88,8 +88,7 @@ namespace UnityEngine
         private static void DisableHierarchy(GameObject go)
         {
             foreach (Component c in go.m_Components.ToList())
-                if (c is MonoBehaviour b) SetEnabled(b, false);
-            StopCoroutines(go);
+                if (c is MonoBehaviour b) { SetEnabled(b, false); StopCoroutines(b, x => true); }
             foreach (Transform child in go.transform.m_Children.ToList())
                 if (child.gameObject.m_ActiveSelf) DisableHierarchy(child.gameObject);
         }
@@ -168,25 +167,18 @@ namespace UnityEngine
         internal static void Frame(float dt)
         {
             Time.Advance(dt);
-            List<MonoBehaviour> live = Behaviours();
-            foreach (MonoBehaviour b in live) if (Live(b) && !b.m_Started) { b.m_Started = true; Send(b, "Start"); }
+            List<MonoBehaviour> live = ActiveComponents<MonoBehaviour>();
+            foreach (MonoBehaviour b in live) if (b.Live && !b.m_Started) { b.m_Started = true; Send(b, "Start"); }
             Physics2D.Step();
-            foreach (MonoBehaviour b in live) if (Live(b)) Send(b, "Update");
+            foreach (MonoBehaviour b in live) if (b.Live) Send(b, "Update");
             RunInvokes();
             RunCoroutines(false);
-            foreach (MonoBehaviour b in Behaviours()) if (Live(b) && b.m_Started) Send(b, "LateUpdate");
+            foreach (MonoBehaviour b in ActiveComponents<MonoBehaviour>()) if (b.Live && b.m_Started) Send(b, "LateUpdate");
             RunCoroutines(true);
             foreach (Object o in s_PendingDestroy.ToList()) DestroyNow(o);
             s_PendingDestroy.Clear();
             foreach (var load in s_PendingLoads.ToList()) { s_PendingLoads.Remove(load); LoadScene(load.Key); load.Value.Complete(); }
         }
-
-        private static List<MonoBehaviour> Behaviours()
-        {
-            return s_Objects.Where(go => go.activeInHierarchy).SelectMany(go => go.m_Components.OfType<MonoBehaviour>()).ToList();
-        }
-
-        private static bool Live(MonoBehaviour b) { return !b.m_Destroyed && b.m_Enabled && b.m_GameObject.activeInHierarchy; }
 
         #endregion
         #region Coroutines and Invoke
@@ -242,11 +234,6 @@ namespace UnityEngine
         internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
         {
             foreach (Coroutine co in s_Coroutines.Where(c => c.m_Owner == (object)owner && match(c)).ToList()) Finish(co);
-        }
-
-        private static void StopCoroutines(GameObject go)
-        {
-            foreach (Coroutine co in s_Coroutines.Where(c => c.m_Owner.m_GameObject == (object)go).ToList()) Finish(co);
         }
 
         internal static void AddInvoke(MonoBehaviour target, string method, float delay)

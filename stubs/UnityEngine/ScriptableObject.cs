@@ -9,6 +9,7 @@ namespace UnityEngine
         {
             var so = (T)Activator.CreateInstance(typeof(T), true);
             so.name = "";
+            Serializer.Defaults(so, 0);
             return so;
         }
     }

@@ -96,11 +96,8 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public void Translate(float x, float y, float z, Space relativeTo)
-        {
-            Vector3 v = new Vector3(x, y, z);
-            position += relativeTo == Space.World ? v : rotation * v;
-        }
+        /// <summary>Moves by the offset in world space, the only Space there is here.</summary>
+        public void Translate(float x, float y, float z, Space relativeTo) { position += new Vector3(x, y, z); }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
