@@ -140,8 +140,8 @@ using System.Collections.Generic;
 	        base.OnEnter();
 
             HandleRenderers(true);
-		    // Stats are added onto m_WeaponData, not reset, so every OnEnter after OnLeave adds
-		    // them again.
+		    // Stats are added onto fresh data, so a pooled weapon that enters again does not add them twice.
+		    m_WeaponData = new WeaponData { Owner = Owner };
 		    ApplyStats();
 
 	        m_Active = true;
