@@ -59,7 +59,8 @@ public abstract class AutomaticWeapon : WeaponBase
         {
             _CurrentTime += Time.deltaTime * Speed;
 
-            if (_CurrentTime >= _FireInterval)
+            // A frozen owner (Speed 0) holds its fire, the first shot too.
+            if (_CurrentTime >= _FireInterval && Speed > 0f)
             {
                 _CurrentTime -= _FireInterval;
 
