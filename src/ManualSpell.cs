@@ -68,6 +68,7 @@ public abstract class ManualSpell : Actor, IMagicItem, IActorItem
 
 	protected override void OnDestroy()
 	{
+		base.OnDestroy();
 	}
 
 	protected override void Start()
