@@ -100,6 +100,7 @@ public class Sage : RankedWorker
 			if( pack.ID == onePack.ID )
 				ShopData.SavePurchasedPack( pack );
 		}
+		Game.User.Save();
 	}
 
 	public void Buy( ShopData.ShopPack pack )

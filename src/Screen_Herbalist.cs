@@ -529,12 +529,11 @@ public class Screen_Herbalist : GUIScreen
 		m_CancelButton.SetActiveSafe(false);
 		m_CookButton.SetActiveSafe(true);
 
-		// Enabling checks only Light, even when the price shown is in SunStones.
-		bool avaliableLight = Game.User.Light >= item.Upgrade.Price.Light;
+		bool avaliableLight = Game.User.Light >= item.Upgrade.Price.Light && Game.User.SunStones >= item.Upgrade.Price.SunStone;
 
 		m_UpgradeButton.isEnabled = Game.Herbalist.HasFreeSlot() && avaliableLight;
 
-		avaliableLight = Game.User.Light >= item.Craft.Price.Light;
+		avaliableLight = Game.User.Light >= item.Craft.Price.Light && Game.User.SunStones >= item.Craft.Price.SunStone;
 
 		m_CookButton.isEnabled = Game.Herbalist.HasFreeSlot() && avaliableLight;
 

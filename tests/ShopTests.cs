@@ -136,6 +136,13 @@ public class ShopTests
         Assert.Equal(light + 500, Game.User.Light);
         Assert.Equal("[\"StarterSet\"]", SecuredStorage.GetString("Save_PurchasedPacks"));
         Assert.Equal(new[] { "MoonSet" }, Shown(shop));
+
+        // Kept after a restart: the set's items are in the inventory.
+        TestGame.Boot(TestGame.Save, TestGame.Cloud);
+        TestGame.RunUntil(() => Game.User != null && Game.User.Inventory.GetItems().Count > 0);
+        Assert.Equal(10, Game.User.SunStones);
+        Assert.Contains(Game.User.Inventory.GetItems(), i => i.UniqueIdentifier == "Lumina");
+        Assert.Contains(Game.User.Inventory.GetItems(), i => i.UniqueIdentifier == "StarCape");
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -126,6 +126,12 @@ public class VillageTests
         Assert.NotNull(herb.transform.Find("Elixirs/ManaElixir"));
         Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
         Assert.Equal("50 $L", Text(herb, "CraftDetails/Price"));
+        // Short of the sunstone price: shown in red, the cook button off.
+        Game.User.SetSunStones(1);
+        Click(herb, "Elixirs/ManaElixir", herb.OnElixirClicked);
+        Assert.Equal(Color.red, herb.transform.Find("CraftDetails/Price").GetComponent<UILabel>().color);
+        Assert.False(herb.transform.Find("CookButton").GetComponent<UIButton>().isEnabled);
+        Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
 
         Click(herb, "CookButton", herb.OnCookButtonClicked);
         TestGame.Run(0.5f);
@@ -147,7 +153,7 @@ public class VillageTests
         Assert.Equal("200 $L", Text(herb, "UpgradeGroup/Price"));
         Assert.Equal(string.Format(Loc("Menu.Item.Level"), 2), Text(herb, "UpgradeGroup/Level"));
 
-        Click(herb, "UpgradeButton", herb.OnUpgradeButtonClicked);
+        Click(herb, "UpgradeGroup/UpgradeButton", herb.OnUpgradeButtonClicked);
         Assert.Equal(300, Game.User.Light);
         Assert.True(Shown(herb, "Shelf/Arrow1"));
         herb.OnWork1Clicked();
@@ -155,7 +161,7 @@ public class VillageTests
         Assert.Contains("{\"ID\":\"HealthElixir\",\"Cnt\":0,\"Rnk\":1}", SecuredStorage.GetString("Save_Inventory"));
         // At its top rank the elixir offers no upgrade.
         Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
-        Assert.False(Shown(herb, "UpgradeGroup"));
+        Assert.False(Shown(herb, "UpgradeGroup") || Shown(herb, "UpgradeGroup/UpgradeButton"));
         Assert.Empty(Engine.Exceptions);
     }
 
