@@ -190,6 +190,9 @@ public class ClanHall : RankedWorker
 
         Game.User.TakeSunStones(FinishWorkCost);
 
+        for (int i = 1; i < m_WorkQueue.Count; i++)
+            m_WorkQueue[i].CompleteTime = m_WorkQueue[i].CompleteTime.Subtract(m_WorkQueue[0].CompleteTime - DateTime.UtcNow);
+
         CompleteWork();
     }
 

@@ -249,7 +249,7 @@ public class VillageTests
     [Fact]
     public void ClanHallUpgradesASpell()
     {
-        Menu(UnlockGreen, "BS_Story01", "BS_Story03");
+        Menu(() => { Game.Spells.GetSpell(E_FireFlyClan.Green, "TreeOfLife").PartsFound = 3; UnlockGreen(); }, "BS_Story01", "BS_Story03");
         Screen_ClanHall hall = Open<Screen_ClanHall>("ClanHall");
         Assert.False(Shown(hall, "Clans/Blue"));
         Assert.Equal(Loc("Spell.Green.0.Name"), Text(hall, "Description/Name"));
@@ -259,7 +259,12 @@ public class VillageTests
         Assert.Equal(400, Game.User.Light);
         Assert.Contains("\"Spell\":\"Shield\"", SecuredStorage.GetString("Save_ClanHallWork"));
         Assert.True(Shown(hall, "UpgradeGroup/SpeedUpButton") && Shown(hall, "ReadyIn0"));
+        // A second task queued after it moves up by the time the speed-up saved.
+        Click(hall, "Spell2", hall.OnSpell2Clicked);
+        Click(hall, "UpgradeGroup/UpgradeButton", hall.OnUpgradeClicked);
+        Click(hall, "Spell1", hall.OnSpell1Clicked);
         hall.OnSpeedUpButtonClicked();
+        Assert.InRange((Game.ClanHall.WorkCompleteTime - DateTime.UtcNow).TotalSeconds, 58, 61);
         Assert.Equal(13, Game.User.SunStones);
         Assert.Contains("\"Shield\":{\"PartsFound\":0,\"Rank\":1", SecuredStorage.GetString("Save_Spells"));
         Assert.Equal(string.Format(Loc("Menu.Item.Level"), 1), Text(hall, "UpgradeGroup/Labels/Level"));
