@@ -45,8 +45,8 @@ public class SpellData : ScriptableObject
                 // the spell.
                 m_PartsFound = Mathf.Min(PartsRequired, value);
                 // The selection is refilled only on the call that first completes the parts, and
-                // only if the spell is not already selected.
-                if (pf != m_PartsFound && m_PartsFound == PartsRequired && !IsSelectedForFlight)
+                // only if the spell is not already selected, and not while the saved choice loads.
+                if (pf != m_PartsFound && m_PartsFound == PartsRequired && !IsSelectedForFlight && !Game.Spells.m_Loading)
                 {
                     Game.Spells.UpdateSelectedSpells();
                 }
@@ -149,6 +149,7 @@ public class SpellData : ScriptableObject
     [System.NonSerialized] public bool PurpleUnlocked;
     [System.NonSerialized] public bool RedUnlocked;
     [System.NonSerialized] public bool YellowUnlocked;
+    bool m_Loading;
 
     #endregion Variables
 
@@ -364,6 +365,7 @@ public class SpellData : ScriptableObject
         if (string.IsNullOrEmpty(json))
             return;
         JsonData data = JsonMapper.ToObject(json);
+        m_Loading = true;
         foreach (E_FireFlyClan tribe in System.Enum.GetValues(typeof(E_FireFlyClan)))
         {
             List<Spell> spells = GetSpells(tribe);
@@ -407,13 +409,12 @@ public class SpellData : ScriptableObject
                 {
                     s = (bool)tribeJson[spells[i].SaveID]["Selected"];
                 }
-                // PartsFound is set first, and its setter may refill the selection before Rank and
-                // Selected are restored here.
                 spells[i].PartsFound = partsFound;
                 spells[i].Rank = rank;
                 spells[i].IsSelectedForFlight = s;
             }
         }
+        m_Loading = false;
     }
 
     GameObject GetSpell(List<Spell> spells, int level)

@@ -274,16 +274,21 @@ public class VillageTests
     [Fact]
     public void ChoosingASpellBeyondTheLimitDropsTheOldest()
     {
-        Menu(UnlockGreen, "BS_Story01", "BS_Story03");
+        Menu(() => { Game.Spells.GetSpell(E_FireFlyClan.Green, "TreeOfLife").PartsFound = 3; Game.Spells.GetSpell(E_FireFlyClan.Green, "SunRay").PartsFound = 4; UnlockGreen(); }, "BS_Story01", "BS_Story03");
         Screen_ClanHall hall = Open<Screen_ClanHall>("ClanHall");
-        // The Shield is chosen when the spells load.
+        // The Shield and the Tree of Life are chosen when the spells load.
         Assert.False(Shown(hall, "SelectForFlightButton"));
-        Click(hall, "Spell2", hall.OnSpell2Clicked);
-        Click(hall, "SelectForFlightButton", hall.SelectSpellForFlight);
         Click(hall, "Spell3", hall.OnSpell3Clicked);
         Click(hall, "SelectForFlightButton", hall.SelectSpellForFlight);
         Assert.Equal(new[] { false, true, true }, Game.Spells.GetSpells(E_FireFlyClan.Green).Select(s => s.IsSelectedForFlight));
         Assert.False(Shown(hall, "SelectForFlightButton"));
+
+        // The choice, saved when an upgrade completes, is what a restart chooses.
+        Click(hall, "UpgradeGroup/UpgradeButton", hall.OnUpgradeClicked);
+        hall.OnSpeedUpButtonClicked();
+        TestGame.Boot(TestGame.Save, TestGame.Cloud);
+        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_StarMeadow>() != null);
+        Assert.Equal(new[] { false, true, true }, Game.Spells.GetSpells(E_FireFlyClan.Green).Select(s => s.IsSelectedForFlight));
         Assert.Empty(Engine.Exceptions);
     }
 
