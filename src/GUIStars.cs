@@ -56,7 +56,7 @@ internal class GUIStars : MonoBehaviour
         //Add new Messages to stars
         foreach (FenrenexMesssage message in Game.Messages.Messages)
         {
-            if (message.IsRead && !ShowReadMessages)
+            if (message.IsRead && message.IsRecieved && !ShowReadMessages)
             {
                 continue;
             }

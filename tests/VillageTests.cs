@@ -310,6 +310,13 @@ public class VillageTests
         fen.OnMessageClosed();
         Assert.Equal(500, Game.User.Light);
 
+        // Read before its condition is met, it keeps its star after a restart.
+        TestGame.Boot(TestGame.Save, TestGame.Cloud);
+        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_StarMeadow>() != null && Faded());
+        fen = Open<Screen_Fenrenex>("Fenrenex");
+        gift = star("Reward");
+        Assert.NotNull(gift);
+
         // Once the second story mission is closed the gift is given, once.
         Game.Missions.SetSavedMissionState("BS_Story02", MissionManager.MissionState.Closed);
         UIButton.current = gift;
