@@ -35,6 +35,8 @@ public class Screen_Settings : GUIScreen
 		m_MusicVolumeSlider.value = SecuredStorage.GetFloat("Settings_MusicVolume", AudioManager.DEFAULT_MUSIC_VOLUME);
 		// 0.5 selects the middle quality tier by default.
 		m_GraphicsSlider.value = SecuredStorage.GetFloat("Settings_Graphics", 0.5f);
+		m_SelectedLanguage = (Constants.Language)System.Enum.Parse(typeof(Constants.Language),
+			SecuredStorage.GetString("Settings_Language", Constants.Language.English.ToString()));
 		m_LanguageSelection.SetActiveSafe(false);
 		m_SettingsChanged = false;
 
@@ -134,12 +136,7 @@ public class Screen_Settings : GUIScreen
 			UIProgressBar.current.value = 0.5f;
 		}
 
-		// Marks a change only when snapping moved the value, comparing the raw value with the
-		// snapped one.
-		if (!Mathf.Approximately(sliderValue, UIProgressBar.current.value))
-		{
-			m_SettingsChanged = true;
-		}
+		m_SettingsChanged = true;
 	}
 
 	public void OnCloudLoadButtonClicked()

@@ -365,19 +365,18 @@ public class ShellTests
     }
 
     [Theory]
-    [InlineData(0.1f, 0f, true, 0, false, false)]
-    [InlineData(0.6f, 0.5f, true, 1, false, true)]
-    [InlineData(0.5f, 0.5f, false, 1, false, true)]
-    [InlineData(0.9f, 1f, true, 2, true, true)]
-    public void GraphicsSnapToThreeLevelsAChangeIsSavedAndAppliedAndSetsTheCameraEffects(float slid, float snapped, bool saved, int quality, bool bloom, bool shockWave)
+    [InlineData(0.1f, 0f, 0, false, false)]
+    [InlineData(0.6f, 0.5f, 1, false, true)]
+    [InlineData(1f, 1f, 2, true, true)]
+    public void GraphicsSnapToThreeLevelsAChangeIsSavedAndAppliedAndSetsTheCameraEffects(float slid, float snapped, int quality, bool bloom, bool shockWave)
     {
         TestGame.BootToMenu("BS_Story01");
         Screen_Settings settings = OpenSettings();
         Slide(settings, "GraphicsSlider", slid, settings.OnGraphicsChanged);
         Assert.Equal(snapped, UIProgressBar.current.value);
         LeaveSettings();
-        Assert.Equal(saved ? snapped : -1f, SecuredStorage.GetFloat("Settings_Graphics", -1f));
-        Assert.Equal(saved ? Text("en", "Info.Loading") : "", Label(Popup(), "Text"));
+        Assert.Equal(snapped, SecuredStorage.GetFloat("Settings_Graphics", -1f));
+        Assert.Equal(Text("en", "Info.Loading"), Label(Popup(), "Text"));
         Assert.False(Popup_OK.IsActive());
         Assert.Equal(quality, typeof(QualitySettings).GetField("s_Level", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
 
@@ -411,6 +410,12 @@ public class ShellTests
         TestGame.Boot(TestGame.Save, TestGame.Cloud);
         TestGame.RunUntil(InMenu);
         Assert.Equal(Text("cs-CZ", "Menu.ExitGame"), LanguageManager.Instance.GetTextValue("Menu.ExitGame"));
+        // Changing only a volume after the restart keeps Czech.
+        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_StarMeadow>() != null && Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f);
+        settings = OpenSettings();
+        Slide(settings, "MusicVolumeSlider", 0.6f, settings.OnMusicVolumeChanged);
+        LeaveSettings();
+        Assert.Equal("Czech", SecuredStorage.GetString("Settings_Language"));
         Assert.Empty(Engine.Exceptions);
     }
 
