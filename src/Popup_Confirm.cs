@@ -53,6 +53,9 @@ public class Popup_Confirm : View
 		if (ClosedAction != null)
 			Screen.m_Closed += ClosedAction;
 		Screen.gameObject.SetActive (true);
+		// Subscribed again on each Show, so popups shown before it answer the exit first and see it open.
+		Game.Instance.ExitGame -= Screen.OnExitGame;
+		Game.Instance.ExitGame += Screen.OnExitGame;
 	}
 
 	public void OK ()

@@ -147,6 +147,12 @@ public class StoryTests
         start.OnFlyButtonReleased();
         Popup_Confirm confirm = UnityEngine.Object.FindObjectOfType<Popup_Confirm>();
         Assert.Equal(string.Format(L("Menu.NoFlightEnergy"), 3), Text(confirm, "Text"));
+        // J7: one Cancel closes the confirm alone.
+        Engine.SetAxis("Cancel", 1f);
+        TestGame.Run(0.1f);
+        Engine.SetAxis("Cancel", 0f);
+        Assert.True(Popup_MissionStart.IsActive() && !Popup_Confirm.IsActive());
+        start.OnFlyButtonReleased();
         confirm.OK();
         TestGame.Run(0.1f);
         Assert.Equal(Game.User.MaxEnergy, Game.User.Energy);
