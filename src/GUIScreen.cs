@@ -137,6 +137,11 @@ public abstract class GUIScreen : View
 		}
 		// Listeners run after the screen's OnEnable, which would otherwise reset what they set up.
 		active.SetActiveSafe(true);
+		// A screen that asks for another one as it shows leaves OnFadeInEnd to that one's showing.
+		if (active.GetScreenName() != ActiveScreenName)
+		{
+			return active;
+		}
 		if (FadingScreen.FadeDelegate.OnFadeInEnd != null)
 		{
 			FadingScreen.FadeDelegate.OnFadeInEnd();

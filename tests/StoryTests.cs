@@ -263,9 +263,14 @@ public class StoryTests
         TestGame.RunUntil(() => Game.Missions.GetSavedMissionState("02-IndigoShire.ToIndigo") == State.Closed);
         Assert.Equal("Map02_IndigoShire", GUIScreen.ActiveScreenName);
 
-        // Closing a mission opens the next chapter at once, and its book event starts.
-        Game.Missions.SetSavedMissionState("BS_Story03", State.Closed);
+        // A finished mission is closed when its map opens: the next chapter opens, and its book event plays.
+        Game.Missions.SetSavedMissionState("BS_Story03", State.Finished);
+        UnityEngine.Object.FindObjectOfType<HUD>().OnBackButtonClicked(); // the tutorial leads back to the first map
+        TestGame.Run(0.6f);
+        Assert.Equal("Screen_BookSpread", GUIScreen.ActiveScreenName);
         Assert.Equal(State.Available, Game.Missions.GetSavedMissionState("01-02-BerylCave.BerylCave01"));
+        TestGame.Run(1.5f);
+        Assert.Equal(L("Book.BerylCave01.Page1"), Text(GUIScreen.FindScreen("Screen_BookSpread"), "Text"));
         TestGame.RunUntil(() => GUIScreen.ActiveScreenName == "Screen_BookChapterSelect" && Game.Missions.GetSavedMissionState("01-02-BerylCave.BerylCave01") == State.Closed, 15f);
         Assert.Equal(State.Available, Game.Missions.GetSavedMissionState("01-02-BerylCave.SageArrives"));
         Assert.Equal("Available", Resources.Load<MissionConfig>("Missions/BS_Story07").GetCurrentState().ToString());
