@@ -12,11 +12,11 @@ public sealed class MeadowFirefliesSpawnController : MonoBehaviour
 	[SerializeField]
 	private GameObject m_FireflyPrefab;
 
-	private static MeadowFirefliesSpawnController s_Instance;
-	private static readonly List<Transform> s_Fireflies = new List<Transform>();
-	private static readonly List<Vector3> s_Directions = new List<Vector3>();
-	private static float s_Radius;
-	private static float s_Speed;
+	private static MeadowFirefliesSpawnController m_Instance;
+	private static readonly List<Transform> m_Fireflies = new List<Transform>();
+	private static readonly List<Vector3> m_Directions = new List<Vector3>();
+	private static float m_Radius;
+	private static float m_Speed;
 
 	#endregion
 
@@ -25,16 +25,16 @@ public sealed class MeadowFirefliesSpawnController : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
-		for (int i = 0; i < s_Fireflies.Count; i++)
+		for (int i = 0; i < m_Fireflies.Count; i++)
 		{
-			Transform firefly = s_Fireflies[i];
+			Transform firefly = m_Fireflies[i];
 			if (firefly == null)
 				continue;
 
-			if (firefly.localPosition.magnitude > s_Radius)
-				s_Directions[i] = -firefly.localPosition.normalized;
+			if (firefly.localPosition.magnitude > m_Radius)
+				m_Directions[i] = -firefly.localPosition.normalized;
 
-			firefly.localPosition += s_Directions[i] * s_Speed * Time.deltaTime;
+			firefly.localPosition += m_Directions[i] * m_Speed * Time.deltaTime;
 		}
 	}
 
@@ -47,25 +47,25 @@ public sealed class MeadowFirefliesSpawnController : MonoBehaviour
 		DespawnFireflies();
 
 		// Looked up on use, so the screen may be enabled before the controller wakes.
-		if (s_Instance == null)
-			s_Instance = FindObjectOfType<MeadowFirefliesSpawnController>();
+		if (m_Instance == null)
+			m_Instance = FindObjectOfType<MeadowFirefliesSpawnController>();
 
 		if (parent == null)
-			parent = s_Instance.transform;
+			parent = m_Instance.transform;
 
-		s_Radius = radius;
-		s_Speed = speed;
+		m_Radius = radius;
+		m_Speed = speed;
 
 		int count = Random.Range(minCount, maxCount + 1);
 		for (int i = 0; i < count; i++)
 		{
-			GameObject firefly = Instantiate(s_Instance.m_FireflyPrefab);
+			GameObject firefly = Instantiate(m_Instance.m_FireflyPrefab);
 			Transform t = firefly.transform;
 			t.parent = parent;
 			t.localScale = Vector3.one * scale;
 			t.localPosition = (Vector3)Random.insideUnitCircle * radius;
-			s_Fireflies.Add(t);
-			s_Directions.Add(((Vector3)Random.insideUnitCircle).normalized);
+			m_Fireflies.Add(t);
+			m_Directions.Add(((Vector3)Random.insideUnitCircle).normalized);
 		}
 	}
 
@@ -74,12 +74,12 @@ public sealed class MeadowFirefliesSpawnController : MonoBehaviour
 	/// </summary>
 	public static void DespawnFireflies()
 	{
-		foreach (Transform firefly in s_Fireflies)
+		foreach (Transform firefly in m_Fireflies)
 		{
 			if (firefly != null)
 				Destroy(firefly.gameObject);
 		}
-		s_Fireflies.Clear();
-		s_Directions.Clear();
+		m_Fireflies.Clear();
+		m_Directions.Clear();
 	}
 }

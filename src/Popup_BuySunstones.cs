@@ -77,11 +77,6 @@ public class Popup_BuySunstones : View
 		}
 	}
 
-	public void OnCloseButtonClicked()
-	{
-		Close();
-	}
-
 	public void Close()
 	{
 		gameObject.SetActive(false);

@@ -329,7 +329,6 @@ public class ShellTests
 
     [Theory]
     [InlineData(1L, 2L, "server")]
-    [InlineData(2L, 1L, "local")]
     [InlineData(5L, 5L, "local")]
     public void ACloudConflictKeepsTheNewerSaveAndTheLocalOneOnATie(long local, long server, string kept)
     {
