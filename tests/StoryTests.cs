@@ -1,12 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
 using SmartLocalization;
 using UnityEngine;
 using Xunit;
 using State = MissionManager.MissionState;
 
 /// <summary>Missions, story and rewards (issue 6): maps and mission start (J31, J32), the story with its narrator, book and
-/// clan unlocks (J33-J36), the tutorial (J37), the reward popup with the partner bonus, the ad and achievements (J38-J41).</summary>
+/// clan unlocks (J33-J36), the tutorial (J37), the reward popup with the partner bonus, the ad and achievements (J38-J41);
+/// a mission's item, spell-part and unlock drops claimed (J51, J38).</summary>
 public class StoryTests
 {
     private static T Find<T>(Component view, string path) where T : Component { return view.transform.Find(path).GetComponent<T>(); }
@@ -126,6 +128,75 @@ public class StoryTests
         Assert.Equal("Closed", MissionState(map, "BS_Story02"));
         Assert.Contains("\"Lumina\"", SecuredStorage.GetString("Save_Inventory"));
         Assert.NotEmpty(Directory.GetFiles(TestGame.Cloud));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void J51_J38_AMissionDropsAnItemOnceTheSpellPartsAndAnUnlock()
+    {
+        // Past the tutorial (the Sage built), BS_Story03 flown twice from its map: its waves drop the item, once only,
+        // the three parts of the Tree of Life and the Ember Ring's unlock.
+        TestGame.BootToMenu("BS_Story01", "Tutorial.1", "Tutorial.Prologue", "Tutorial.3", "TutOpenLightweaver", "BS_Story03", "01-02-BerylCave.BerylCave01", "01-02-BerylCave.SageArrives");
+        SecuredStorage.SetString("Save_SageRank", "{\"Rank\":1}");
+        TestGame.Boot(TestGame.Save, TestGame.Cloud);
+        TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>() != null && UnityEngine.Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f);
+        Map_Small map = OpenMap("Map01_BerylShire", "Map01_01_GreenMeadow");
+        string[] loot = { "DropItem", "DropSpellPart", "DropItemUnlock" };
+        for (int flight = 0; flight < 2; flight++)
+        {
+            Click(map, "Missions/BS_Story03", map.OnMissionClicked);
+            Assert.Equal(flight == 0 ? 3 : 0, loot.Count(d => Popup_MissionStart.Screen.transform.Find("Drops/" + d) != null));
+            Popup_MissionStart.Screen.OnFlyButtonReleased();
+            TestGame.RunUntil(() => Application.loadedLevelName == "Flight Scene" && FlightKit.Pilot != null);
+            var dropped = new System.Collections.Generic.List<string>();
+            for (int wave = 0; wave < 3; wave++)
+            {
+                TestGame.RunUntil(() => FlightKit.Live<Enemy>().Exists(e => e.WaveIndex == wave), 15f);
+                Enemy enemy = FlightKit.Live<Enemy>().Find(e => e.WaveIndex == wave);
+                enemy.TakeDamage(enemy.Health);
+                TestGame.Run(0.05f);
+                foreach (Drop d in FlightKit.Live<Drop>())
+                {
+                    dropped.Add(d.name.Replace("(Clone)", ""));
+                    FlightKit.Pilot.Transform.position = d.Transform.position; // flown into
+                    TestGame.Run(0.1f);
+                }
+            }
+            TestGame.RunUntil(() => GameObject.Find("Screen_Score") != null && GameObject.Find("Screen_Score").activeInHierarchy, 60f);
+            UnityEngine.Object.FindObjectOfType<GuiGamePlayController>().CloseScoreScreen();
+            TestGame.RunUntil(() => Popup_Reward.IsActive());
+            Popup_Reward reward = UnityEngine.Object.FindObjectOfType<Popup_Reward>();
+            var claimed = new System.Collections.Generic.List<string>();
+            for (; Shown(reward, "ItemPanel"); TestGame.Run(0.5f)) { claimed.Add(Text(reward, "ItemPanel/ItemName")); reward.ItemAccepted(); }
+            claimed.RemoveAll(c => c == "" || c.EndsWith("sunstones")); // the objectives' sunstones aside
+            if (ClaimUntilOffer(reward) != null) reward.OnSkipAdButtonClicked();
+            TestGame.Run(0.5f);
+            map = (Map_Small)GUIScreen.FindScreen("Map01_01_GreenMeadow");
+            if (flight == 1)
+            {
+                Assert.DoesNotContain(dropped, loot.Contains);
+                Assert.Empty(claimed);
+                break;
+            }
+            Assert.Equal(new[] { "DropItem", "DropItemUnlock", "DropSpellPart", "DropSpellPart", "DropSpellPart" }, dropped.OrderBy(d => d, StringComparer.Ordinal));
+            Assert.Equal(new[] { "Moon Lantern", "TreeOfLife : 1/3", "TreeOfLife : 2/3", "TreeOfLife : 3/3", "Ember Ring" }, claimed);
+            Assert.Equal(L("Reward.Item.Unlocked"), Text(reward, "ItemPanel/ItemCaption"));
+            Assert.Contains("\"MoonLantern\"", SecuredStorage.GetString("Save_Inventory"));
+            Assert.Equal("[\"DropItem\"]", SecuredStorage.GetString("AllreadyDroped"));
+            Assert.Contains("\"TreeOfLife\":{\"PartsFound\":3", SecuredStorage.GetString("Save_Spells"));
+            Assert.Contains("\"ID\":\"EmberRing\"", SecuredStorage.GetString("Save_UnlockedItems"));
+        }
+        Assert.Equal(1, Owned("MoonLantern").Count);
+
+        // The Clan Hall shows the Tree of Life unlocked; the Sun Ray, with no parts, stays locked.
+        for (int i = 0; i < 2; i++) { UnityEngine.Object.FindObjectOfType<HUD>().OnBackButtonClicked(); TestGame.Run(0.6f); }
+        Screen_StarMeadow meadow = UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>();
+        meadow.transform.Find("ClanHall").GetComponent<GUIWorker>().OnWorkerClicked();
+        meadow.OnWorkButtonClicked();
+        TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<Screen_ClanHall>() != null);
+        Screen_ClanHall hall = UnityEngine.Object.FindObjectOfType<Screen_ClanHall>();
+        Assert.False(Shown(hall, "Spell2/Locked"));
+        Assert.True(Shown(hall, "Spell3/Locked"));
         Assert.Empty(Engine.Exceptions);
     }
 
