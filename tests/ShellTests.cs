@@ -410,7 +410,7 @@ public class ShellTests
         TestGame.RunUntil(InMenu);
         Assert.Equal(Text("cs-CZ", "Menu.ExitGame"), LanguageManager.Instance.GetTextValue("Menu.ExitGame"));
         // Changing only a volume after the restart keeps Czech.
-        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_StarMeadow>() != null && Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f);
+        TestGame.RunUntil(TestGame.MenuShown);
         settings = OpenSettings();
         Slide(settings, "MusicVolumeSlider", 0.6f, settings.OnMusicVolumeChanged);
         LeaveSettings();

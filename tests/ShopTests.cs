@@ -14,18 +14,9 @@ public class ShopTests
     /// <summary>Boots into the menu with the tutorial done and the Sage built to its top rank (saved rank 2; at rank 1 its buttons open only once BS_Story07 unlocks the next upgrade), and opens the shop from its building.</summary>
     private static Screen_Sage OpenShop(params string[] closedMissions)
     {
-        TestGame.Boot();
-        TestGame.RunUntil(() => Game.Missions != null);
-        foreach (string mission in new[] { Tutorial.Story1, Tutorial.Story2, Tutorial.VisitLightweaverMission, Tutorial.Story3, Tutorial.VisitSageMission }.Concat(closedMissions))
-            Game.Missions.SetSavedMissionState(mission, MissionManager.MissionState.Closed);
-        SecuredStorage.SetString("Save_SageRank", "{\"Rank\":2}");
-        TestGame.Boot(TestGame.Save, TestGame.Cloud);
-        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_StarMeadow>() != null && Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f);
-        Screen_StarMeadow meadow = Object.FindObjectOfType<Screen_StarMeadow>();
-        meadow.transform.Find("Sage").GetComponent<GUIWorker>().OnWorkerClicked();
-        meadow.OnWorkButtonClicked();
-        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_Sage>() != null);
-        return Object.FindObjectOfType<Screen_Sage>();
+        TestGame.BootToMenu(() => SecuredStorage.SetString("Save_SageRank", "{\"Rank\":2}"),
+            new[] { Tutorial.Story1, Tutorial.Story2, Tutorial.VisitLightweaverMission, Tutorial.Story3, Tutorial.VisitSageMission }.Concat(closedMissions).ToArray());
+        return TestGame.Open<Screen_Sage>("Sage");
     }
 
     private static Transform Items(Screen_Sage shop) { return shop.transform.Find("RightSide/Items"); }

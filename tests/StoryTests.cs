@@ -136,10 +136,8 @@ public class StoryTests
     {
         // Past the tutorial (the Sage built), BS_Story03 flown twice from its map: its waves drop the item, once only,
         // the three parts of the Tree of Life and the Ember Ring's unlock.
-        TestGame.BootToMenu("BS_Story01", "Tutorial.1", "Tutorial.Prologue", "Tutorial.3", "TutOpenLightweaver", "BS_Story03", "01-02-BerylCave.BerylCave01", "01-02-BerylCave.SageArrives");
-        SecuredStorage.SetString("Save_SageRank", "{\"Rank\":1}");
-        TestGame.Boot(TestGame.Save, TestGame.Cloud);
-        TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>() != null && UnityEngine.Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f);
+        TestGame.BootToMenu(() => SecuredStorage.SetString("Save_SageRank", "{\"Rank\":1}"),
+            "BS_Story01", "Tutorial.1", "Tutorial.Prologue", "Tutorial.3", "TutOpenLightweaver", "BS_Story03", "01-02-BerylCave.BerylCave01", "01-02-BerylCave.SageArrives");
         Map_Small map = OpenMap("Map01_BerylShire", "Map01_01_GreenMeadow");
         string[] loot = { "DropItem", "DropSpellPart", "DropItemUnlock" };
         for (int flight = 0; flight < 2; flight++)
@@ -190,11 +188,7 @@ public class StoryTests
 
         // The Clan Hall shows the Tree of Life unlocked; the Sun Ray, with no parts, stays locked.
         for (int i = 0; i < 2; i++) { UnityEngine.Object.FindObjectOfType<HUD>().OnBackButtonClicked(); TestGame.Run(0.6f); }
-        Screen_StarMeadow meadow = UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>();
-        meadow.transform.Find("ClanHall").GetComponent<GUIWorker>().OnWorkerClicked();
-        meadow.OnWorkButtonClicked();
-        TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<Screen_ClanHall>() != null);
-        Screen_ClanHall hall = UnityEngine.Object.FindObjectOfType<Screen_ClanHall>();
+        Screen_ClanHall hall = TestGame.Open<Screen_ClanHall>("ClanHall");
         Assert.False(Shown(hall, "Spell2/Locked"));
         Assert.True(Shown(hall, "Spell3/Locked"));
         Assert.Empty(Engine.Exceptions);

@@ -25,16 +25,40 @@ public static class TestGame
         Host.Program.Boot(Save, Cloud);
     }
 
-    /// <summary>Boots once to get a profile, closes the given missions through the game's own API, and boots again into the menu.</summary>
-    public static void BootToMenu(params string[] closedMissions)
+    public static void BootToMenu(params string[] closedMissions) { BootToMenu(null, closedMissions); }
+
+    /// <summary>Boots once to get a profile, closes the given missions through the game's own API, lets prepare write the
+    /// save, and boots again into the menu.</summary>
+    public static void BootToMenu(Action prepare, params string[] closedMissions)
     {
         Boot();
         RunUntil(() => Game.Missions != null);
         foreach (string mission in closedMissions)
             Game.Missions.SetSavedMissionState(mission, MissionManager.MissionState.Closed);
+        prepare?.Invoke();
         Boot(Save, Cloud);
-        RunUntil(() => UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>() != null && UnityEngine.Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f);
+        RunUntil(MenuShown);
     }
+
+    /// <summary>Opens a building's screen as the player does: its tile on the star meadow, then the work button.</summary>
+    public static T Open<T>(string tile) where T : GUIScreen
+    {
+        Screen_StarMeadow meadow = UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>();
+        meadow.transform.Find(tile).GetComponent<GUIWorker>().OnWorkerClicked();
+        Assert.True(meadow.transform.Find("ButtonsGrid/WorkButton").gameObject.activeInHierarchy);
+        meadow.OnWorkButtonClicked();
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null && MenuFaded());
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>The star meadow is up and the fader has uncovered it.</summary>
+    public static bool MenuShown()
+    {
+        return UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>() != null && MenuFaded();
+    }
+
+    /// <summary>The menu's fader has uncovered the screen.</summary>
+    public static bool MenuFaded() { return UnityEngine.Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f; }
 
     public static string NewFolder()
     {

@@ -17,24 +17,11 @@ public class VillageTests
     private static bool Shown(Component view, string path) { return view.transform.Find(path).gameObject.activeInHierarchy; }
     private static string Loc(string key) { return LanguageManager.Instance.GetTextValue(key); }
     private static string Rank(int rank) { return "{\"Rank\":" + rank + "}"; }
-    private static bool Faded() { return Object.FindObjectOfType<FadingScreen>().GetComponent<UIWidget>().alpha == 0f; }
 
     private static void Click(Component view, string path, Action handler)
     {
         UIButton.current = view.transform.Find(path).GetComponent<UIButton>();
         handler();
-    }
-
-    /// <summary>Boots once, closes the missions and lets the test write the save, then boots into the menu.</summary>
-    private static void Menu(Action prepare, params string[] closed)
-    {
-        TestGame.Boot();
-        TestGame.RunUntil(() => Game.Missions != null);
-        foreach (string mission in closed)
-            Game.Missions.SetSavedMissionState(mission, MissionManager.MissionState.Closed);
-        prepare();
-        TestGame.Boot(TestGame.Save, TestGame.Cloud);
-        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_StarMeadow>() != null && Faded());
     }
 
     /// <summary>The saved record of a building, as RankedWorker keeps it.</summary>
@@ -46,21 +33,10 @@ public class VillageTests
         Game.Spells.Save();
     }
 
-    /// <summary>Opens a building's screen as the player does: the tile, then its work button.</summary>
-    private static T Open<T>(string tile) where T : GUIScreen
-    {
-        Screen_StarMeadow meadow = Object.FindObjectOfType<Screen_StarMeadow>();
-        meadow.transform.Find(tile).GetComponent<GUIWorker>().OnWorkerClicked();
-        Assert.True(Shown(meadow, "ButtonsGrid/WorkButton"));
-        meadow.OnWorkButtonClicked();
-        TestGame.RunUntil(() => Object.FindObjectOfType<T>() != null && Faded());
-        return Object.FindObjectOfType<T>();
-    }
-
     private static Screen_Equip OpenEquip()
     {
         Object.FindObjectOfType<HUD>().OnEquipButtonClicked();
-        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_Equip>() != null && Faded());
+        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_Equip>() != null && TestGame.MenuFaded());
         return Object.FindObjectOfType<Screen_Equip>();
     }
 
@@ -80,7 +56,7 @@ public class VillageTests
     [Fact]
     public void EnergyRefillsForTheTimeAwayAndIsSaved()
     {
-        Menu(() =>
+        TestGame.BootToMenu(() =>
         {
             SecuredStorage.SetInt("Save_EnergyCount", 5);
             SecuredStorage.SetString("Save_EnergyRefill", DateTime.UtcNow.AddSeconds(-650).ToString());
@@ -104,7 +80,7 @@ public class VillageTests
     public void TimersFinishBuildingAndWorkDoneWhileTheGameWasClosed()
     {
         DateTime past = DateTime.UtcNow.AddMinutes(-5);
-        Menu(() =>
+        TestGame.BootToMenu(() =>
         {
             SecuredStorage.SetString("Save_LightweaverRank", JsonMapper.ToJson(new Building { IsBuilding = true, Start = past, End = past }));
             var task = new Worker.WorkTask { Category = Item.Category.Elixir, Item = "HealthElixir", WorkType = Worker.Work.Craft, StartTime = past, CompleteTime = past };
@@ -122,7 +98,7 @@ public class VillageTests
     public void HerbalistBrewsAnElixir()
     {
         TestGame.BootToMenu("BS_Story01", "BS_Story03");
-        Screen_Herbalist herb = Open<Screen_Herbalist>("Herbalist");
+        Screen_Herbalist herb = TestGame.Open<Screen_Herbalist>("Herbalist");
         Assert.NotNull(herb.transform.Find("Elixirs/ManaElixir"));
         Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
         Assert.Equal("50 $L", Text(herb, "CraftDetails/Price"));
@@ -148,7 +124,7 @@ public class VillageTests
     public void HerbalistUpgradesAnElixir()
     {
         TestGame.BootToMenu("BS_Story01", "BS_Story03");
-        Screen_Herbalist herb = Open<Screen_Herbalist>("Herbalist");
+        Screen_Herbalist herb = TestGame.Open<Screen_Herbalist>("Herbalist");
         Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
         Assert.Equal("200 $L", Text(herb, "UpgradeGroup/Price"));
         Assert.Equal(string.Format(Loc("Menu.Item.Level"), 2), Text(herb, "UpgradeGroup/Level"));
@@ -169,7 +145,7 @@ public class VillageTests
     public void CancelRefundsHalfAndSpeedUpWhenShortOffersSunstonePacks()
     {
         TestGame.BootToMenu("BS_Story01", "BS_Story03");
-        Screen_Herbalist herb = Open<Screen_Herbalist>("Herbalist");
+        Screen_Herbalist herb = TestGame.Open<Screen_Herbalist>("Herbalist");
         Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
         herb.OnCookButtonClicked();
         Click(herb, "Shelf/Work1", herb.OnWork1Clicked);
@@ -200,8 +176,8 @@ public class VillageTests
     [Fact]
     public void LightweaverUpgradesGear()
     {
-        Menu(() => SecuredStorage.SetString("Save_LightweaverRank", Rank(1)), "BS_Story01");
-        Screen_Lightweaver lw = Open<Screen_Lightweaver>("LightWeaver");
+        TestGame.BootToMenu(() => SecuredStorage.SetString("Save_LightweaverRank", Rank(1)), "BS_Story01");
+        Screen_Lightweaver lw = TestGame.Open<Screen_Lightweaver>("LightWeaver");
         Assert.Equal("STELLISIA", Text(lw, "Description/Name"));
         Assert.Equal("100 $L", Text(lw, "UpgradeSign/Price"));
 
@@ -224,12 +200,12 @@ public class VillageTests
     [Fact]
     public void LightweaverDissolvesGearThatIsNotWorn()
     {
-        Menu(() =>
+        TestGame.BootToMenu(() =>
         {
             SecuredStorage.SetString("Save_LightweaverRank", Rank(1));
             SecuredStorage.SetString("Save_SageRank", Rank(1));
         }, Veteran);
-        Screen_Lightweaver lw = Open<Screen_Lightweaver>("LightWeaver");
+        Screen_Lightweaver lw = TestGame.Open<Screen_Lightweaver>("LightWeaver");
         Click(lw, "Items/NoviceRobe", lw.OnItemClicked);
         Assert.False(Shown(lw, "DissolveButton"));
         Click(lw, "Items/Stellisia", lw.OnItemClicked);
@@ -249,8 +225,8 @@ public class VillageTests
     [Fact]
     public void ClanHallUpgradesASpell()
     {
-        Menu(() => { Game.Spells.GetSpell(E_FireFlyClan.Green, "TreeOfLife").PartsFound = 3; UnlockGreen(); }, "BS_Story01", "BS_Story03");
-        Screen_ClanHall hall = Open<Screen_ClanHall>("ClanHall");
+        TestGame.BootToMenu(() => { Game.Spells.GetSpell(E_FireFlyClan.Green, "TreeOfLife").PartsFound = 3; UnlockGreen(); }, "BS_Story01", "BS_Story03");
+        Screen_ClanHall hall = TestGame.Open<Screen_ClanHall>("ClanHall");
         Assert.False(Shown(hall, "Clans/Blue"));
         Assert.Equal(Loc("Spell.Green.0.Name"), Text(hall, "Description/Name"));
         Assert.Equal("100 $L", Text(hall, "UpgradeGroup/Labels/Price"));
@@ -274,8 +250,8 @@ public class VillageTests
     [Fact]
     public void ChoosingASpellBeyondTheLimitDropsTheOldest()
     {
-        Menu(() => { Game.Spells.GetSpell(E_FireFlyClan.Green, "TreeOfLife").PartsFound = 3; Game.Spells.GetSpell(E_FireFlyClan.Green, "SunRay").PartsFound = 4; UnlockGreen(); }, "BS_Story01", "BS_Story03");
-        Screen_ClanHall hall = Open<Screen_ClanHall>("ClanHall");
+        TestGame.BootToMenu(() => { Game.Spells.GetSpell(E_FireFlyClan.Green, "TreeOfLife").PartsFound = 3; Game.Spells.GetSpell(E_FireFlyClan.Green, "SunRay").PartsFound = 4; UnlockGreen(); }, "BS_Story01", "BS_Story03");
+        Screen_ClanHall hall = TestGame.Open<Screen_ClanHall>("ClanHall");
         // The Shield and the Tree of Life are chosen when the spells load.
         Assert.False(Shown(hall, "SelectForFlightButton"));
         Click(hall, "Spell3", hall.OnSpell3Clicked);
@@ -295,8 +271,8 @@ public class VillageTests
     [Fact]
     public void FenrenexMessagesRewardOnceTheirConditionIsMet()
     {
-        Menu(() => SecuredStorage.SetString("Save_SageRank", Rank(1)), Veteran);
-        Screen_Fenrenex fen = Open<Screen_Fenrenex>("Fenrenex");
+        TestGame.BootToMenu(() => SecuredStorage.SetString("Save_SageRank", Rank(1)), Veteran);
+        Screen_Fenrenex fen = TestGame.Open<Screen_Fenrenex>("Fenrenex");
         Func<string, UIButton> star = type => fen.GetComponentsInChildren<UIButton>().FirstOrDefault(b => b.transform.Find(type) != null && b.transform.Find(type).gameObject.activeSelf);
         Assert.NotNull(star("Simple"));
         Assert.NotNull(star("Holiday"));
@@ -312,8 +288,8 @@ public class VillageTests
 
         // Read before its condition is met, it keeps its star after a restart.
         TestGame.Boot(TestGame.Save, TestGame.Cloud);
-        TestGame.RunUntil(() => Object.FindObjectOfType<Screen_StarMeadow>() != null && Faded());
-        fen = Open<Screen_Fenrenex>("Fenrenex");
+        TestGame.RunUntil(TestGame.MenuShown);
+        fen = TestGame.Open<Screen_Fenrenex>("Fenrenex");
         gift = star("Reward");
         Assert.NotNull(gift);
 
@@ -373,7 +349,7 @@ public class VillageTests
     public void WorkSlotsFollowTheRank()
     {
         // A saved rank past the top is held at the top (Herbalist: 2).
-        Menu(() =>
+        TestGame.BootToMenu(() =>
         {
             SecuredStorage.SetString("Save_HerbalistRank", Rank(9));
             SecuredStorage.SetString("Save_LightweaverRank", Rank(1));
