@@ -185,7 +185,8 @@ public class ClanHall : RankedWorker
 
         LoadWorkQueue();
 
-        if (Game.User.SunStones < FinishWorkCost)
+        // A saved queue found empty leaves nothing to finish.
+        if (!IsWorking || Game.User.SunStones < FinishWorkCost)
             return;
 
         Game.User.TakeSunStones(FinishWorkCost);
@@ -210,7 +211,7 @@ public class ClanHall : RankedWorker
         // Reloads from storage before completing in case the saved queue differs from memory.
         LoadWorkQueue();
 
-        if (m_WorkQueue[0].CompleteTime > DateTime.UtcNow)
+        if (m_WorkQueue.Count == 0 || m_WorkQueue[0].CompleteTime > DateTime.UtcNow)
         {
             CallWorkChanged();
             return;

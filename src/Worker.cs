@@ -217,15 +217,20 @@ public abstract class Worker : RankedWorker
 
 		LoadWorkQueue();
 
-		// Checked again after reloading, since the saved queue may differ from memory.
-		if( Game.User.SunStones < FinishWorkCost )
+		// Checked again after reloading, since the saved queue may differ from memory; a saved
+		// queue found empty leaves nothing to finish.
+		if( !IsWorking || Game.User.SunStones < FinishWorkCost )
 			return;
 
 		Game.User.TakeSunStones( FinishWorkCost );
 
-		//Update end time of work in queue, so they don't overlap with currently completed work.
+		//Update start and end time of work in queue, so they don't overlap with currently completed work.
+		TimeSpan timeSaved = m_WorkQueue[0].CompleteTime - DateTime.UtcNow;
 		for( int i = 1; i < m_WorkQueue.Count; i++ )
-			m_WorkQueue[i].CompleteTime = m_WorkQueue[i].CompleteTime.Subtract( m_WorkQueue[0].CompleteTime - DateTime.UtcNow );
+		{
+			m_WorkQueue[i].StartTime = m_WorkQueue[i].StartTime.Subtract( timeSaved );
+			m_WorkQueue[i].CompleteTime = m_WorkQueue[i].CompleteTime.Subtract( timeSaved );
+		}
 
 		CompleteWork();
 	}
@@ -243,12 +248,19 @@ public abstract class Worker : RankedWorker
 		WorkTask workToCancel = m_WorkQueue[workIndex];
 
 		// Cancelled tasks are not charged a speed-up; the later ones move earlier by the removed
-		// task's remaining time.
+		// task's remaining time, counted from now or from its start if it had not started yet.
 		m_WorkQueue.RemoveAt(workIndex);
 
-		//Update end time of work in queue, so they don't overlap with removed work.
+		if( m_WorkQueue.Count > 0 )
+			m_CurrentItem = Game.User.Inventory.GetItem( m_WorkQueue[0].Item, m_WorkQueue[0].Category, m_WorkQueue[0].Rank );
+
+		//Update start and end time of work in queue, so they don't overlap with removed work.
+		TimeSpan timeFreed = workToCancel.CompleteTime - ( workToCancel.StartTime > DateTime.UtcNow ? workToCancel.StartTime : DateTime.UtcNow );
 		for( int i = workIndex; i < m_WorkQueue.Count; i++ )
-			m_WorkQueue[i].CompleteTime = m_WorkQueue[i].CompleteTime.Subtract( workToCancel.CompleteTime - DateTime.UtcNow );
+		{
+			m_WorkQueue[i].StartTime = m_WorkQueue[i].StartTime.Subtract( timeFreed );
+			m_WorkQueue[i].CompleteTime = m_WorkQueue[i].CompleteTime.Subtract( timeFreed );
+		}
 		
 		SecuredStorage.SetString(WorkSavePath, JsonMapper.ToJson(m_WorkQueue) );
 
@@ -294,7 +306,7 @@ public abstract class Worker : RankedWorker
 		
 		LoadWorkQueue();
 		
-		if( m_WorkQueue[0].CompleteTime > DateTime.UtcNow )
+		if( m_WorkQueue.Count == 0 || m_WorkQueue[0].CompleteTime > DateTime.UtcNow )
 		{
 			CallWorkChanged();
 			return;

@@ -174,6 +174,35 @@ public class VillageTests
     }
 
     [Fact]
+    public void CancellingAQueuedBrewMovesTheLaterOneUpByItsOwnTimeAndAnEmptiedSaveFinishesNothing()
+    {
+        DateTime now = DateTime.UtcNow;
+        Func<int, Worker.WorkTask> brew = i => new Worker.WorkTask { Category = Item.Category.Elixir, Item = "HealthElixir", WorkType = Worker.Work.Craft, StartTime = now.AddSeconds(60 * i), CompleteTime = now.AddSeconds(60 * i + 60) };
+        // Three brews of a minute each in the queue, as a Herbalist with three shelf places keeps them.
+        TestGame.BootToMenu(() => SecuredStorage.SetString("Save_HerbalistWork", JsonMapper.ToJson(new List<Worker.WorkTask> { brew(0), brew(1), brew(2) })), "BS_Story01", "BS_Story03");
+        Screen_Herbalist herb = TestGame.Open<Screen_Herbalist>("Herbalist");
+        Click(herb, "Shelf/Work2", herb.OnWork2Clicked);
+        herb.OnCancelButtonClicked();
+        // The third now starts when the first ends and takes its own minute.
+        Assert.Equal(Game.Herbalist[0].CompleteTime, Game.Herbalist[1].StartTime);
+        Assert.Equal(60, (Game.Herbalist[1].CompleteTime - Game.Herbalist[0].CompleteTime).TotalSeconds, 1);
+
+        // The saved queue found empty (its work done elsewhere): a due brew and a speed-up finish nothing.
+        SecuredStorage.SetString("Save_HerbalistWork", "[]");
+        Game.Herbalist[0].CompleteTime = DateTime.UtcNow;
+        TestGame.Run(1f);
+        Assert.False(Game.Herbalist.IsWorking);
+        Click(herb, "Elixirs/HealthElixir", herb.OnElixirClicked);
+        herb.OnCookButtonClicked();
+        SecuredStorage.SetString("Save_HerbalistWork", "[]");
+        Click(herb, "Shelf/Work1", herb.OnWork1Clicked);
+        herb.OnSpeedUpButtonClicked();
+        Assert.Equal(20, Game.User.SunStones);
+        Assert.Equal(0, Game.User.Inventory.GetItem("HealthElixir", Item.Category.Elixir).Count);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void LightweaverUpgradesGear()
     {
         TestGame.BootToMenu(() => SecuredStorage.SetString("Save_LightweaverRank", Rank(1)), "BS_Story01");
