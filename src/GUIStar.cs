@@ -25,12 +25,15 @@ internal class GUIStar : MonoBehaviour
     private void SetMesage(FenrenexMesssage message)
     {
         Init();
+        if (m_Message != null)
+        {
+            m_Message.MessagesChanged -= OnMessageChanged;
+        }
         m_Message = message;
 
         if (m_Message != null)
         {
-            // Each assignment subscribes again; UpdateStar unsubscribes when the message is
-            // hidden.
+            // Each assignment subscribes to the new message; the old one was let go above.
             m_Message.MessagesChanged += new System.Action(OnMessageChanged);
         }
 

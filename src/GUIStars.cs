@@ -76,10 +76,13 @@ internal class GUIStars : MonoBehaviour
                 continue; //Consider read messages obsolet
             }
 
-            //Get Iddle star
-            int index = Random.Range(0, m_AwailibleStars.Count - 1);
-            // Random.Range with ints excludes the upper bound, so the last idle star is never
-            // chosen unless only one remains.
+            //Get Iddle star; with none left the message waits until a star is freed.
+            if (m_AwailibleStars.Count == 0)
+            {
+                break;
+            }
+            int index = Random.Range(0, m_AwailibleStars.Count);
+            // Random.Range with ints excludes the upper bound, so any idle star may be chosen.
             GUIStar star = m_AwailibleStars[index];
             star.Message = message;
             m_AwailibleStars.RemoveAt(index);
@@ -90,11 +93,12 @@ internal class GUIStars : MonoBehaviour
         string[] messageIDs = m_AssignedStars.Keys.ToArray();
         foreach (string ID in messageIDs)
         {
-            // A star is freed only once its message is both read and rewarded, unless read
-            // messages are shown.
-            if (m_AssignedStars[ID].Message != null && m_AssignedStars[ID].Message.IsRead && m_AssignedStars[ID].Message.IsRecieved && !ShowReadMessages)
+            // A star is freed once its message is both read and rewarded, unless read messages
+            // are shown, or once the star has hidden its message; it goes back to the idle pool.
+            if (m_AssignedStars[ID].Message == null || m_AssignedStars[ID].Message.IsRead && m_AssignedStars[ID].Message.IsRecieved && !ShowReadMessages)
             {
                 m_AssignedStars[ID].Message = null;
+                m_AwailibleStars.Add(m_AssignedStars[ID]);
                 m_AssignedStars.Remove(ID);
             }
         }

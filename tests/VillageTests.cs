@@ -337,6 +337,31 @@ public class VillageTests
     }
 
     [Fact]
+    public void AStarLetGoByADoneMessageShowsAMessageThatWaited()
+    {
+        TestGame.BootToMenu(() => SecuredStorage.SetString("Save_SageRank", Rank(1)), Veteran);
+        // Five messages to show under four stars.
+        Game.Messages.Messages = Game.Messages.Messages.Append(new FenrenexMesssage { ID = "Spring", Type = FenrenexMesssage.MessageType.Holiday, DisplayConditions = new Condition(), CompleteConditions = new Condition(), Reward = new Reward() }).ToArray();
+        Screen_Fenrenex fen = TestGame.Open<Screen_Fenrenex>("Fenrenex");
+        Func<string, UIButton[]> stars = type => fen.GetComponentsInChildren<UIButton>().Where(b => b.transform.Find(type) != null && b.transform.Find(type).gameObject.activeSelf).ToArray();
+        Assert.Single(stars("Holiday"));
+
+        // The welcome is read and done; its star goes back to the sky for the message that waited.
+        UIButton.current = stars("Simple")[0];
+        fen.OnStarClicked();
+        fen.OnMessageClosed();
+        Assert.Empty(stars("Simple"));
+        for (int visit = 0; visit < 2; visit++)
+        {
+            fen.OnBackButtonClicked();
+            TestGame.RunUntil(TestGame.MenuShown);
+            fen = TestGame.Open<Screen_Fenrenex>("Fenrenex");
+        }
+        Assert.Equal(2, stars("Holiday").Length);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void EquipStellisiaOnTheEquipScreen()
     {
         TestGame.BootToMenu("BS_Story01");
