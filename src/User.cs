@@ -719,9 +719,9 @@ public class User
                         if (item.Count > 0)
                         {
                             // Removing an elixir lowers its count but leaves the entry in the
-                            // list, so its count can drop below zero. This path does not set the
-                            // change flag.
+                            // list, so its count can drop below zero.
                             item.Count -= itemToRemove.Count;
+                            m_InventoryChanged = true;
                             return;
                         }
                     }
@@ -756,8 +756,10 @@ public class User
             foreach (SavedItem savedItem in loadedItems)
             {
                 // Each saved entry gets its count and rank copied onto the item Find returns
-                // before it is added.
+                // before it is added; an id the game no longer has is skipped.
                 Item item = Game.Items.Find(savedItem.ID);
+                if (item == null)
+                    continue;
                 item.Count = savedItem.Cnt;
                 item.Rank = savedItem.Rnk;
                 AddItem(item);

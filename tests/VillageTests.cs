@@ -362,6 +362,24 @@ public class VillageTests
     }
 
     [Fact]
+    public void ASavedItemTheGameNoLongerHasIsSkippedAndARemovedElixirIsShown()
+    {
+        TestGame.BootToMenu(() => SecuredStorage.SetString("Save_Inventory", "[{\"ID\":\"Stellisia\",\"Cnt\":1,\"Rnk\":1},{\"ID\":\"OldRelic\",\"Cnt\":1,\"Rnk\":0},{\"ID\":\"HealthElixir\",\"Cnt\":2,\"Rnk\":0}]"), "BS_Story01");
+        Assert.Equal(1, Game.User.Inventory.GetItem("Stellisia", Item.Category.Weapon).Rank);
+
+        // A direct call: nothing in the game removes an elixir yet.
+        int changes = 0;
+        Game.User.Inventory.InventoryChanged += () => changes++;
+        Item used = Game.Items.Find("HealthElixir");
+        used.Count = 1;
+        Game.User.Inventory.RemoveItem(used);
+        TestGame.Run(0.1f);
+        Assert.Equal(1, changes);
+        Assert.Equal(1, Game.User.Inventory.GetItem("HealthElixir", Item.Category.Elixir).Count);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void EquipStellisiaOnTheEquipScreen()
     {
         TestGame.BootToMenu("BS_Story01");
