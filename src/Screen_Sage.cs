@@ -469,9 +469,8 @@ public class Screen_Sage : GUIScreen
 			SetShopItem(shopItem, pack);
 		}
 		
-		// An empty category falls back to sunstone packs. If sunstone packs are also empty, this
-		// calls itself again with no end condition.
-		if(!shownSomething)
+		// An empty category falls back to sunstone packs; empty sunstone packs stay shown empty.
+		if(!shownSomething && !m_SunstonePacksButton.Selected)
 		{
 			OnSunstonePacksButtonClicked();
 			return;

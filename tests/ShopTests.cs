@@ -181,6 +181,19 @@ public class ShopTests
     }
 
     [Fact]
+    public void AnEmptyTabFallsBackToTheSunstoneTabEvenWhenThatIsEmptyToo()
+    {
+        Screen_Sage shop = OpenShop();
+        // The sales of every light and sunstone pack are over.
+        foreach (ShopData.ShopPack pack in Game.ShopData.LightPacks.Concat(Game.ShopData.SunstonePacks))
+            pack.Condition.LockDate = "2000-01-01";
+        Tab(shop, "Light");
+        Assert.Empty(Shown(shop));
+        Assert.True(shop.transform.Find("Buttons/SunstoneButton").GetComponent<GUISelectable>().Selected);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void PurchaseConditionsLocksUnlocksAndOwnedPerksFilterThePacks()
     {
         Screen_Sage shop = OpenShop();
