@@ -62,8 +62,10 @@ public class Screen_ClanHall : GUIScreen
       button.gameObject.SetActive(Game.Spells.IsClanUnlocked(buttonClan) == UnlockedState);
     }
     m_ClanButtonsGrid.Reposition();
-    // The first unlocked button becomes the default selection. If no clan is unlocked it is null,
-    // and SelectClan then returns early.
+    // The first unlocked button becomes the default selection, in place of the last one. If no
+    // clan is unlocked it is null, and SelectClan then returns early.
+    if (m_SelectedClanButton != null)
+      m_SelectedClanButton.Selected = false;
     m_SelectedClanButton = m_ClanButtons.Find(obj => (obj.gameObject.activeSelf == UnlockedState));
 
     // The call runs before subscribing so the screen is filled once immediately. It also selects
@@ -91,7 +93,7 @@ public class Screen_ClanHall : GUIScreen
 
     // When the selected spell is upgrading in slot 0, the level and price labels show the
     // remaining time and the speed-up cost.
-    if (Game.ClanHall[0] != null && Game.ClanHall[0].Spell == m_SelectedSpell.SaveID)
+    if (Game.ClanHall[0] != null && Game.ClanHall[0].Clan == m_SelectedClan && Game.ClanHall[0].Spell == m_SelectedSpell.SaveID)
     {
       m_UpgradeLevelLabel.text = m_ReadyInLabel_0.text;
       m_UpgradePriceLabel.text = Game.ClanHall.FinishWorkCost.ToString() + " $S";
@@ -206,7 +208,7 @@ public class Screen_ClanHall : GUIScreen
       SmartLocalization.LanguageManager.Instance.GetTextValue("Menu.Item.Level"),
       spellList[m_SelectedSpellIndex].Rank.ToString());
 
-    if (Game.ClanHall[0] != null && Game.ClanHall[0].Spell == m_SelectedSpell.SaveID)
+    if (Game.ClanHall[0] != null && Game.ClanHall[0].Clan == m_SelectedClan && Game.ClanHall[0].Spell == m_SelectedSpell.SaveID)
     {
       m_UpgradeButton.SetActiveSafe(false);
       m_SpeedUpButton.SetActiveSafe(true);
@@ -290,10 +292,13 @@ public class Screen_ClanHall : GUIScreen
 
   public void OnSpeedUpButtonClicked()
   {
-    // FinishWork is called even when the sunstones are short. OnSunstoneBought calls it again
-    // after a purchase.
+    // When the sunstones are short, the packs are offered and OnSunstoneBought finishes the
+    // work once the popup closes.
     if (Game.User.SunStones < Game.ClanHall.FinishWorkCost)
+    {
       Popup_BuySunstones.Show(Game.ClanHall.FinishWorkCost, OnSunstoneBought);
+      return;
+    }
 
     Game.ClanHall.FinishWork();
   }

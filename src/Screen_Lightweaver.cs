@@ -85,9 +85,12 @@ public class Screen_Lightweaver : GUIScreen {
     }
 
     public void OnEnable(){
+    // A dissolve calls this again while enabled, so the handler is let go before it is added.
+    Game.Lightweaver.WorkChanged -= OnWorkChanged;
     Game.Lightweaver.WorkChanged += OnWorkChanged;
       // Destroy only takes effect at the end of the frame, so each old entry is detached first;
-      // otherwise the grid Reposition below would still lay it out.
+      // otherwise the grid Reposition below would still lay it out. The selection goes with them.
+      m_ActiveItem = null;
       GUIItem[] itemsToClear = GetComponentsInChildren<GUIItem>();
       foreach(var item in itemsToClear)
       {
@@ -194,6 +197,7 @@ public class Screen_Lightweaver : GUIScreen {
     public void OnSpeedUpButtonClicked() {
       if(Game.User.SunStones < Game.Lightweaver.FinishWorkCost) {
         Popup_BuySunstones.Show(Game.Lightweaver.FinishWorkCost, OnSunstoneBought);
+        return;
       }
       Game.Lightweaver.FinishWork();
     }
