@@ -70,8 +70,15 @@ public class Screen_Equip : GUIScreen {
 	#region Public Methods
 	public void Start() {
 		// Subscribed once in Start, so the handler stays attached while the screen is disabled;
-		// OnInventoryChanged therefore checks Active before rebuilding.
+		// OnInventoryChanged therefore checks Active before rebuilding. OnDestroy lets it go.
 		Game.User.Inventory.InventoryChanged += OnInventoryChanged;
+	}
+
+	protected override void OnDestroy() {
+		base.OnDestroy();
+		if (Singleton<Game>.Instance != null) {
+			Game.User.Inventory.InventoryChanged -= OnInventoryChanged;
+		}
 	}
 
 	public void OnEnable() {
