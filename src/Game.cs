@@ -1014,6 +1014,8 @@ public class Game : Singleton<Game>
         if(loadedData.Length < 38) // just in case we forgot to add new value to the count as it incremented
         {
             Debug.LogWarning("## Save contains " + loadedData.Length + "values, which is less than expected! Probably from older version of game?");
+            // The fields that a save from an older version lacks are read as empty ones.
+            loadedData = (dataStr + new string(SPLIT_SEPARATOR, 38 - loadedData.Length)).Split(SPLIT_SEPARATOR);
         }
 
         SecuredStorage.DeleteValue("Save_HasSave");

@@ -324,6 +324,15 @@ public class ShellTests
         Assert.Equal("Games Loaded: Success", SA_StatusBar.text);
         TestGame.RunUntil(() => Application.loadedLevelName == "Loading Scene");
         TestGame.RunUntil(InMenu);
+
+        // A save from an older version, without the last four parts, restores the parts it has.
+        string save = Path.Combine(TestGame.Cloud, "LoF.sav");
+        File.WriteAllBytes(save, StringByteConversion.GetBytes(string.Join("$", StringByteConversion.GetString(File.ReadAllBytes(save)).Split('$')[..34])));
+        GooglePlaySavedGamesManager.Instance.LoadSpanshotByName("LoF");
+        Assert.Equal(progress, SecuredStorage.GetString("Save_MissionProgress"));
+        TestGame.RunUntil(() => Application.loadedLevelName == "Loading Scene");
+        TestGame.RunUntil(InMenu);
+        Assert.Equal(MissionManager.MissionState.Closed, Game.Missions.GetSavedMissionState("BS_Story01"));
         Assert.Empty(Engine.Exceptions);
     }
 
