@@ -52,9 +52,21 @@ public class Popup_CheckVersion : MonoBehaviour
 
         yield return www;
 
+        // A body that is not JSON is taken as a connection error, as a failed request is.
+        JsonData data = null;
         if (string.IsNullOrEmpty(www.error))
         {
-            JsonData data = JsonMapper.ToObject(www.text);
+            try
+            {
+                data = JsonMapper.ToObject(www.text);
+            }
+            catch (JsonException)
+            {
+            }
+        }
+
+        if (data != null)
+        {
             try
             {
             data = data["versions"];

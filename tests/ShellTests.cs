@@ -150,6 +150,15 @@ public class ShellTests
         TestGame.Run(1f);
         Assert.Null(Game.Missions);
 
+        // A page that is not the list, such as a network's sign-in page, is a connection error too.
+        using (var page = new VersionServer("<html>Sign in</html>"))
+        {
+            popup.url = page.Url;
+            popup.OnConnectionClicked();
+            RunUntilAnswered(() => Shown(popup, "ConnectionError"));
+            Assert.Equal(Popup_CheckVersion.State.ConnectionError, Popup_CheckVersion.CheckProgress);
+        }
+
         using var server = new VersionServer("{\"versions\":[\"1.0\"]}");
         popup.url = server.Url;
         popup.OnConnectionClicked();
