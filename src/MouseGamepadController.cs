@@ -242,8 +242,12 @@ public sealed class MouseGamepadController : MonoBehaviour
         if (m_KeyNavigationChanged)
         {
             m_KeyNavigationChanged = false;
-            var buttonColor = m_KeyNavigation.GetComponent<UIButtonColor>();
-            buttonColor.SetState(UIButtonColor.State.Normal, immediate: false);
+            // The stick or the cursor may have dropped the key navigation since the key was sent.
+            var buttonColor = m_KeyNavigation == null ? null : m_KeyNavigation.GetComponent<UIButtonColor>();
+            if (buttonColor != null)
+            {
+                buttonColor.SetState(UIButtonColor.State.Normal, immediate: false);
+            }
 
             // revalidate key naviagation
             m_KeyNavigation = UICamera.selectedObject == null

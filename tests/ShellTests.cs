@@ -462,7 +462,10 @@ public class ShellTests
         GameObject cloudButton = settings.transform.Find("CloudLoadButton").gameObject;
         Assert.Same(cloudButton, UICamera.selectedObject);
 
-        // The cursor over a widget's collider selects it.
+        // The cursor over a widget's collider selects it, the stick moving on the frame after a d-pad step too.
+        Engine.SetAxis("DpadY", 1f);
+        Engine.Frame(Host.Program.FRAME);
+        Engine.SetAxis("DpadY", 0f);
         UICamera.selectedObject = null;
         Engine.SetAxis("Horizontal", 1f);
         Engine.Frame(Host.Program.FRAME);
