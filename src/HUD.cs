@@ -42,8 +42,6 @@ public class HUD : MonoBehaviour
     public void Awake()
     {
         m_Instance = this;
-        // User events are subscribed here but never removed in OnDestroy, unlike the tutorial and
-        // fade events.
         Game.User.LightChanged      += OnLightChanged;
         Game.User.SunStonesChanged  += OnSunstonesChanged;
         Game.User.EnergyChanged     += OnEneryChanged;
@@ -68,6 +66,13 @@ public class HUD : MonoBehaviour
 
     public void OnDestroy()
     {
+        // The user outlives the scene; the game is gone only when the application quits.
+        if( Singleton<Game>.Instance != null )
+        {
+            Game.User.LightChanged      -= OnLightChanged;
+            Game.User.SunStonesChanged  -= OnSunstonesChanged;
+            Game.User.EnergyChanged     -= OnEneryChanged;
+        }
         Tutorial.StateChanged -= OnTutorialStateChanged;
         m_Instance = null;
         FadingScreen.FadeDelegate.OnFadeInStart -= OnFadeInStart;

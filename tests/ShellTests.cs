@@ -247,11 +247,17 @@ public class ShellTests
         var map = (Map_Small)GUIScreen.FindScreen("Map01_01_GreenMeadow");
         UIButton.current = Child<UIButton>(map, "Missions/BS_Story02");
         map.OnMissionClicked();
+        UILabel lightLabel = Child<UILabel>(Object.FindObjectOfType<HUD>(), "LightLabel");
         int energy = Game.User.Energy;
         Popup_MissionStart.Screen.OnFlyButtonReleased();
         Assert.Equal(energy - Game.CurrentMission.EnergyCost, SecuredStorage.GetInt("Save_EnergyCount", -1));
         TestGame.RunUntil(() => Application.loadedLevelName == "Loading Scene");
         TestGame.RunUntil(() => Application.loadedLevelName == "Flight Scene" && Game.Instance.LoadingOperation.isDone);
+        // The menu's HUD went with its scene and no longer follows the light.
+        string shown = lightLabel.text;
+        Game.User.GiveLight(5);
+        TestGame.Run(0.1f);
+        Assert.Equal(shown, lightLabel.text);
 
         GuiGamePlayController.Instance.ReturnToMainMenu();
         GuiGamePlayController.Instance.CloseScoreScreen();
