@@ -51,9 +51,11 @@ public class Popup_BuySunstones : View
 		SoomlaStore.StopIabServiceInBg();
 		Game.Sage.PurchaseSuccess -= OnPurchased;
 
-		if (m_Closed != null)
-			m_Closed();
+		// Cleared before the calls, so a callback that shows the popup again keeps the one it gives.
+		Action closed = m_Closed;
 		m_Closed = null;
+		if (closed != null)
+			closed();
 	}
 
 	public static void Show(int sunstonesNeeded, Action closedAction)

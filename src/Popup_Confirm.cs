@@ -71,13 +71,15 @@ public class Popup_Confirm : View
 	}
 
 	/// <summary>
-	/// Any deactivation, including Cancel on exit, calls the callbacks once and then drops them.
+	/// Any deactivation, including Cancel on exit, drops the callbacks and calls them once.
 	/// </summary>
 	public void OnDisable ()
 	{
-		if (m_Closed != null)
-			m_Closed (m_Answer);
+		// Cleared before the calls, so a callback that shows the popup again keeps the one it gives.
+		Action<bool> closed = m_Closed;
 		m_Closed = null;
+		if (closed != null)
+			closed (m_Answer);
 	}
 
 	public static bool IsActive ()

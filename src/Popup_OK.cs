@@ -68,8 +68,10 @@ public class Popup_OK : View
 	/// </summary>
 	public void OnDisable ()
 	{
-		if (m_Closed != null)
-			m_Closed ();
+		// Cleared before the calls, so a callback that shows the popup again keeps the one it gives.
+		Action closed = m_Closed;
 		m_Closed = null;
+		if (closed != null)
+			closed ();
 	}
 }

@@ -224,6 +224,14 @@ public class ShellTests
         Press("Cancel");
         Assert.False(Popup_OK.IsActive());
 
+        // A close callback that shows the popup again keeps the callback it gives.
+        bool closed = false;
+        Popup_OK.Show("x", () => Popup_OK.Show("y", () => closed = true));
+        Press("Cancel");
+        Assert.Equal("y", Label(Popup(), "Text"));
+        Press("Cancel");
+        Assert.True(closed);
+
         Press("Cancel");
         Popup_Confirm confirm = Object.FindObjectOfType<Popup_Confirm>();
         Assert.Equal(Text("en", "Menu.ExitGame"), Label(confirm, "Text"));
