@@ -35,7 +35,7 @@ public sealed class ServicePlatform
 	{
 		get
 		{
-			return GooglePlayConnection.State != GPConnectionState.STATE_CONNECTING;
+			return GooglePlayConnection.State != GPConnectionState.STATE_CONNECTING && !IsConnected;
 		}
 	}
 

@@ -194,6 +194,7 @@ public class ShellTests
     {
         TestGame.BootToMenu("BS_Story01");
         Assert.True(ServicePlatform.IsConnected);
+        Assert.False(ServicePlatform.HasFailed);
         Screen_Settings settings = OpenSettings();
         Assert.Equal(Text("en", "Options.RestoreProgress"), Label(settings, "CloudLoadButton/Label"));
         Assert.True(Shown(settings, "AchievementsButton"));
