@@ -38,12 +38,14 @@ public class Popup_OK : View
 			Screen.m_ConfirmButton.SetActiveSafe (interruptable);
 			Screen.m_Fade.SetActiveSafe(inAnimation);
 			Screen.gameObject.SetActive (true);
-			// Subscribes on each Show; Close removes one subscription.
+			// Subscribed again on each Show, as the confirm is, so one Close or Hide removes it.
+			Game.Instance.ExitGame -= OnExitGame;
 			Game.Instance.ExitGame += OnExitGame;
 		}
 
 		public static void Hide ()
 		{
+			Game.Instance.ExitGame -= OnExitGame;
 			Screen.gameObject.SetActive (false);
 		}
 
