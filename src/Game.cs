@@ -921,7 +921,10 @@ public class Game : Singleton<Game>
             {
                 Debug.LogError("Cannot load spell data. Check that they exist.");
             }
-            Spells.Load();
+            else
+            {
+                Spells.Load();
+            }
         }
         return Singleton<Game>.Instance.m_Spells;
     }
