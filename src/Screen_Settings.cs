@@ -180,7 +180,7 @@ public class Screen_Settings : GUIScreen
 		// Waits one frame so the loading popup renders before the quality switch, which may stall.
 		yield return null;
 
-		ApplyGraphicsSettings(m_GraphicsSlider.value);
+		ApplyGraphicsSettings(value);
 
 		Popup_OK.Hide();
 	}
