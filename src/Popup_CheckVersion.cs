@@ -64,6 +64,7 @@ public class Popup_CheckVersion : MonoBehaviour
             {
             }
         }
+        www.Dispose();
 
         if (data != null)
         {

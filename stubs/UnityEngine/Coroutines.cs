@@ -51,5 +51,8 @@ namespace UnityEngine
         }
 
         public string text { get { return m_Task.IsCompletedSuccessfully ? m_Task.Result : ""; } }
+
+        /// <summary>Releases the request; the shared client keeps nothing for it.</summary>
+        public void Dispose() { }
     }
 }
