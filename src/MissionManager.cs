@@ -250,9 +250,9 @@ public class MissionManager
 				return;
 		}
 
-		// Only one active ID is kept. If another event starts before the callback runs, the
-		// callback closes that later event. A clan unlock has no callback and closes at once, so
-		// it does not take the ID from an event still shown.
+		// The active ID is the event being started; each callback keeps the ID it was given, so an
+		// event shown while another is still open closes its own entry. A clan unlock has no
+		// callback and closes at once.
 		if (storyEvent.Type != Event.UnlockClan)
 			m_ActiveEventID = chapter.ID + "." + storyEvent.ID;
 		switch (storyEvent.Type)
@@ -280,7 +280,8 @@ public class MissionManager
 		{
 			return;
 		}
-		DoNarator(narratorEvent, OnEventFinished);
+		string eventID = m_ActiveEventID;
+		DoNarator(narratorEvent, () => OnEventFinished(eventID));
 	}
 
 	private void CheckBookEvent(BookEvent bookEvent)
@@ -289,7 +290,8 @@ public class MissionManager
 		{
 			return;
 		}
-		DoBook(bookEvent, OnEventFinished);
+		string eventID = m_ActiveEventID;
+		DoBook(bookEvent, () => OnEventFinished(eventID));
 	}
 
 	private void CheckChangeSceneEvent(ChangeSceneEvent changeSceneEvent)
@@ -298,7 +300,8 @@ public class MissionManager
 		{
 			return;
 		}
-		DoChangeScene(changeSceneEvent, OnEventFinished);
+		string eventID = m_ActiveEventID;
+		DoChangeScene(changeSceneEvent, () => OnEventFinished(eventID));
 	}
 
     private void CheckUnlockClanEvent(UnlockClanEvent unlockClanEvent)
@@ -307,8 +310,8 @@ public class MissionManager
 	    Game.Spells.Save();
     }
 
-	private void OnEventFinished()
+	private void OnEventFinished(string eventID)
 	{
-		SetSavedMissionState(m_ActiveEventID, MissionState.Closed);
+		SetSavedMissionState(eventID, MissionState.Closed);
 	}
 }

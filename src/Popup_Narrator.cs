@@ -85,6 +85,8 @@ public class Popup_Narrator : View
         }
         m_Screen.gameObject.SetActive(true);
         // Unity cannot start a coroutine on an inactive object, so the object is activated first.
+        // A line still waiting out its delay is stopped, so it cannot show over this one.
+        m_Screen.StopAllCoroutines();
         m_Screen.StartCoroutine(m_Screen.ShowText(character, showAudio, showCloseButton));
     }
 
@@ -110,8 +112,8 @@ public class Popup_Narrator : View
 
         m_Screen.m_Text.SetActiveSafe(character != Character.None);
         m_Screen.m_TextCenter.SetActiveSafe(character == Character.None);
-        m_Screen.m_CloseButton.gameObject.SetActive(showCloseButton);
-        m_Screen.m_CloseButtonCenter.gameObject.SetActive(showCloseButton);
+        m_Screen.m_CloseButton.gameObject.SetActive(showCloseButton && character != Character.None);
+        m_Screen.m_CloseButtonCenter.gameObject.SetActive(showCloseButton && character == Character.None);
     }
 
     public void Close()

@@ -343,6 +343,29 @@ public class StoryTests
     }
 
     [Fact]
+    public void J33_J34_ANarratorShownWithABookClosesItsOwnEvent()
+    {
+        TestGame.BootToMenu("BS_Story01", "BS_Story03");
+        UnityEngine.Object.FindObjectOfType<Screen_Intro>().OnIntroTapped();
+        TestGame.RunUntil(() => GUIScreen.ActiveScreenName == "Screen_BookSpread"); // the cave's book, the narrator still open
+        var narrator = UnityEngine.Object.FindObjectOfType<Popup_Narrator>();
+        Assert.Equal(L("Story.Tutorial.1"), Text(narrator, "Text"));
+        narrator.Close();
+        TestGame.Run(0.1f);
+        Assert.Equal(State.Closed, Game.Missions.GetSavedMissionState("Tutorial.1"));
+        Assert.Equal(State.Available, Game.Missions.GetSavedMissionState("01-02-BerylCave.BerylCave01"));
+
+        // J34: a centred line shown within the voiced line's 1 s delay stays shown when that delay ends.
+        Popup_Narrator.Show(Popup_Narrator.Character.Miamy, "voiced", Resources.Load<AudioClip>("Voice/Story.Tutorial.1"));
+        TestGame.Run(0.5f);
+        Popup_Narrator.Show(Popup_Narrator.Character.None, "centred", null);
+        TestGame.Run(1f);
+        Assert.True(Shown(narrator, "TextCenter"));
+        Assert.False(Shown(narrator, "Text"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void J35_TheBookFromTheHudListsChaptersAndPlaysAnUnlockedEvent()
     {
         TestGame.BootToMenu("BS_Story01", "Tutorial.1", "Tutorial.Prologue");
