@@ -8,6 +8,7 @@ using UnityEngine;
 public class MissionObjective_SurviveForTimePeriod : MissionObjectiveSurvive
 {
 	#region Variables
+	public float TimePeriod; // Seconds to survive
 	private float m_TimeToEnd;
 	#endregion
 	
@@ -31,6 +32,12 @@ public class MissionObjective_SurviveForTimePeriod : MissionObjectiveSurvive
             return ObjectiveState.Failed;
 
         return ObjectiveState.InProgess;
+    }
+
+    public override void Reset()
+    {
+        base.Reset();
+        m_TimeToEnd = TimePeriod;
     }
 
     public override void Update()

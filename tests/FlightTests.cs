@@ -409,8 +409,11 @@ public class FlightTests
         Assert.Equal(S, Finish(survive));
         survive.Reset(); survive.ActorKilled(p);
         Assert.Equal(F, Finish(survive));
-        var timed = New<MissionObjective_SurviveForTimePeriod>();
-        timed.ActorKilled(p);
+        var timed = New<MissionObjective_SurviveForTimePeriod>(o => o.TimePeriod = 2);
+        Assert.Equal(I, timed.Evaluate());
+        for (int frame = 0; frame < 61; frame++) timed.Update(); // 1/30 s a frame
+        Assert.Equal(S, timed.Evaluate());
+        timed.Reset(); timed.ActorKilled(p);
         Assert.Equal(F, Finish(timed));
 
         survive.Reset(); survive.ForceSucceed = true;
