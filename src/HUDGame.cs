@@ -88,11 +88,11 @@ public class HUDGame : MonoBehaviour
 		m_LastShownScore = -1;
 		m_AnimateScoreCoroutine = StartCoroutine(AnimateScore());
 
-		// Assumes Game.CurrentMission is set here, although the line above allows it to be null.
+		// With no current mission, as in the first line, both elixir sprites are empty.
 		m_ElixirSprite1.sprite2D =
-			Game.CurrentMission.SelectedElixirs.Count > 0 ? Game.CurrentMission.SelectedElixirs[0].ItemSprite : null;
+			Game.CurrentMission != null && Game.CurrentMission.SelectedElixirs.Count > 0 ? Game.CurrentMission.SelectedElixirs[0].ItemSprite : null;
 		m_ElixirSprite2.sprite2D =
-			Game.CurrentMission.SelectedElixirs.Count > 1 ? Game.CurrentMission.SelectedElixirs[1].ItemSprite : null;
+			Game.CurrentMission != null && Game.CurrentMission.SelectedElixirs.Count > 1 ? Game.CurrentMission.SelectedElixirs[1].ItemSprite : null;
 	}
 
 	void OnEnable()
@@ -104,9 +104,10 @@ public class HUDGame : MonoBehaviour
 
 		m_BossAvatar.transform.parent.gameObject.SetActive(false);
 		m_FireButton.gameObject.SetActive(false);
-		// Any coroutine started earlier is stopped by Unity when the component is disabled, so
-		// OnEnable starts a new one.
-		m_AnimateScoreCoroutine = StartCoroutine(AnimateScore());
+		// Awake has started one for the first enable; OnDisable stops it, so a later OnEnable
+		// starts a new one.
+		if (m_AnimateScoreCoroutine == null)
+			m_AnimateScoreCoroutine = StartCoroutine(AnimateScore());
 	}
 	
 	void OnDisable()

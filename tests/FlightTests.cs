@@ -241,6 +241,14 @@ public class FlightTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void J58_TheHudWakesWithNoMissionChosen()
+    {
+        Fly(() => Game.CurrentMission = null);
+        TestGame.Run(0.5f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     #endregion
 
     #region Flights
