@@ -100,8 +100,8 @@ public class Popup_MissionStart : View
         FillPossibleDrops();
 		m_Caption.text = LanguageManager.Instance.GetTextValue(Game.CurrentMission != null ? Game.CurrentMission.Caption : null);
 		m_Description.text =  LanguageManager.Instance.GetTextValue(Game.CurrentMission != null ? Game.CurrentMission.Description : null);
-		// Assumes CurrentMission is set, unlike the two lines above.
-		if (Game.CurrentMission.Type == Constants.MissionType.Book && Game.Missions.GetSavedMissionState(Game.CurrentMission.name) == MissionManager.MissionState.Closed)
+		// A replay of a closed story mission shows its light cost.
+		if (Game.CurrentMission != null && Game.CurrentMission.Type == Constants.MissionType.Book && Game.Missions.GetSavedMissionState(Game.CurrentMission.name) == MissionManager.MissionState.Closed)
 			m_FlyButtonLabel.text = string.Format(LanguageManager.Instance.GetTextValue("Menu.FlyForLight"), Game.ItemData.StoryReplayCost);
 		else
 			m_FlyButtonLabel.text = LanguageManager.Instance.GetTextValue("Menu.Fly");
@@ -173,13 +173,15 @@ public class Popup_MissionStart : View
 		if (element == null)
 			return;
 		
-		// An elixir already in the list is ignored, so clicking it again does not take it out of
-		// the list.
-		if (m_SelectedElixirs.Contains(element))
+		// An elixir already in the list is ignored when ticked, or when this popup unticks it (it
+		// clears Selected first); unticked by the player, it leaves the list.
+		if (m_SelectedElixirs.Contains(element) && (UIToggle.current.value || !element.Selected))
 			return;
 
 		if (UIToggle.current.value)		
 			m_SelectedElixirs.Add(element);
+		else
+			m_SelectedElixirs.Remove(element);
 		
 		element.Selected = UIToggle.current.value;
 		
@@ -199,7 +201,9 @@ public class Popup_MissionStart : View
 	{
 		if (Game.CurrentMission != null)
 		{
-			// Replaying a closed story mission costs light, taken here before the energy check.
+			// Replaying a closed story mission costs light, checked here and taken once the energy
+			// check has passed.
+			int lightCost = 0;
 			if (Game.CurrentMission.Type == Constants.MissionType.Book && Game.Missions.GetSavedMissionState(Game.CurrentMission.name) == MissionManager.MissionState.Closed)
 			{
 				if (Game.User.Light < Game.ItemData.StoryReplayCost)
@@ -209,7 +213,7 @@ public class Popup_MissionStart : View
 					Popup_OK.Show (text);
 					return;
 				}
-				Game.User.TakeLight (Game.ItemData.StoryReplayCost);
+				lightCost = Game.ItemData.StoryReplayCost;
 			}
 
 			// NoEnergy users skip the energy cost check.
@@ -220,6 +224,7 @@ public class Popup_MissionStart : View
 				Popup_Confirm.Show (text, OnEnergyRefillClosed);
 				return;
 			}
+			Game.User.TakeLight (lightCost);
 			// Elixirs are added to the mission without clearing its earlier selection.
 			foreach (GUIItem item in m_SelectedElixirs)
 			{

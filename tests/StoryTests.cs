@@ -200,6 +200,9 @@ public class StoryTests
         TestGame.BootToMenu("BS_Story01", "BS_Story01_Tut");
         Game.User.Equip.EquipItem(Game.Items.Find("Stellisia"));
         foreach (Item elixir in Game.User.Inventory.Elixirs) elixir.Count = 2;
+        Popup_MissionStart.Screen.gameObject.SetActive(true); // with no mission chosen yet the button still reads Fly
+        Assert.Equal(L("Menu.Fly"), Text(Popup_MissionStart.Screen, "FlyButton/Label"));
+        Popup_MissionStart.Screen.OnBackButtonReleased();
         Map_Small map = OpenMap("Map01_BerylShire", "Map01_01_GreenMeadow");
         Click(map, "Missions/BS_Story02", map.OnMissionClicked);
         Popup_MissionStart start = Popup_MissionStart.Screen;
@@ -234,10 +237,19 @@ public class StoryTests
         Assert.Equal("MainMenu Scene", Application.loadedLevelName);
         UnityEngine.Object.FindObjectOfType<Popup_OK>().Close();
         Game.User.SetLight(60);
+        Game.CurrentMission.EnergyCost = 1; // a replay that costs energy, the energy spent: no light taken until it flies
+        Game.User.Energy = 0;
+        start.OnFlyButtonReleased();
+        Assert.Equal(60, Game.User.Light);
+        UnityEngine.Object.FindObjectOfType<Popup_Confirm>().OK();
+        TestGame.Run(0.1f);
+        UIToggle.current = Find<UIToggle>(start, "Elixirs/HealthElixir"); // unticked by the player
+        UIToggle.current.value = false;
+        start.OnElixirClicked();
         start.OnFlyButtonReleased();
         Assert.Equal(10, Game.User.Light);
         Assert.Equal("Map01_01_GreenMeadow", Game.CurrentMission.MapScreenName);
-        Assert.Equal(2, Game.CurrentMission.SelectedElixirs.Count);
+        Assert.Equal(new[] { "ManaElixir" }, Game.CurrentMission.SelectedElixirs.Select(e => e.UniqueIdentifier));
         Assert.Empty(Engine.Exceptions);
     }
 
