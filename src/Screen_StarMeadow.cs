@@ -93,7 +93,7 @@ public class Screen_StarMeadow : GUIScreen
 			UI2DSprite mapButton = m_ToMapButton.GetComponent<UI2DSprite>();
 			float offsetX = mapButton.transform.localPosition.x + mapButton.width / 2;
 			float rightOffsetX = HUD.BottomRight().transform.localPosition.x - HUD.BottomRight().width / 2;
-			float width = Mathf.Abs(offsetX) < Mathf.Abs(rightOffsetX) ? offsetX * 2 : rightOffsetX * 2;
+			float width = Mathf.Abs(offsetX) < Mathf.Abs(rightOffsetX) ? -offsetX * 2 : rightOffsetX * 2;
 			
 			// A negative width means the bounds overlap; the previous scale is kept.
 			if (width < 0)

@@ -426,6 +426,16 @@ public class StoryTests
     }
 
     [Fact]
+    public void TheMeadowButtonsScaleToTheNearerOfTheMapButtonAndTheHud()
+    {
+        TestGame.BootToMenu("BS_Story01", "BS_Story03");
+        Screen_StarMeadow meadow = UnityEngine.Object.FindObjectOfType<Screen_StarMeadow>();
+        meadow.transform.Find("ToMapButton").localPosition = new Vector3(-160, -300, 0); // its right edge 100 left of centre, the HUD's 300 right
+        meadow.transform.Find("Herbalist").GetComponent<GUIWorker>().OnWorkerClicked();
+        Assert.Equal(200f / 300f, meadow.transform.Find("ButtonsGrid").localScale.x, 3);
+    }
+
+    [Fact]
     public void J38_ObjectiveRewardsOnlyTheFirstTimeAndDoubleLight()
     {
         TestGame.BootToMenu("BS_Story01", "BS_Story01_Tut");
