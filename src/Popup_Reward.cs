@@ -216,7 +216,13 @@ public class Popup_Reward : View
 	void AddObjectiveRewards()
 	{
 		// Objective rewards are given only the first time each objective is completed, using the
-		// saved state read before this mission is saved.
+		// saved state read before this mission is saved. As with pickups, none are given unless the
+		// primary objective is met and the player survived, since saveProgress writes them only then.
+		if (!m_PrimaryObjMet || Game.MissionResult.PlayerDead)
+		{
+			return;
+		}
+
 		if (m_PrimaryObjMet && !isPrimaryObjFinsihedBefore)
 		{
 			AddObjectiveReward(Game.CurrentMission.PrimaryObjective);

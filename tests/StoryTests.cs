@@ -457,11 +457,14 @@ public class StoryTests
         Assert.Equal(State.Finished, Game.Missions.GetSavedMissionState("BS_Story02"));
         int lumina = Owned("Lumina").Count;
 
-        // Played again with the primary objective failed: no item, the stars kept, no new state.
+        // Played again with the primary objective failed: no item, no sunstones for a secondary met, the stars kept, no new state.
         Game.User.DoubleLight = false;
+        int sunstones = Game.User.SunStones;
+        Game.CurrentMission.SecondaryObjective1.Objective.ForceSucceed = true;
         reward = ShowReward("BS_Story02", false);
         Assert.Null(ClaimUntilOffer(reward));
         Assert.Equal(lumina, Owned("Lumina").Count);
+        Assert.Equal(sunstones, Game.User.SunStones);
         bool o1, o2, o3;
         Game.Missions.GetSavedMissionObjectives("BS_Story02", out o1, out o2, out o3);
         Assert.True(o1);
