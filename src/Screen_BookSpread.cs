@@ -389,8 +389,8 @@ public class Screen_BookSpread : GUIScreen
         // After PageFadeOutTime, alpha falls linearly to 0 at PageEndTime. For example, with
         // fade-out at 8 s, end at 10 s and audio at 9 s, alpha is 0.5. An element fades out only
         // if the next page replaces it or there is no next page, so a shared image or text stays
-        // on screen across pages.
-        float fade = (_CurrentPage.PageEndTime - Book.GetAudioPlayTime()) / (_CurrentPage.PageEndTime - _CurrentPage.PageFadeOutTime);
+        // on screen across pages. A page that fades out at its end time is gone at once.
+        float fade = _CurrentPage.PageEndTime > _CurrentPage.PageFadeOutTime ? (_CurrentPage.PageEndTime - Book.GetAudioPlayTime()) / (_CurrentPage.PageEndTime - _CurrentPage.PageFadeOutTime) : 0.0f;
         if (_NextPage == null || _NextPage.Image != null)
           _Page.Image.alpha = fade;
         if (_NextPage == null || !string.IsNullOrEmpty(_NextPage.Text))
