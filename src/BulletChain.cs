@@ -108,8 +108,8 @@ public sealed class BulletChain : Bullet3D
     public override void OnEnter()
     {
         base.OnEnter();
-        // The first damage seen is stored so each pooled reuse starts again from full damage, not
-        // the reduced value.
+        // The damage Init gave is stored on entering (OnLeave clears it) so the chain reduces it
+        // from full damage on each pooled reuse.
         if (m_Damage <= 0)
             m_Damage = _Damage;
 
@@ -121,6 +121,7 @@ public sealed class BulletChain : Bullet3D
     public override void OnLeave()
     {
         _Target = null;
+        m_Damage = 0f;
         if (m_Effects != null)
             for (int i = 0; i < m_Effects.Length; i++)
             {

@@ -58,6 +58,23 @@ public class FlightAbilityTests
     }
 
     [Fact]
+    public void J45_APooledChainBulletHitsWithTheDamageOfEachShot()
+    {
+        Fly();
+        Enemy moth = Spawn<Enemy>("Enemies/DarkMoth", Ahead(4), true);
+        List<float> hits = Hits(moth);
+        var config = ScriptableObject.CreateInstance<BulletConfig>();
+        config._Bullets = new[] { new BulletConfig.BulletData() };
+        config.InitBulletConfig(Resources.Load<GameObject>("Prefabs/Bullets/ChainBullet")); // a pool of three
+        foreach (float damage in new[] { 5f, 5f, 5f, 8f }) // the fourth shot takes the first bullet again
+        {
+            config.SpawnBullets(moth.Transform.position - new Vector3(1.2f, 0, 0), Actor.ActorClan.Friendly, new WeaponBase.WeaponData { Damage = damage, Owner = Pilot }, null);
+            TestGame.RunUntil(() => Live<BulletChain>().Count == 0, 1f);
+        }
+        Assert.Equal(new[] { 5f, 5f, 5f, 8f }, hits);
+    }
+
+    [Fact]
     public void J45_AimedSlowingAndOrbitingBullets()
     {
         Player p = Settle(Fly());
