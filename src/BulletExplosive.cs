@@ -18,8 +18,11 @@ public sealed class BulletExplosive : Bullet3D
     protected override void Awake()
     {
         base.Awake();
-        ExplosionEffect.SetActive(false);
+        // Bullet3D.Awake has hidden the effect; it is shown while its bounds are read, since an
+        // inactive renderer has none, and hidden again.
+        ExplosionEffect.SetActive(true);
         ScaleExplosionEffect();
+        ExplosionEffect.SetActive(false);
     }
 
     /// <summary>
@@ -68,9 +71,9 @@ public sealed class BulletExplosive : Bullet3D
             hitActors = FlightController.ActorManager.GetActorsInRadius<Agent>(m_Transform.position, _ExplosionRadius, ActorClan.Friendly);
         }
 
-        // hitActors stays null when the Clan is neither Friendly nor Hostile.
+        // hitActors stays null when the Clan is neither Friendly nor Hostile: no one is hit.
         int i = 0;
-        while (i < hitActors.Count)
+        while (hitActors != null && i < hitActors.Count)
         {
             hitActors[i].TakeDamage(_Damage);
             i++;

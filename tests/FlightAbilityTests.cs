@@ -48,6 +48,10 @@ public class FlightAbilityTests
         Assert.Equal(new[] { 6f, 18f, 30f }, new[] { hit.Health, near.Health, far.Health }); // the hit, then the blast within its radius
         TestGame.Run(0.05f);
         Assert.True(bomb.IsInactive);
+        Bullet stray = Shoot("ExplosiveBullet", Actor.ActorClan.Neutral, Ahead(3, -3));
+        stray.Kill();
+        TestGame.Run(0.3f);
+        Assert.True(stray.IsInactive); // a side with no foes blasts no one, and leaves
 
         Enemy up = Spawn<Enemy>("Enemies/DarkMoth", new Vector3(3.4f, 1.3f, 0), true), down = Spawn<Enemy>("Enemies/DarkMoth", new Vector3(3.4f, -1.3f, 0), true);
         Shoot("SplitBullet", Actor.ActorClan.Friendly, new Vector3(-2, 0, 0), 20f); // splits after 3 units into two at ±30°
