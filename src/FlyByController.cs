@@ -95,8 +95,8 @@ public sealed class FlyByController : MonoBehaviour, IMagicItem
         m_AgentsInfo = new List<AgentInfo>(Agents.Count);
         for (int i = 0, count = Agents.Count; i < count; ++i)
         {
-            // Agents are cloned once in Awake; Update clears the list once the run ends, so a
-            // later activation has no agents.
+            // Agents are cloned once in Awake; Update makes them ready to fire again once the run
+            // ends, so a later activation flies them again.
             var go = Instantiate(Agents[i].gameObject);
             var a = go.GetComponent<Agent>();
             a.Transform.parent = transform;
@@ -154,11 +154,11 @@ public sealed class FlyByController : MonoBehaviour, IMagicItem
         if (m_State == State.SpawnEnd)
         {
             int count = m_AgentsInfo.Count;
-            // Ends only after spawning is done and every agent has left; an agent that left
-            // unfired counts as inactive but not spawned, which blocks completion.
-            if (spawnedCount == count && inactiveCount == count)
+            // Ends only after spawning is done and every agent has left, fired or not.
+            if (inactiveCount == count)
             {
-                m_AgentsInfo.Clear();
+                foreach (var ai in m_AgentsInfo)
+                    ai.AllreadyFired = false;
                 ((IMagicItem)this).Deactivate();
             }
         }

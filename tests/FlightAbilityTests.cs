@@ -180,6 +180,20 @@ public class FlightAbilityTests
     }
 
     [Fact]
+    public void J47_AFlyByEndsWhenItsAgentsHaveLeftAndFliesAndFiresAgain()
+    {
+        Settle(Fly());
+        SimpleAgent squad = Spawn<SimpleAgent>("Allies/FlyBySquad", Ahead(8));
+        TestGame.RunUntil(() => Live<SimpleAgent>().Count(a => a.name.StartsWith("FlyByFirefly")) == 3, 2f);
+        List<SimpleAgent> flyers = Live<SimpleAgent>().Where(a => a.name.StartsWith("FlyByFirefly")).ToList();
+        TestGame.RunUntil(() => flyers.All(a => a.IsInactive), 20f);
+        squad.OnLeave(); squad.OnEnter(); // the squad enters again
+        var fired = new HashSet<SimpleAgent>();
+        TestGame.RunUntil(() => { fired.UnionWith(flyers.Where(a => !a.IsInactive && a.Weapon.IsFiring())); return fired.Count == 3; }, 10f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void J50_ShadorArrivesInTheSeventhStoryMissionWithItsHealthBar()
     {
         Fly(() => Game.CurrentMission = Resources.Load<MissionConfig>("Missions/BS_Story07"));
