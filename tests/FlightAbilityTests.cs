@@ -167,6 +167,10 @@ public class FlightAbilityTests
         hits = Hits(p);
         TestGame.RunUntil(() => hits.Count > 0, 2f);
         Assert.Equal(new[] { 6f }, hits); // 4 + 1 per spell power 2, aimed at the player
+        mage.OnLeave(); mage.OnEnter(); mage.Resume(); // as a pooled agent enters again, not frozen
+        hits = Hits(p);
+        TestGame.RunUntil(() => hits.Count > 0, 2f);
+        Assert.Equal(new[] { 6f }, hits);
         mage.TakeDamage(mage.Health);
 
         Spawn<Enemy>("Enemies/DarkNest", Ahead(8, 3), true);
