@@ -129,7 +129,7 @@ public class GuiGamePlayController : MonoBehaviour
     {
         if( FlightController.ActorManager.Player != null )
         {
-            FlightController.ActorManager.Player.StopFiring();
+            FlightController.ActorManager.Player.StartFiring( 0f );
         }
     }
 

@@ -456,7 +456,7 @@ public class InputManager : MonoBehaviour {
 	{
 		get
 		{
-			return (_GamepadFireDown || RightMouseDown) && Active;
+			return (_GamepadFireDown || RightMousePressed) && Active;
 		}
 	}
 
@@ -472,7 +472,7 @@ public class InputManager : MonoBehaviour {
 	{
 		get
 		{
-			return (_GamepadFireDown || RightMousePressed) && Active;
+			return (_GamepadFirePressed || RightMouseDown) && Active;
 		}
 	}
 

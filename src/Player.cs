@@ -507,7 +507,7 @@ public sealed class Player : Agent {
     private void SolveFiring()
     {
         //Fire
-        if (FlightController.InputManager.PlayerFirePressed)
+        if (FlightController.InputManager.PlayerFireDown)
         {
             StartFiring(0f);
         }

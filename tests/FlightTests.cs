@@ -65,6 +65,30 @@ public class FlightTests
     }
 
     [Fact]
+    public void J44_ATouchAtTheRightEdgeFiresOnItsFirstFrameAndHoldsAsTheFireButtonStarts()
+    {
+        Player p = Fly();
+        InputManager input = FlightController.InputManager;
+        var flags = new List<(bool, bool)>();
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, (TouchPhase)2, (TouchPhase)2 }) // then held still
+        {
+            Engine.SetTouches(new Touch { position = new Vector2(1200, 300), phase = phase });
+            Engine.Frame(Host.Program.FRAME);
+            flags.Add((input.PlayerFireDown, input.PlayerFirePressed));
+        }
+        Assert.Equal(new[] { (true, true), (false, true), (false, true) }, flags);
+        Assert.Equal(9f, p.LightCharge); // one shot, not one a frame
+        Engine.SetTouches(new Touch { position = new Vector2(1200, 300), phase = TouchPhase.Ended });
+        Engine.Frame(Host.Program.FRAME);
+        Engine.SetTouches(); TestGame.Run(0.05f);
+        Assert.False(p.Weapon.IsFiring());
+
+        GuiGamePlayController.Instance.OnFireButtonPressed();
+        Assert.True(p.Weapon.IsFiring());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void J45_BulletsHitHostilesAndReturnToTheirPool()
     {
         Player p = Fly();
