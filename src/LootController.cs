@@ -69,7 +69,8 @@ public sealed class LootController : MonoBehaviour
 		var lootInfo = m_WaveLoots[data.Index];
 		lootInfo.ActorsLeft = data._StackSize;
 		lootInfo.LootOverride = data.LootOverride;
-		PrepareLootData(lootInfo.LootOverride);
+		// The wave's last kill rolls the default loot when the override is empty (SolveWaveLoot).
+		PrepareLootData(lootInfo.LootOverride.Count > 0 ? lootInfo.LootOverride : m_DefaultWaveLoot);
 	}
 
 	public void SetGuaranteePercentage(float guranteePercantage)

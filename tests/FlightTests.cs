@@ -391,6 +391,18 @@ public class FlightTests
     }
 
     [Fact]
+    public void Loot_AWaveWithoutItsOwnLootDropsTheDefaultLootAtItsLastKill()
+    {
+        Fly(() => Game.CurrentMission.Wave.DefaultWaveLoot.Add(new DropData { Chance = 100, LootItems = new List<Drop> { Resources.Load<Drop>("Prefabs/Drops/DropFireFly") } }));
+        for (int i = 0; i < 2; i++) // the first mission's two moths have no wave loot of their own
+        {
+            TestGame.RunUntil(() => Live<Enemy>().Any(e => e.WaveIndex == 1), 10f);
+            Hit(Live<Enemy>().First(e => e.WaveIndex == 1));
+        }
+        Assert.Single(Live<Drop>(), d => d is DropFireFly);
+    }
+
+    [Fact]
     public void Objectives_EachTypeResolvesAsItsRuleSays()
     {
         Player p = Fly();
