@@ -79,7 +79,7 @@ public class HUDGame : MonoBehaviour
 	
 	void Awake()
 	{
-		m_TimeToEnd = Game.CurrentMission != null ? Game.CurrentMission.Wave._TotalTime : 0.0f;
+		m_TimeToEnd = Game.CurrentMission != null && Game.CurrentMission.Wave != null ? Game.CurrentMission.Wave._TotalTime : 0.0f;
 		// Starting one second above the real time makes the first UpdateTimer call pass its
 		// full-second check and draw the timer at once.
 		m_TimeToEndLast = m_TimeToEnd + 1.0f;

@@ -126,7 +126,8 @@ public class WaveController : MonoBehaviour
 
     void Update()
     {
-        if (m_WaveFinished)
+        // Without a wave config there are no waves to run or finish.
+        if (m_WaveFinished || _WaveConfig == null)
         { return; }
 
         _CurrentTime += Time.deltaTime;

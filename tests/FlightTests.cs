@@ -403,6 +403,15 @@ public class FlightTests
     }
 
     [Fact]
+    public void Waves_AMissionWithoutAWaveConfigFliesWithNoWaves()
+    {
+        Fly(() => { Game.CurrentMission.Wave = null; Resources.Load<GameObject>("Scenes/Flight Scene/WaveController").GetComponent<WaveController>()._WaveConfig = null; });
+        TestGame.Run(3f);
+        Assert.Equal(0, FlightController.ActorManager.EnemyCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void Objectives_EachTypeResolvesAsItsRuleSays()
     {
         Player p = Fly();
