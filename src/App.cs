@@ -12,9 +12,9 @@ public class App : MonoBehaviour
     void Awake()
     {
         _ScreenHeigth3D = Camera.main.GetComponent<Camera>().orthographicSize;
-        // The half-width comes from the aspect ratio of the monitor resolution. With
+        // The half-width comes from the aspect ratio of the game view. With
         // orthographicSize 5 at 1920x1080, for example, it is 5 × 1920 / 1080 ≈ 8.89.
-        _ScreenWidth3D = _ScreenHeigth3D * Screen.currentResolution.width / Screen.currentResolution.height;
+        _ScreenWidth3D = _ScreenHeigth3D * Screen.width / Screen.height;
 
         // The outer rect grows past the visible screen by the outer border on each side. With a
         // half-width of 8.89 and a border of 1, it runs from -9.89 to 9.89.

@@ -244,8 +244,8 @@ using System.Collections.Generic;
 			m_WeaponData.RangeDamage += GetDamage();
 			m_WeaponData.SpellPower += BulletSpellPower;
 			m_WeaponData.CriticalChance += CriticalChance;
-			// Adds the fire interval, not the rate, to RateOfFire, while owner bonuses add a rate.
-			m_WeaponData.RateOfFire += _FireInterval;
+			// The fire interval is turned into a rate (shots per second), as owner bonuses add a rate.
+			m_WeaponData.RateOfFire += 1f / _FireInterval;
 		}
 
 		private void SetOwner(Agent owner)
