@@ -114,14 +114,16 @@ public sealed class FireConfig : ScriptableObject
             
             if (_BulletConfigurations[configIndex]._BulletConfig != null)
             {
-                // This scales the caller's weaponData, e.g. a reduction of 20 turns 50 damage into
-                // 40.
+                // This scales the caller's weaponData for this shot, e.g. a reduction of 20 turns 50
+                // damage into 40; the damage is given back after the shot.
+                float damage = weaponData.Damage;
                 weaponData.Damage *= (100 - _BulletConfigurations[configIndex]._DamageReduction) * 0.01f;
                 Agent target = null;
                 if (targets != null && targets.Count > 0)
-                    target = targets[targetIndex < targets.Count ? targetIndex++ : targetIndex = 0];
+                    target = targets[targetIndex++ % targets.Count];
 
                 m_BulletConfInstance[configIndex].SpawnBullets(position, clan, weaponData, target);
+                weaponData.Damage = damage;
                 stackIndex++;
 
                 // Returns false until this config's stack is used up.
