@@ -182,9 +182,8 @@ public sealed class Beam : MonoBehaviour, IMagicItem
             m_BeamGlow.SetPosition(0, m_StartPosition);
             m_BeamGlow.SetPosition(1, m_StartPosition + m_Direction * BEAM_LENGHT);
 
-            // The ray reaches Screen.width * 1.5 world units, which can differ from the drawn
-            // BEAM_LENGHT, so hits do not have to match the visible beam.
-            RaycastHit2D [] hits = Physics2D.RaycastAll(m_StartPosition, m_Direction, Screen.width * 1.5f, m_Mask);
+            // The ray reaches as far as the drawn beam.
+            RaycastHit2D [] hits = Physics2D.RaycastAll(m_StartPosition, m_Direction, BEAM_LENGHT, m_Mask);
 
             for (int i = 0, count = hits.Length; i < count; ++i)
             {

@@ -50,7 +50,8 @@ public sealed class BulletSplit : Bullet3D
 
     public override void Kill()
     {
-        if (_SplitBulletPrefab == null)
+        // Awake makes the config copy only when both the prefab and the config are set.
+        if (m_BulletConfInstance == null)
         {
             base.Kill();
             return;

@@ -96,7 +96,8 @@ public abstract class ManualSpell : Actor, IMagicItem, IActorItem
 	private IEnumerator PerformFlyIn()
 	{
 		float currentFlyInTime = 0f;
-		Ball.Play();
+		if (Ball != null)
+			Ball.Play();
 		Vector3 startPosition = transform.position;
 		while(currentFlyInTime < FlyInTime) 
 		{
@@ -104,7 +105,8 @@ public abstract class ManualSpell : Actor, IMagicItem, IActorItem
 			currentFlyInTime += Time.deltaTime;
 			yield return null;
 		}
-		Ball.Stop();
+		if (Ball != null)
+			Ball.Stop();
 	}
 
     private float m_SpellPower;

@@ -39,6 +39,8 @@ public sealed class MovementController : MonoBehaviour, IActorComponent
 
 	void IActorComponent.OnDeinitialize()
 	{
+		if (m_Path != null)
+			Destroy(m_Path.gameObject);
 		m_Path = null;
 		m_PathHolder = null;
 	}

@@ -259,6 +259,8 @@ public sealed class Player : Agent {
         {
             StopCoroutine(m_ElixirEffectCoroutine);
             m_ElixirEffectCoroutine = null;
+            m_MainSkin.SetFloat("_Rim", 0f);
+            m_MainSkin.SetColor("_Color", Color.white);
         }
 
         if (m_ManualSpells[0] != null) m_ManualSpells[0].Spell.DisableItem();
