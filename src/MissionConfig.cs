@@ -88,6 +88,9 @@ public class MissionConfig : ScriptableObject
         List<Drop> possibleDrops = new List<Drop>();
 
         WaveConfig wave = Wave;
+        // A mission that leaves its waves to the flight scene's WaveController lists no drops.
+        if (wave == null)
+            return possibleDrops;
         AddDrops(possibleDrops, wave.DefaultWaveLoot);
         foreach (WaveConfig.WaveData wd in wave._Waves)
         {

@@ -227,6 +227,9 @@ public class StoryTests
         Assert.Equal(sunstones - 3, Game.User.SunStones);
         Assert.Equal("MainMenu Scene", Application.loadedLevelName);
         start.OnBackButtonReleased();
+        Game.CurrentMission.Wave = null; // a mission that leaves its waves to the flight scene opens too, with no drops
+        Click(map, "Missions/" + Game.CurrentMission.name, map.OnMissionClicked);
+        start.OnBackButtonReleased();
 
         // A closed Book mission is replayed for light: refused when short, paid otherwise.
         Click(map, "Missions/BS_Story01_Tut", map.OnMissionClicked);
