@@ -124,7 +124,7 @@ public sealed class FlyByController : MonoBehaviour, IMagicItem
             return;
         }
 
-        int inactiveCount = 0, spawnedCount = 0;
+        int inactiveCount = 0;
         for (int i = m_AgentsInfo.Count - 1; i >= 0; --i)
         {
             var ai = m_AgentsInfo[i];
@@ -137,7 +137,6 @@ public sealed class FlyByController : MonoBehaviour, IMagicItem
             ai.Agent.Transform.RotateAround(Markers.FlybyPivotPoint, Vector3.back, AnglePerSecond * Time.deltaTime);
             if (ai.AllreadyFired)
             {
-                ++spawnedCount;
                 continue;
             }
             // A small random offset of -0.2 to 0.2 staggers when each agent fires relative to the
