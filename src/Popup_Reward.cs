@@ -223,7 +223,7 @@ public class Popup_Reward : View
 			return;
 		}
 
-		if (m_PrimaryObjMet && !isPrimaryObjFinsihedBefore)
+		if (!isPrimaryObjFinsihedBefore)
 		{
 			AddObjectiveReward(Game.CurrentMission.PrimaryObjective);
 		}
