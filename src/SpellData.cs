@@ -40,13 +40,13 @@ public class SpellData : ScriptableObject
             get { return m_PartsFound; }
             set
             {
-                int pf = m_PartsFound;
+                int previousPartsFound = m_PartsFound;
                 // Capped at PartsRequired, so setting 12 with 10 required stores 10 and unlocks
                 // the spell.
                 m_PartsFound = Mathf.Min(PartsRequired, value);
                 // The selection is refilled only on the call that first completes the parts, and
                 // only if the spell is not already selected, and not while the saved choice loads.
-                if (pf != m_PartsFound && m_PartsFound == PartsRequired && !IsSelectedForFlight && !Game.Spells.m_Loading)
+                if (previousPartsFound != m_PartsFound && m_PartsFound == PartsRequired && !IsSelectedForFlight && !Game.Spells.m_Loading)
                 {
                     Game.Spells.UpdateSelectedSpells();
                 }
@@ -393,7 +393,7 @@ public class SpellData : ScriptableObject
                 if (string.IsNullOrEmpty(spells[i].SaveID))
                     continue;
                 int partsFound, rank;
-                bool s = false;
+                bool selected = false;
                 // An entry needs both PartsFound and Rank; Selected is optional and means
                 // unselected when missing.
                 try
@@ -407,11 +407,11 @@ public class SpellData : ScriptableObject
                 }
                 if (tribeJson[spells[i].SaveID].Keys.Contains("Selected"))
                 {
-                    s = (bool)tribeJson[spells[i].SaveID]["Selected"];
+                    selected = (bool)tribeJson[spells[i].SaveID]["Selected"];
                 }
                 spells[i].PartsFound = partsFound;
                 spells[i].Rank = rank;
-                spells[i].IsSelectedForFlight = s;
+                spells[i].IsSelectedForFlight = selected;
             }
         }
         m_Loading = false;
