@@ -83,18 +83,18 @@ public class Screen_Herbalist : GUIScreen
 		// Queued tasks in slots 1 and 2 get no live countdown here.
 		if (Game.Herbalist[0] != null)
 		{
-			TimeSpan taskLength = Game.Herbalist[0].CompleteTime - DateTime.UtcNow;
+			TimeSpan timeLeft = Game.Herbalist[0].CompleteTime - DateTime.UtcNow;
 			if (m_WorkTime1.gameObject.activeSelf)
 			{
-				m_WorkTime1.text = taskLength.ToString(false);
+				m_WorkTime1.text = timeLeft.ToString(false);
 			}
 			else if (m_WorkTime2.gameObject.activeSelf)
 			{
-				m_WorkTime2.text = taskLength.ToString(false);
+				m_WorkTime2.text = timeLeft.ToString(false);
 			}
 			else if (m_WorkTime3.gameObject.activeSelf)
 			{
-				m_WorkTime3.text = taskLength.ToString(false);
+				m_WorkTime3.text = timeLeft.ToString(false);
 			}
 		}
 	}
@@ -218,29 +218,29 @@ public class Screen_Herbalist : GUIScreen
 	{
 
 		// A missing entry at this index means an empty shelf place.
-		ShelfItem si = (m_ShelfItems.Count > index ? m_ShelfItems[index] : null);
-		if (si != null)
+		ShelfItem shelfItem = (m_ShelfItems.Count > index ? m_ShelfItems[index] : null);
+		if (shelfItem != null)
 		{
-			if (si.Elixir != null)
+			if (shelfItem.Elixir != null)
 			{
 				guiItem.SetActiveSafe(true);
-				guiItem.Item = si.Elixir;
+				guiItem.Item = shelfItem.Elixir;
 				timeLabel.SetActiveSafe(false);
 				Color color = guiItem.ImageColor;
 				color.a = 1f;
 				guiItem.ImageColor = color;
 				upgradeArrow.SetActiveSafe(false);
 			}
-			else if (si.Task != null)
+			else if (shelfItem.Task != null)
 			{
-				Item item = Game.Items.Find(si.Task.Item);
+				Item item = Game.Items.Find(shelfItem.Task.Item);
 				guiItem.SetActiveSafe(true);
 				guiItem.Item = item;
 				// Only the running task shows its timer at full opacity; queued tasks are drawn at
 				// half alpha.
-				timeLabel.SetActiveSafe(si.Task == Game.Herbalist[0]);
-				upgradeArrow.SetActiveSafe(si.Task.WorkType == Worker.Work.Upgrade);
-				if (si.Task == Game.Herbalist[0])
+				timeLabel.SetActiveSafe(shelfItem.Task == Game.Herbalist[0]);
+				upgradeArrow.SetActiveSafe(shelfItem.Task.WorkType == Worker.Work.Upgrade);
+				if (shelfItem.Task == Game.Herbalist[0])
 				{
 					Color color = guiItem.ImageColor;
 					color.a = 1f;
@@ -529,13 +529,13 @@ public class Screen_Herbalist : GUIScreen
 		m_CancelButton.SetActiveSafe(false);
 		m_CookButton.SetActiveSafe(true);
 
-		bool avaliableLight = Game.User.Light >= item.Upgrade.Price.Light && Game.User.SunStones >= item.Upgrade.Price.SunStone;
+		bool canAfford = Game.User.Light >= item.Upgrade.Price.Light && Game.User.SunStones >= item.Upgrade.Price.SunStone;
 
-		m_UpgradeButton.isEnabled = Game.Herbalist.HasFreeSlot() && avaliableLight;
+		m_UpgradeButton.isEnabled = Game.Herbalist.HasFreeSlot() && canAfford;
 
-		avaliableLight = Game.User.Light >= item.Craft.Price.Light && Game.User.SunStones >= item.Craft.Price.SunStone;
+		canAfford = Game.User.Light >= item.Craft.Price.Light && Game.User.SunStones >= item.Craft.Price.SunStone;
 
-		m_CookButton.isEnabled = Game.Herbalist.HasFreeSlot() && avaliableLight;
+		m_CookButton.isEnabled = Game.Herbalist.HasFreeSlot() && canAfford;
 
 
 		// Reset scroll to the top.
