@@ -111,9 +111,7 @@ public class Items
             return null;
         }
 
-        Item item = null;
-
-        item = Find(itemUniqueIdentifier, Item.Category.Amulet);
+        Item item = Find(itemUniqueIdentifier, Item.Category.Amulet);
         if (item == null) item = Find(itemUniqueIdentifier, Item.Category.Cape);
         if (item == null) item = Find(itemUniqueIdentifier, Item.Category.Lantern);
         if (item == null) item = Find(itemUniqueIdentifier, Item.Category.Ring);

@@ -460,8 +460,6 @@ public class Screen_Herbalist : GUIScreen
 	/// </summary>
 	private void UpdateDetails()
 	{
-		bool defaultBool = true;
-
 		if (m_SelectedElixir == null)
 		{
 			// By default select first elixir if none is selected.
@@ -518,7 +516,7 @@ public class Screen_Herbalist : GUIScreen
 			m_SelectedElixirUpgradeTime.SetActiveSafe(true);
 			m_SelectedElixirIcon.sprite2D = item.NextRank.ItemSprite;
 			// Hidden when no slot is free or this elixir already has an upgrade queued.
-			m_UpgradeButton.SetActiveSafe( CanUpgrade(item) == defaultBool );
+			m_UpgradeButton.SetActiveSafe( CanUpgrade(item) );
 		}
 		else
 		{
