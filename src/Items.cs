@@ -205,9 +205,9 @@ public class Items
 	public bool IsItemUnlocked(string ItemUniqueIdentifier, int rank)
 	{
 		List<SavedItem> unlockedItems = GetUnlockedItems();
-		foreach (SavedItem u in unlockedItems)
+		foreach (SavedItem savedItem in unlockedItems)
 		{
-			if (u.ID == ItemUniqueIdentifier && u.Rnk >= rank)
+			if (savedItem.ID == ItemUniqueIdentifier && savedItem.Rnk >= rank)
 			{
 				return true;
 			}
@@ -230,14 +230,14 @@ public class Items
 		bool changed = false;
 		bool found = false;
 		// Assumes one entry per identifier, so it stops at the first match.
-		foreach (SavedItem u in unlockedItems)
+		foreach (SavedItem savedItem in unlockedItems)
 		{
-			if (u.ID == ItemUniqueIdentifier)
+			if (savedItem.ID == ItemUniqueIdentifier)
 			{
 				found = true;
-				if (u.Rnk < rank)
+				if (savedItem.Rnk < rank)
 				{
-					u.Rnk = rank;
+					savedItem.Rnk = rank;
 					changed = true;
 				}
 				break;

@@ -66,7 +66,7 @@ public class Screen_ClanHall : GUIScreen
     // clan is unlocked it is null, and SelectClan then returns early.
     if (m_SelectedClanButton != null)
       m_SelectedClanButton.Selected = false;
-    m_SelectedClanButton = m_ClanButtons.Find(obj => (obj.gameObject.activeSelf == UnlockedState));
+    m_SelectedClanButton = m_ClanButtons.Find(button => (button.gameObject.activeSelf == UnlockedState));
 
     // The call runs before subscribing so the screen is filled once immediately. It also selects
     // the clan through SelectClan.

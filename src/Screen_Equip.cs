@@ -330,11 +330,11 @@ public class Screen_Equip : GUIScreen {
 		m_SelectedItem = null;
 		
 		GUIItem[] items = GetComponentsInChildren<GUIItem>();
-		foreach (GUIItem i in items) {
+		foreach (GUIItem item in items) {
 			// Detaching first makes the grid's Reposition ignore these entries, since Destroy only
 			// takes effect at frame end.
-			i.transform.SetParent(null);
-			GameObject.Destroy(i.gameObject);
+			item.transform.SetParent(null);
+			GameObject.Destroy(item.gameObject);
 		}
 	}
 

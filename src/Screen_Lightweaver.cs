@@ -101,19 +101,19 @@ public class Screen_Lightweaver : GUIScreen {
 
       // Only items with more than one rank can be upgraded, so single-rank items never reach the
       // grid.
-      List<Item> mItems = Game.User.Inventory.GetItems().Where(obj => obj.ItemRanks.Length > 1).OrderByDescending(obj => obj.ItemCategory).ToList();
+      List<Item> items = Game.User.Inventory.GetItems().Where(item => item.ItemRanks.Length > 1).OrderByDescending(item => item.ItemCategory).ToList();
         
       // The loop walks the list backwards, so the last item of the descending category order is
       // added first and becomes the selected item.
-      for(int i = mItems.Count-1; i >= 0; i--){
+      for(int i = items.Count-1; i >= 0; i--){
         GameObject item = NGUITools.AddChild(m_Grid.gameObject, m_ItemPrefab.gameObject);
         item.SetActive(true);
-        item.name = mItems[i].UniqueIdentifier;
+        item.name = items[i].UniqueIdentifier;
         
         GUIItem view = item.GetComponent<GUIItem>();
-        view.Item = mItems[i];
+        view.Item = items[i];
         
-        if(i == mItems.Count-1){
+        if(i == items.Count-1){
           m_ActiveItem = view;
           m_ActiveItem.Selected = true;
         }

@@ -781,9 +781,9 @@ public class User
             m_Items = new List<Item>();
             m_Elixirs = new List<Item>();
 
-            foreach (string item in gameData.DefaultInventory)
+            foreach (string itemID in gameData.DefaultInventory)
             {
-                Item itemToLoad = Game.Items.Find(item);
+                Item itemToLoad = Game.Items.Find(itemID);
                 AddItem(itemToLoad);
             }
         }
