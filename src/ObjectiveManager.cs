@@ -115,13 +115,13 @@ public sealed class ObjectiveManager : MonoBehaviour
     /// Events fire only when the state changes. A change back to InProgess counts as not Succeed
     /// and so raises OnFailed.
     /// </summary>
-    MissionObjective.ObjectiveState UpdateObjective(MissionObjective secondaryObjective, MissionObjective.ObjectiveState previousState, Action OnSuccess, Action OnFailed)
+    MissionObjective.ObjectiveState UpdateObjective(MissionObjective objective, MissionObjective.ObjectiveState previousState, Action OnSuccess, Action OnFailed)
     {
-        secondaryObjective.Update();
-        MissionObjective.ObjectiveState tmpState = secondaryObjective.Evaluate();
-        if (tmpState != previousState)
+        objective.Update();
+        MissionObjective.ObjectiveState currentState = objective.Evaluate();
+        if (currentState != previousState)
         {
-            if (tmpState == MissionObjective.ObjectiveState.Succeed)
+            if (currentState == MissionObjective.ObjectiveState.Succeed)
             {
                 if (OnSuccess != null)
                     OnSuccess();
@@ -132,7 +132,7 @@ public sealed class ObjectiveManager : MonoBehaviour
                     OnFailed();
             }
         }
-        return tmpState;
+        return currentState;
     }
     #endregion
 
