@@ -17,13 +17,13 @@ public class MissionObjective_ProtectSpecific : MissionObjectiveActorsKilled
         }
         // True while fewer than Count of the protected actors have died; for a Count of 3, two
         // losses still count as protected.
-        bool enoughKilled = m_CurrentValue < Count;
-        if (enoughKilled && MissionFinished)
+        bool fewEnoughKilled = m_CurrentValue < Count;
+        if (fewEnoughKilled && MissionFinished)
             return ObjectiveState.Succeed;
 
         // Quitting fails this objective whatever the kill count, unlike KillSpecific where
         // quitting can still succeed.
-        if ((!enoughKilled && MissionFinished) || MissionQuit)
+        if ((!fewEnoughKilled && MissionFinished) || MissionQuit)
             return ObjectiveState.Failed;
 
         return ObjectiveState.InProgess;
