@@ -27,14 +27,14 @@ public class Reward
             {
                 // Rank and count from the saved entry overwrite the values on the found item
                 // before it is added.
-                Item tmp = Game.Items.Find(item.ID);
-                if (tmp != null)
+                Item foundItem = Game.Items.Find(item.ID);
+                if (foundItem != null)
                 {
-                    tmp.Rank = item.Rnk;
-                    tmp.Count = item.Cnt;
+                    foundItem.Rank = item.Rnk;
+                    foundItem.Count = item.Cnt;
                 }
                 // Runs even when Find returned null, so a null item can be passed to AddItem.
-                Game.User.Inventory.AddItem(tmp);
+                Game.User.Inventory.AddItem(foundItem);
             }
         }
 
