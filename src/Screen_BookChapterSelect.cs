@@ -13,7 +13,7 @@ public class Screen_BookChapterSelect : GUIScreen
     private GameObject eventLineTemplate;
     private System.Action _Finished;
     
-    private Dictionary<string, UIButton> _ChapterLines;
+    private Dictionary<string, UIButton> _EventButtons;
     private string _SelectedEventName = string.Empty;
     private Screen_BookSpread m_BookSpreadScreen;
  
@@ -54,53 +54,53 @@ public class Screen_BookChapterSelect : GUIScreen
     {
         // Rows are built only on first enable; later enables only refresh which events are
         // enabled.
-        if (_ChapterLines == null)
+        if (_EventButtons == null)
         {
-            _ChapterLines = new Dictionary<string, UIButton>();
+            _EventButtons = new Dictionary<string, UIButton>();
             float y = 0;
-            foreach (Book.Chapter item in Book.Get().Chapters)
+            foreach (Book.Chapter chapter in Book.Get().Chapters)
             {
-                GameObject row = (GameObject)Instantiate(chapterLineTemplate);
+                GameObject row = Instantiate(chapterLineTemplate);
                 row.transform.parent = chapterLineTemplate.transform.parent;
                 row.transform.localScale = chapterLineTemplate.transform.localScale;
                 row.transform.localPosition = chapterLineTemplate.transform.localPosition + new Vector3 (0, y, 0);
-                row.name = "Chapter - " + item.Name;
+                row.name = "Chapter - " + chapter.Name;
                 row.SetActive(true); 
                 
                 UILabel text = row.GetComponent<UILabel>();
-                text.text = LanguageManager.Instance.GetTextValue(item.Name);
+                text.text = LanguageManager.Instance.GetTextValue(chapter.Name);
                 // Each chapter or event label pushes later rows down by its height.
                 y -= text.height;
 
-                foreach (Book.Event story in item.Events)
+                foreach (Book.Event bookEvent in chapter.Events)
                 {
-                    GameObject nRow = (GameObject)Instantiate(eventLineTemplate);
-                    nRow.transform.parent = eventLineTemplate.transform.parent;
-                    nRow.transform.localScale = eventLineTemplate.transform.localScale;
+                    GameObject eventRow = Instantiate(eventLineTemplate);
+                    eventRow.transform.parent = eventLineTemplate.transform.parent;
+                    eventRow.transform.localScale = eventLineTemplate.transform.localScale;
                     // Event rows sit one chapter label height higher than y, closing the gap made
                     // by subtracting it just before.
-                    nRow.transform.localPosition = eventLineTemplate.transform.localPosition + new Vector3 (0, y + text.height, 0);
-                    nRow.name = story.Name;                    
-                    nRow.SetActive(true);
+                    eventRow.transform.localPosition = eventLineTemplate.transform.localPosition + new Vector3 (0, y + text.height, 0);
+                    eventRow.name = bookEvent.Name;                    
+                    eventRow.SetActive(true);
 
-                    UILabel nText = nRow.GetComponent<UILabel>();
-                    nText.text = LanguageManager.Instance.GetTextValue(story.Name);
-                    UIButton nButton = nRow.GetComponent<UIButton>();
+                    UILabel eventLabel = eventRow.GetComponent<UILabel>();
+                    eventLabel.text = LanguageManager.Instance.GetTextValue(bookEvent.Name);
+                    UIButton eventButton = eventRow.GetComponent<UIButton>();
                     // Every event gets a row, enabled once it is unlocked, as later enables expect.
-                    nButton.isEnabled = story.Unlocked;
+                    eventButton.isEnabled = bookEvent.Unlocked;
                     // Keys are event names, so duplicate names across chapters throw here.
-                    _ChapterLines.Add(story.Name, nButton);
-                    y -= nText.height;
+                    _EventButtons.Add(bookEvent.Name, eventButton);
+                    y -= eventLabel.height;
                 }
             }
         }
         else
         {
-            foreach (Book.Chapter item in Book.Get().Chapters)
+            foreach (Book.Chapter chapter in Book.Get().Chapters)
             {
-                foreach (Book.Event story in item.Events)
+                foreach (Book.Event bookEvent in chapter.Events)
                 {
-                    _ChapterLines[story.Name].isEnabled = story.Unlocked;
+                    _EventButtons[bookEvent.Name].isEnabled = bookEvent.Unlocked;
                 }
             }
         }
