@@ -107,11 +107,11 @@ public class MissionConfig : ScriptableObject
         Actor actor = actorPrefab.GetComponent<Actor>();
         if (actor is Agent)
         {
-            Agent a = actor as Agent;
+            Agent agent = actor as Agent;
 
-            AddDrops(possibleDrops, a.m_InnerData.DropInfo);
+            AddDrops(possibleDrops, agent.m_InnerData.DropInfo);
 
-            foreach (Drop d in a.m_InnerData.GuaranteeDrops)
+            foreach (Drop d in agent.m_InnerData.GuaranteeDrops)
             {
                 AddDropIfRelevant(possibleDrops, d);
             }

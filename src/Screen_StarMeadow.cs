@@ -178,8 +178,8 @@ public class Screen_StarMeadow : GUIScreen
 		m_Worker = worker;
 		m_ScreenToOpen = screenToOpen;
 		
-		bool hasName = LanguageManager.Instance.HasKey(worker.Worker.WorkerData.InfoText);
-		m_InfoButton.gameObject.SetActive(hasName && (Tutorial.CurrentState == Tutorial.State.PlayMission03 || Tutorial.CurrentState == Tutorial.State.Finished));
+		bool hasInfoText = LanguageManager.Instance.HasKey(worker.Worker.WorkerData.InfoText);
+		m_InfoButton.gameObject.SetActive(hasInfoText && (Tutorial.CurrentState == Tutorial.State.PlayMission03 || Tutorial.CurrentState == Tutorial.State.Finished));
 		
 		bool canUpgrade = m_Worker.Worker.CanUpgrade(false);
 		m_UpgradeButton.gameObject.SetActive(canUpgrade && Tutorial.CurrentState != Tutorial.State.VisitLighrweaver && m_Worker.Worker.IsWorking == false);

@@ -160,7 +160,7 @@ public class Tutorial
         UpdateState();
     }
 
-    void OnEquipChanged(Item arg1, Item.Category arg2)
+    void OnEquipChanged(Item item, Item.Category category)
     {
         UpdateState();
     }
