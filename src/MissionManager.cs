@@ -212,8 +212,8 @@ public class MissionManager
 		SavedMission m = GetSavedMission(chapter.ID);
 		if (m == null)
 		{
-			MissionState ms = GetSavedMissionState(chapter.UnlockRequirement);
-			if(ms == MissionState.Closed)
+			MissionState requirementState = GetSavedMissionState(chapter.UnlockRequirement);
+			if(requirementState == MissionState.Closed)
 			{
 				SetSavedMissionState(chapter.ID, MissionState.Available);
 			}
@@ -237,8 +237,8 @@ public class MissionManager
 		SavedMission m = GetSavedMission(chapter.ID + "." + storyEvent.ID);
 		if (m == null)
 		{
-			MissionState ms = GetSavedMissionState(storyEvent.UnlockRequirement);
-			if(ms == MissionState.Closed)
+			MissionState requirementState = GetSavedMissionState(storyEvent.UnlockRequirement);
+			if(requirementState == MissionState.Closed)
 			{
 				SetSavedMissionState(chapter.ID + "." + storyEvent.ID, MissionState.Available);
 			}			
