@@ -110,13 +110,13 @@ public class Popup_MissionStart : View
 	private void FillPossibleDrops ()
 	{
         List<Drop> drops = Game.CurrentMission != null ? Game.CurrentMission.GetDistinctDrops() : new List<Drop>();
-		foreach (Drop d in drops )
+		foreach (Drop drop in drops )
 		{
             GameObject tile = NGUITools.AddChild (m_PossibeDropsGird.gameObject, m_DropSprite.gameObject);
             tile.SetActive (true);
-			tile.name = d.name;
+			tile.name = drop.name;
 			UI2DSprite sprite = tile.GetComponent<UI2DSprite>();
-			sprite.sprite2D = d.GetImage();
+			sprite.sprite2D = drop.GetImage();
 		}
 		m_PossibeDropsGird.Reposition();
 		m_DropSprite.gameObject.SetActive(false);
