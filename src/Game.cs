@@ -1052,17 +1052,17 @@ public class Game : Singleton<Game>
         SecuredStorage.DeleteValue("AllreadyDroped");
 
         int iterator = 0;
-        int tmp = 0;
+        int parsedInt = 0;
 
-        if (Int32.TryParse(loadedData[iterator++], out tmp))
+        if (Int32.TryParse(loadedData[iterator++], out parsedInt))
         {
-            SecuredStorage.SetInt("Save_HasSave", tmp);
+            SecuredStorage.SetInt("Save_HasSave", parsedInt);
         }
 
-        tmp = 0;
-        if (Int32.TryParse(loadedData[iterator++], out tmp))
+        parsedInt = 0;
+        if (Int32.TryParse(loadedData[iterator++], out parsedInt))
         {
-            SecuredStorage.SetInt("Save_EnergyCount", tmp);
+            SecuredStorage.SetInt("Save_EnergyCount", parsedInt);
         }
 
         SecuredStorage.SetString("Save_EquipWeapon", loadedData[iterator++]);
@@ -1082,40 +1082,40 @@ public class Game : Singleton<Game>
         SecuredStorage.SetString("Save_FenreNexRank", loadedData[iterator++]);
         SecuredStorage.SetString("Save_SageRank", loadedData[iterator++]);
 
-        bool tmp2 = false;
-        if (bool.TryParse(loadedData[iterator++], out tmp2))
+        bool parsedBool = false;
+        if (bool.TryParse(loadedData[iterator++], out parsedBool))
         {
-            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Blue.ToString(), tmp2);
+            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Blue.ToString(), parsedBool);
         }
 
-        tmp2 = false;
-        if (bool.TryParse(loadedData[iterator++], out tmp2))
+        parsedBool = false;
+        if (bool.TryParse(loadedData[iterator++], out parsedBool))
         {
-            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Cyan.ToString(), tmp2);
+            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Cyan.ToString(), parsedBool);
         }
 
-        tmp2 = false;
-        if (bool.TryParse(loadedData[iterator++], out tmp2))
+        parsedBool = false;
+        if (bool.TryParse(loadedData[iterator++], out parsedBool))
         {
-            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Green.ToString(), tmp2);
+            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Green.ToString(), parsedBool);
         }
 
-        tmp2 = false;
-        if (bool.TryParse(loadedData[iterator++], out tmp2))
+        parsedBool = false;
+        if (bool.TryParse(loadedData[iterator++], out parsedBool))
         {
-            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Purple.ToString(), tmp2);
+            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Purple.ToString(), parsedBool);
         }
 
-        tmp2 = false;
-        if (bool.TryParse(loadedData[iterator++], out tmp2))
+        parsedBool = false;
+        if (bool.TryParse(loadedData[iterator++], out parsedBool))
         {
-            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Red.ToString(), tmp2);
+            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Red.ToString(), parsedBool);
         }
 
-        tmp2 = false;
-        if (bool.TryParse(loadedData[iterator++], out tmp2))
+        parsedBool = false;
+        if (bool.TryParse(loadedData[iterator++], out parsedBool))
         {
-            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Yellow.ToString(), tmp2);
+            SecuredStorage.SetBool("Save_ClanUnlocked_" + E_FireFlyClan.Yellow.ToString(), parsedBool);
         }
 
         SecuredStorage.SetString("Save_UnlockedItems", loadedData[iterator++]);
@@ -1129,17 +1129,17 @@ public class Game : Singleton<Game>
         SecuredStorage.SetString("Save_ElixirDrop", loadedData[iterator++]);
         SecuredStorage.SetString("AllreadyDroped", loadedData[iterator++]);
 
-        tmp = 0;
-        Int32.TryParse(loadedData[iterator++], out tmp);
-        User.SetLight(tmp);
+        parsedInt = 0;
+        Int32.TryParse(loadedData[iterator++], out parsedInt);
+        User.SetLight(parsedInt);
 
-        tmp = 0;
-        Int32.TryParse(loadedData[iterator++], out tmp);
-        User.SetSunStones(tmp);
+        parsedInt = 0;
+        Int32.TryParse(loadedData[iterator++], out parsedInt);
+        User.SetSunStones(parsedInt);
 
-        tmp2 = false;
-        Boolean.TryParse(loadedData[iterator++], out tmp2);
-        if(tmp2)
+        parsedBool = false;
+        Boolean.TryParse(loadedData[iterator++], out parsedBool);
+        if(parsedBool)
         {
             if (StoreInventory.GetItemBalance("double_light") == 0)
             {
@@ -1147,9 +1147,9 @@ public class Game : Singleton<Game>
             }
         }
 
-        tmp2 = false;
-        Boolean.TryParse(loadedData[iterator++], out tmp2);
-        if(tmp2)
+        parsedBool = false;
+        Boolean.TryParse(loadedData[iterator++], out parsedBool);
+        if(parsedBool)
         {
             if (StoreInventory.GetItemBalance("unlimited_energy") == 0)
             {
@@ -1200,12 +1200,12 @@ public class Game : Singleton<Game>
         string crystalVaultRank = SecuredStorage.GetString("Save_CrystalVaultRank", string.Empty);
         string fenreNexRank = SecuredStorage.GetString("Save_FenreNexRank", string.Empty);
         string sageRank = SecuredStorage.GetString("Save_SageRank", string.Empty);
-        bool tmpBlue = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Blue.ToString(), false);
-        bool tmpCyan = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Cyan.ToString(), false);
-        bool tmpGreen = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Green.ToString(), false);
-        bool tmpPurple = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Purple.ToString(), false);
-        bool tmpRed = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Red.ToString(), false);
-        bool tmpYellow = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Yellow.ToString(), false);
+        bool blueUnlocked = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Blue.ToString(), false);
+        bool cyanUnlocked = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Cyan.ToString(), false);
+        bool greenUnlocked = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Green.ToString(), false);
+        bool purpleUnlocked = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Purple.ToString(), false);
+        bool redUnlocked = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Red.ToString(), false);
+        bool yellowUnlocked = SecuredStorage.GetBool("Save_ClanUnlocked_" + E_FireFlyClan.Yellow.ToString(), false);
         string unlocked = SecuredStorage.GetString("Save_UnlockedItems", string.Empty);
         string missionProgress = SecuredStorage.GetString("Save_MissionProgress", string.Empty);
         string messages = SecuredStorage.GetString("Save_Messages", string.Empty);
@@ -1259,17 +1259,17 @@ public class Game : Singleton<Game>
         builder.Append(CLOUD_SEPARATOR);
         builder.Append(sageRank);
         builder.Append(CLOUD_SEPARATOR);
-        builder.Append(tmpBlue);
+        builder.Append(blueUnlocked);
         builder.Append(CLOUD_SEPARATOR);
-        builder.Append(tmpCyan);
+        builder.Append(cyanUnlocked);
         builder.Append(CLOUD_SEPARATOR);
-        builder.Append(tmpGreen);
+        builder.Append(greenUnlocked);
         builder.Append(CLOUD_SEPARATOR);
-        builder.Append(tmpPurple);
+        builder.Append(purpleUnlocked);
         builder.Append(CLOUD_SEPARATOR);
-        builder.Append(tmpRed);
+        builder.Append(redUnlocked);
         builder.Append(CLOUD_SEPARATOR);
-        builder.Append(tmpYellow);
+        builder.Append(yellowUnlocked);
         builder.Append(CLOUD_SEPARATOR);
         builder.Append(unlocked);
         builder.Append(CLOUD_SEPARATOR);
