@@ -115,8 +115,8 @@ public sealed class MouseGamepadController : MonoBehaviour
         bool abutton = Input.GetAxis("Abutton") > 0;
         bool bbutton = Input.GetAxis("Bbutton") > 0;
 
-        float xbuttons = Input.GetAxis("DpadX");
-        float ybuttons = Input.GetAxis("DpadY");
+        float dpadX = Input.GetAxis("DpadX");
+        float dpadY = Input.GetAxis("DpadY");
 
         // The deadzone is scaled by frame time as well, so it is compared against the already
         // scaled axis values.
@@ -144,14 +144,14 @@ public sealed class MouseGamepadController : MonoBehaviour
 
         // The d-pad uses a fixed 0.15 threshold instead of Deadzobe, because its values are not
         // scaled by frame time.
-        if (Mathf.Abs(xbuttons) < 0.15)
+        if (Mathf.Abs(dpadX) < 0.15)
         {
-            xbuttons = 0;
+            dpadX = 0;
         }
 
-        if (Mathf.Abs(ybuttons) < 0.15)
+        if (Mathf.Abs(dpadY) < 0.15)
         {
-            ybuttons = 0;
+            dpadY = 0;
         }
 
         if (horizontal != 0 || vertical != 0)
@@ -198,7 +198,7 @@ public sealed class MouseGamepadController : MonoBehaviour
 
         // Any d-pad input falls back to key navigation, taking the first UIKeyNavigation found in
         // the scene when the current one is missing or inactive.
-        if (Mathf.Abs(xbuttons) > 0.15f || Mathf.Abs(ybuttons) > 0.15f)
+        if (Mathf.Abs(dpadX) > 0.15f || Mathf.Abs(dpadY) > 0.15f)
         {
             if (m_KeyNavigation == null || !m_KeyNavigation.gameObject.activeInHierarchy)
             {
@@ -265,19 +265,19 @@ public sealed class MouseGamepadController : MonoBehaviour
             var dpadKeyCode = KeyCode.None;
             // Each direction fires only when the previous frame's d-pad value was exactly zero, so
             // a held d-pad moves the selection one step. Horizontal takes priority over vertical.
-            if (xbuttons > 0.15 && m_LastDpadX == 0f)
+            if (dpadX > 0.15 && m_LastDpadX == 0f)
             {
                 dpadKeyCode = KeyCode.RightArrow;
             }
-            else if (xbuttons < -0.15 && m_LastDpadX == 0f)
+            else if (dpadX < -0.15 && m_LastDpadX == 0f)
             {
                 dpadKeyCode = KeyCode.LeftArrow;
             }
-            else if (ybuttons > 0.15 && m_LastDpadY == 0f)
+            else if (dpadY > 0.15 && m_LastDpadY == 0f)
             {
                 dpadKeyCode = KeyCode.UpArrow;
             }
-            else if (ybuttons < -0.15 && m_LastDpadY == 0f)
+            else if (dpadY < -0.15 && m_LastDpadY == 0f)
             {
                 dpadKeyCode = KeyCode.DownArrow;
             }
@@ -289,8 +289,8 @@ public sealed class MouseGamepadController : MonoBehaviour
             }
         }
 
-        m_LastDpadX = xbuttons;
-        m_LastDpadY = ybuttons;
+        m_LastDpadX = dpadX;
+        m_LastDpadY = dpadY;
     }
 
     #endregion
