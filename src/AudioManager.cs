@@ -114,7 +114,7 @@ public sealed class AudioManager : Singleton<AudioManager>
 
         // A request for the theme already playing returns early above, so the track is not
         // restarted. If no song matches, the current music keeps playing.
-        List<Music.ThemeSong> songs = m_MusicConfig.Songs.Where(obj => obj.Theme == theme).ToList();
+        List<Music.ThemeSong> songs = m_MusicConfig.Songs.Where(song => song.Theme == theme).ToList();
         if (songs == null)
             return;
 

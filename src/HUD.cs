@@ -280,9 +280,9 @@ public class HUD : MonoBehaviour
 
     public void OnPaseButtonClicked()
     {
-        Popup_Confirm.Show( LanguageManager.Instance.GetTextValue( "Menu.ExitGame" ), (obj) =>
+        Popup_Confirm.Show( LanguageManager.Instance.GetTextValue( "Menu.ExitGame" ), (confirmed) =>
         {
-            if( obj )
+            if( confirmed )
             {
                 Application.Quit();
             }

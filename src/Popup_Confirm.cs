@@ -104,8 +104,8 @@ public class Popup_Confirm : View
 		if (GUIScreen.ActiveScreenName != "Screen_StarMeadow")
 			return;
 
-		Show (LanguageManager.Instance.GetTextValue ("Menu.ExitGame"), obj => {
-			if (obj)
+		Show (LanguageManager.Instance.GetTextValue ("Menu.ExitGame"), confirmed => {
+			if (confirmed)
 				Application.Quit ();
 		});
 	}

@@ -29,8 +29,8 @@ public class Popup_LanguageSelect : MonoBehaviour {
     public void OnToggleChanged()
     {
         // Confirm is shown only while one language toggle is on.
-        bool check = m_EnglishLanguageToggle.value || m_CzechLanguageToggle.value;
-        m_ConfirmButton.SetActiveSafe (check);
+        bool languageSelected = m_EnglishLanguageToggle.value || m_CzechLanguageToggle.value;
+        m_ConfirmButton.SetActiveSafe (languageSelected);
     }
     
 	public void OnLanguageConfirmed()

@@ -56,7 +56,7 @@ public sealed class ServiceAchievements
 		{
 			return false;
 		}
-		GPAchievement achievement = SA_Singleton<GooglePlayManager>.Instance.Achievements.Find(obj => obj.id == id);
+		GPAchievement achievement = SA_Singleton<GooglePlayManager>.Instance.Achievements.Find(entry => entry.id == id);
 		if (achievement == null)
 		{
 			return false;
