@@ -188,25 +188,25 @@ public class Achievements
 		
 		public override bool ShouldBeUnlocked(string currentMission)
 		{
-			bool flag =
+			bool isPairMission =
 				string.Equals(currentMission,"BS_Story18") ||
 				string.Equals(currentMission,"BS_Story23");
 			
 			// Only a report of one of the two missions triggers the check, and both saved states
 			// must be Closed or Finished, so either completion order can unlock it.
-			if (flag == false)
+			if (isPairMission == false)
 				return false;
 			
-			MissionManager.SavedMission m1 = Game.Missions.GetSavedMission("BS_Story18");
-			MissionManager.SavedMission m2 = Game.Missions.GetSavedMission("BS_Story23");
+			MissionManager.SavedMission firstMission = Game.Missions.GetSavedMission("BS_Story18");
+			MissionManager.SavedMission secondMission = Game.Missions.GetSavedMission("BS_Story23");
 			
 			// A mission with no saved record counts as not done.
-			if ((m1 == null) || (m2 == null))
+			if ((firstMission == null) || (secondMission == null))
 				return false;
 			
 			return
-				(m1.St == MissionManager.MissionState.Closed || m1.St == MissionManager.MissionState.Finished) &&
-				(m2.St == MissionManager.MissionState.Closed || m2.St == MissionManager.MissionState.Finished);
+				(firstMission.St == MissionManager.MissionState.Closed || firstMission.St == MissionManager.MissionState.Finished) &&
+				(secondMission.St == MissionManager.MissionState.Closed || secondMission.St == MissionManager.MissionState.Finished);
 		}
 		
 		public override string Id
@@ -226,22 +226,22 @@ public class Achievements
 		
 		public override bool ShouldBeUnlocked(string currentMission)
 		{
-			bool flag =
+			bool isPairMission =
 				string.Equals(currentMission,"IM_Story21") ||
 				string.Equals(currentMission,"IM_Story26");
 			
-			if (flag == false)
+			if (isPairMission == false)
 				return false;
 			
-			MissionManager.SavedMission m1 = Game.Missions.GetSavedMission("IM_Story21");
-			MissionManager.SavedMission m2 = Game.Missions.GetSavedMission("IM_Story26");
+			MissionManager.SavedMission firstMission = Game.Missions.GetSavedMission("IM_Story21");
+			MissionManager.SavedMission secondMission = Game.Missions.GetSavedMission("IM_Story26");
 			
-			if ((m1 == null) || (m2 == null))
+			if ((firstMission == null) || (secondMission == null))
 				return false;
 			
 			return
-				(m1.St == MissionManager.MissionState.Closed || m1.St == MissionManager.MissionState.Finished) &&
-				(m2.St == MissionManager.MissionState.Closed || m2.St == MissionManager.MissionState.Finished);
+				(firstMission.St == MissionManager.MissionState.Closed || firstMission.St == MissionManager.MissionState.Finished) &&
+				(secondMission.St == MissionManager.MissionState.Closed || secondMission.St == MissionManager.MissionState.Finished);
 		}
 		
 		public override string Id
