@@ -773,7 +773,7 @@ public class Game : Singleton<Game>
                 break;
         }
 
-        float graphicsSetting = SecuredStorage.GetFloat("Settings_Graphics", 0.5f);
+        float graphicsSetting = SecuredStorage.GetFloat("Settings_Graphics", Constants.Settings.DEFAULT_LEVEL);
         Screen_Settings.ApplyGraphicsSettings(graphicsSetting);
     }
 

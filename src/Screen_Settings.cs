@@ -34,7 +34,7 @@ public class Screen_Settings : GUIScreen
 		m_EffectsVolumeSlider.value = SecuredStorage.GetFloat("Settings_EffectsVolume", AudioManager.DEFAULT_EFFECTS_VOLUME);
 		m_MusicVolumeSlider.value = SecuredStorage.GetFloat("Settings_MusicVolume", AudioManager.DEFAULT_MUSIC_VOLUME);
 		// 0.5 selects the middle quality tier by default.
-		m_GraphicsSlider.value = SecuredStorage.GetFloat("Settings_Graphics", 0.5f);
+		m_GraphicsSlider.value = SecuredStorage.GetFloat("Settings_Graphics", Constants.Settings.DEFAULT_LEVEL);
 		m_SelectedLanguage = (Constants.Language)System.Enum.Parse(typeof(Constants.Language),
 			SecuredStorage.GetString("Settings_Language", Constants.Language.English.ToString()));
 		m_LanguageSelection.SetActiveSafe(false);
