@@ -270,7 +270,7 @@ public class HUD : MonoBehaviour
     {
         m_EnergyLabel.text  = Game.User.NoEnergy ? String.Empty : ( newEnergyCount + "/" + Game.User.MaxEnergy );
         // MaxEnergy of zero makes this divide by zero and yields a non-finite fill.
-        m_EnergyLabelBar.fillAmount = (float)newEnergyCount / (float)Game.User.MaxEnergy;
+        m_EnergyLabelBar.fillAmount = (float)newEnergyCount / Game.User.MaxEnergy;
     }
 
     public void OnSunstoneButtonClicked()
