@@ -11,7 +11,7 @@ public static class NGUITools
 	/// </summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject child = (GameObject)Object.Instantiate(prefab);
+		GameObject child = Object.Instantiate(prefab);
 		child.transform.SetParent(parent.transform);
 		child.transform.localPosition = Vector3.zero;
 		child.transform.localRotation = Quaternion.identity;
