@@ -204,24 +204,24 @@ namespace UnityEngine
             try { more = co.m_Routine.MoveNext(); }
             catch (Exception e) { Debug.LogException(e); more = false; }
             if (!more || co.m_Finished) { Finish(co); return; }
-            object y = co.m_Routine.Current;
+            object yielded = co.m_Routine.Current;
             co.m_WaitFrame = Time.frameCount;
-            co.m_Until = y is WaitForSeconds w ? Time.time + w.m_Seconds : 0f;
-            co.m_Current = y;
+            co.m_Until = yielded is WaitForSeconds w ? Time.time + w.m_Seconds : 0f;
+            co.m_Current = yielded;
         }
 
         private static void Finish(Coroutine co) { co.m_Finished = true; s_Coroutines.Remove(co); }
 
         private static bool Ready(Coroutine co, bool endOfFrame)
         {
-            object y = co.m_Current;
-            if (y is WaitForEndOfFrame) return endOfFrame;
+            object yielded = co.m_Current;
+            if (yielded is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame) return false;
             if (co.m_WaitFrame == Time.frameCount) return false;
-            if (y is WaitForSeconds) return Time.time >= co.m_Until;
-            if (y is Coroutine inner) return inner.m_Finished;
-            if (y is AsyncOperation op) return op.isDone;
-            if (y is WWW www) return www.isDone;
+            if (yielded is WaitForSeconds) return Time.time >= co.m_Until;
+            if (yielded is Coroutine inner) return inner.m_Finished;
+            if (yielded is AsyncOperation op) return op.isDone;
+            if (yielded is WWW www) return www.isDone;
             return true;
         }
 
