@@ -729,8 +729,7 @@ public class Game : Singleton<Game>
         {
             bool waitForPopupClosed = true;
             bool dialogResult = false;
-            string dialogText = LanguageManager.Instance.GetTextValue("Info.LoadFromCloud");
-            Popup_Confirm.Show(dialogText, result => { dialogResult = result; waitForPopupClosed = false; });
+            Popup_Confirm.Show(LanguageManager.Instance.GetTextValue("Info.LoadFromCloud"), result => { dialogResult = result; waitForPopupClosed = false; });
 
             while (waitForPopupClosed)
             {
@@ -773,8 +772,7 @@ public class Game : Singleton<Game>
                 break;
         }
 
-        float graphicsSetting = SecuredStorage.GetFloat("Settings_Graphics", Constants.Settings.DEFAULT_LEVEL);
-        Screen_Settings.ApplyGraphicsSettings(graphicsSetting);
+        Screen_Settings.ApplyGraphicsSettings(SecuredStorage.GetFloat("Settings_Graphics", Constants.Settings.DEFAULT_LEVEL));
     }
 
     /// <summary>

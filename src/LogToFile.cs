@@ -94,9 +94,7 @@ public static class LogToFile
         stringBuilder.Append("---");
         stringBuilder.Append(objectToInspect.ToString());
         stringBuilder.Append("---");
-        FieldInfo[] fields = objectToInspect.GetType().GetFields();
-
-        foreach (FieldInfo field in fields)
+        foreach (FieldInfo field in objectToInspect.GetType().GetFields())
         {
             AddField(stringBuilder, field.Name, (field.GetValue(objectToInspect) ?? string.Empty).ToString());
         }
