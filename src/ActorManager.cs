@@ -449,7 +449,7 @@ public sealed class ActorManager : MonoBehaviour
 
     void ApplyRobeVisuals()
     {
-        var robe = m_Player.Transform.Find("Root/neck") as Transform;
+        var robe = m_Player.Transform.Find("Root/neck");
         var robeRenderer = robe.GetComponent<Renderer>();
 
         var texture = Game.User.Equip.Robe != null && Game.User.Equip.Robe.FlightTexture != null ? 

@@ -145,7 +145,7 @@ public abstract class Agent : Actor
 
         if (m_WeaponSettings.WeaponPrefab != null)
         {
-            GameObject weapon = Instantiate(m_WeaponSettings.WeaponPrefab, m_Transform.position, Quaternion.identity) as GameObject;
+            GameObject weapon = Instantiate(m_WeaponSettings.WeaponPrefab, m_Transform.position, Quaternion.identity);
             weapon.transform.parent = m_Transform;
             m_Weapon = weapon.GetComponent<WeaponBase>();
             m_Weapon.Owner = this;

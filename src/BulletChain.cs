@@ -39,7 +39,7 @@ public sealed class BulletChain : Bullet3D
             m_Effects = new ParticleSystem[m_DamagedEnemies];
             for (int i = 0; i < m_DamagedEnemies; i++)
             {
-                var effect = (ParticleSystem)Instantiate(m_Explosion);
+                var effect = Instantiate(m_Explosion);
                 effect.transform.parent = m_Transform;
                 effect.gameObject.SetActive(false);
                 m_Effects[i] = effect;

@@ -121,7 +121,7 @@ public sealed class BulletConfig : ScriptableObject
 
             for (; cacheSize > 0; cacheSize--)
             {
-                GameObject pref   = (GameObject)GameObject.Instantiate(bulletPrefab);
+                GameObject pref   = GameObject.Instantiate(bulletPrefab);
                 Bullet bltScript  = pref.GetComponent<Bullet>();
 
                 if (bltScript == null)

@@ -194,7 +194,7 @@ public sealed class LootController : MonoBehaviour
 				m_LootCache.Add(prefabName, new Stack<Actor>(8));
 			// This adds one instance per listed drop on every call, so repeated calls grow the
 			// stack.
-			var instance = (Actor)GameObject.Instantiate(data[i]);
+			var instance = GameObject.Instantiate(data[i]);
 			instance.Transform.parent = m_LootHolder;
 			m_LootCache[prefabName].Push(instance);
 		}

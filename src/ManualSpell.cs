@@ -52,7 +52,7 @@ public abstract class ManualSpell : Actor, IMagicItem, IActorItem
 	protected override void Awake()
 	{
 		base.Awake();
-		_spell = (GameObject)GameObject.Instantiate(SpellPrefab);
+		_spell = GameObject.Instantiate(SpellPrefab);
 		_spell.transform.position = Position;
 		_renderer = _spell.GetComponent<SpriteRenderer>();
 

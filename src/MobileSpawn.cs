@@ -59,7 +59,7 @@ public class MobileSpawn : MonoBehaviour, IMagicItem
         m_SpawnCache = new Stack<Agent>(INIT_SPAWN_CACHE_SIZE);
         for (int i = 0; i < INIT_SPAWN_CACHE_SIZE; ++i)
         {
-        GameObject agentGo = (GameObject)GameObject.Instantiate(
+        GameObject agentGo = GameObject.Instantiate(
             m_Agent.gameObject,
             m_SpawPoints[m_CurrentSpawnPointIndex].position,
             Quaternion.identity);

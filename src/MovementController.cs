@@ -33,7 +33,7 @@ public sealed class MovementController : MonoBehaviour, IActorComponent
 		{ m_PathHolder = new GameObject(PATH_HOLDER_NAME).transform; }
 
 		if (_PathPrefab != null)
-			PathPrefab = ((GameObject)Instantiate(_PathPrefab)).transform;
+			PathPrefab = Instantiate(_PathPrefab).transform;
 		m_IsInactive = true;
 	}
 

@@ -695,13 +695,13 @@ public sealed class Player : Agent {
 
             // The spell instance is a child of the player and shares its clan; weapons also get
             // the player as owner.
-            Actor spellPrefab = (Instantiate( spell.GetCurrentSpellGO(), m_Transform.position, Quaternion.identity ) as GameObject).GetComponent<Actor>();
+            Actor spellPrefab = Instantiate( spell.GetCurrentSpellGO(), m_Transform.position, Quaternion.identity ).GetComponent<Actor>();
             spellPrefab.Transform.parent = m_Transform;
             spellPrefab.Clan = this.Clan;            
             if (spellPrefab is WeaponBase) {
                 (spellPrefab as WeaponBase).Owner = this;
             }
-            m_ManualSpells[startIndex + activeSpellIndx] = new ManualSpell((spellPrefab as IActorItem), (int)clan, (float)spell.GetCurrentSpell().ManaCost, (float)spell.GetCurrentSpell().Cooldown, spell);
+            m_ManualSpells[startIndex + activeSpellIndx] = new ManualSpell((spellPrefab as IActorItem), (int)clan, spell.GetCurrentSpell().ManaCost, spell.GetCurrentSpell().Cooldown, spell);
             activeSpellIndx += 1;
             // At most two selected spells per clan, matching the two slots reserved in Awake.
             if (activeSpellIndx==2)

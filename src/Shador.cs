@@ -54,7 +54,7 @@ public sealed class Shador : NPC {
 			tentacle.Agent.OnKilled += TentacleKilled;
 		}
 
-		m_EyesWeapon = Instantiate( EyesWeapon ) as Weapon;
+		m_EyesWeapon = Instantiate( EyesWeapon );
 		m_EyesWeapon.Owner = this;
 
 		// Falls back to searching child skinned meshes by name when the assigned renderer is not
@@ -238,11 +238,11 @@ public sealed class Shador : NPC {
 				yield break;
 			
 			int randomAgentIndex = Random.Range( 0, spawnData.Actors.Count );
-			Actor actor = Instantiate( spawnData.Actors[ randomAgentIndex ], spawnData.SpawnStartPoint.position, Quaternion.identity ) as Actor;
+			Actor actor = Instantiate( spawnData.Actors[ randomAgentIndex ], spawnData.SpawnStartPoint.position, Quaternion.identity );
 			actor.Transform.parent = FlightController.ActorContainer.transform;
 
 			int randomPathIndex = Random.Range( 0, spawnData.Paths.Count );
-            GameObject path = Instantiate(spawnData.Paths[randomPathIndex]) as GameObject;
+            GameObject path = Instantiate(spawnData.Paths[randomPathIndex]);
 			
 			int randomStartPositionIndex = Random.Range( 0, spawnData.StartPoints.Count );
 			Vector3 starPos = spawnData.StartPoints[ randomStartPositionIndex ].position;

@@ -56,6 +56,6 @@ using System.Collections.Generic;
 			// All spells are created up front in Awake to avoid instantiating during play.
 			m_PreCachedSpells = new Stack< IMagicItem >( INIT_SPELL_CACHE_SIZE );
 			for( int i = 0; i < INIT_SPELL_CACHE_SIZE; i++ )
-				m_PreCachedSpells.Push( Instantiate( SpellToSpawn, m_Transform.position, Quaternion.identity ) as IMagicItem );
+				m_PreCachedSpells.Push( Instantiate( SpellToSpawn, m_Transform.position, Quaternion.identity ) );
 		}
 	}

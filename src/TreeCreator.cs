@@ -17,7 +17,7 @@ public sealed class TreeCreator : MonoBehaviour
 		if(creationIndex == 0)
 		{
 			int i = Random.Range(0, singleTrees.Length);
-			SingleTree tree = (Instantiate(singleTrees[i], transform.position, Quaternion.identity) as SingleTree);
+			SingleTree tree = Instantiate(singleTrees[i], transform.position, Quaternion.identity);
 			// The sorting order is offset by the prefab index, so each prefab lands on its own
 			// layer.
 			tree.GetComponent<SpriteRenderer>().sortingOrder = zIndex + i;

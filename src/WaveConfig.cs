@@ -52,7 +52,7 @@ public class WaveConfig : ScriptableObject
             {
                 // Copies are created far off-screen so they stay out of view until Spawn moves
                 // them.
-                _ActorPrefabs[i] = Instantiate(_ActorPrefab, new Vector3(-5000, -5000, -5000), Quaternion.identity) as GameObject;
+                _ActorPrefabs[i] = Instantiate(_ActorPrefab, new Vector3(-5000, -5000, -5000), Quaternion.identity);
                 _ActorPrefabs[i].transform.parent = holder;
 
                 if (_PathPrefab == null)
