@@ -121,8 +121,8 @@ public sealed class BulletConfig : ScriptableObject
 
             for (; cacheSize > 0; cacheSize--)
             {
-                GameObject pref   = GameObject.Instantiate(bulletPrefab);
-                Bullet bltScript  = pref.GetComponent<Bullet>();
+                GameObject bulletObject   = GameObject.Instantiate(bulletPrefab);
+                Bullet bltScript  = bulletObject.GetComponent<Bullet>();
 
                 if (bltScript == null)
                 {

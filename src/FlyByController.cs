@@ -98,10 +98,10 @@ public sealed class FlyByController : MonoBehaviour, IMagicItem
             // Agents are cloned once in Awake; Update makes them ready to fire again once the run
             // ends, so a later activation flies them again.
             var go = Instantiate(Agents[i].gameObject);
-            var a = go.GetComponent<Agent>();
-            a.Transform.parent = transform;
-            a.Clan = Actor.ActorClan.Friendly;
-            m_AgentsInfo.Add(new AgentInfo(a));
+            var agent = go.GetComponent<Agent>();
+            agent.Transform.parent = transform;
+            agent.Clan = Actor.ActorClan.Friendly;
+            m_AgentsInfo.Add(new AgentInfo(agent));
         }
 
         m_IsInactive = true;
@@ -127,27 +127,27 @@ public sealed class FlyByController : MonoBehaviour, IMagicItem
         int inactiveCount = 0;
         for (int i = m_AgentsInfo.Count - 1; i >= 0; --i)
         {
-            var ai = m_AgentsInfo[i];
-            if (ai.Agent.IsInactive)
+            var info = m_AgentsInfo[i];
+            if (info.Agent.IsInactive)
             {
                 ++inactiveCount;
                 continue;
             }
             // Agents rotate around the pivot only while they are active.
-            ai.Agent.Transform.RotateAround(Markers.FlybyPivotPoint, Vector3.back, AnglePerSecond * Time.deltaTime);
-            if (ai.AllreadyFired)
+            info.Agent.Transform.RotateAround(Markers.FlybyPivotPoint, Vector3.back, AnglePerSecond * Time.deltaTime);
+            if (info.AllreadyFired)
             {
                 continue;
             }
             // A small random offset of -0.2 to 0.2 staggers when each agent fires relative to the
             // recorded player height.
-            if (ai.Agent.Transform.position.y > (m_PlayerYPos + (Random.Range(-2, 3) * 0.1f)))
+            if (info.Agent.Transform.position.y > (m_PlayerYPos + (Random.Range(-2, 3) * 0.1f)))
             {
                 continue;
             }
 
-            ai.Agent.StartFiring(0);
-            ai.AllreadyFired = true;
+            info.Agent.StartFiring(0);
+            info.AllreadyFired = true;
         }
 
         if (m_State == State.SpawnEnd)
@@ -156,8 +156,8 @@ public sealed class FlyByController : MonoBehaviour, IMagicItem
             // Ends only after spawning is done and every agent has left, fired or not.
             if (inactiveCount == count)
             {
-                foreach (var ai in m_AgentsInfo)
-                    ai.AllreadyFired = false;
+                foreach (var info in m_AgentsInfo)
+                    info.AllreadyFired = false;
                 ((IMagicItem)this).Deactivate();
             }
         }
@@ -179,10 +179,10 @@ public sealed class FlyByController : MonoBehaviour, IMagicItem
         // Spawns one agent per interval, in reverse list order.
         for (int i = m_AgentsInfo.Count - 1; i >= 0; --i)
         {
-            var a = m_AgentsInfo[i].Agent;
-            a.Transform.position = Markers.FlybyStartPoint;
-            a.Transform.parent = FlightController.ActorContainer;
-            a.OnEnter();
+            var agent = m_AgentsInfo[i].Agent;
+            agent.Transform.position = Markers.FlybyStartPoint;
+            agent.Transform.parent = FlightController.ActorContainer;
+            agent.OnEnter();
             var timeEndWait = Time.timeSinceLevelLoad + IntervalBetweenSpawns;
             while (Time.timeSinceLevelLoad < timeEndWait)
             {

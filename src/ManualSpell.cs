@@ -132,11 +132,11 @@ public abstract class ManualSpell : Actor, IMagicItem, IActorItem
 		SetRendererAlpha(0f);
 	}
 
-	private void SetRendererAlpha(float a)
+	private void SetRendererAlpha(float alpha)
 	{
 		if(_renderer == null) { return; }
 		Color c = _renderer.color;
-		c.a = a;
+		c.a = alpha;
 		_renderer.color = c;
 	}
 }

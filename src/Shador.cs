@@ -62,9 +62,9 @@ public sealed class Shador : NPC {
 		if( m_MainRenderer.name != RENDERER_NAME )
 		{
 			SkinnedMeshRenderer[] renderers = GetComponentsInChildren< SkinnedMeshRenderer >();
-			m_MainRenderer = System.Array.Find( renderers, delegate( SkinnedMeshRenderer rnd )
+			m_MainRenderer = System.Array.Find( renderers, delegate( SkinnedMeshRenderer meshRenderer )
 			{
-				return rnd.name == RENDERER_NAME;
+				return meshRenderer.name == RENDERER_NAME;
 
 			} );
 		}
@@ -162,12 +162,12 @@ public sealed class Shador : NPC {
 			{
 				m_Status = Status.TwoTentacles;
 
-				foreach( Tentacle tntcl in Tentacles )
+				foreach( Tentacle remainingTentacle in Tentacles )
 				{
-					if( tntcl.Agent.IsDead )
+					if( remainingTentacle.Agent.IsDead )
 						continue;
 
-					tntcl.Agent.AdjustSpeed( SpeedCoeficent );
+					remainingTentacle.Agent.AdjustSpeed( SpeedCoeficent );
 				}
 
 				StartCoroutine( "HandleMouthOpening" );
@@ -253,14 +253,14 @@ public sealed class Shador : NPC {
 
 	private IEnumerator Introduce( Actor actor, Vector3 startPosition, GameObject path, bool lookAtPlayer )
 	{
-		MovementController mvc = null;
+		MovementController movementController = null;
 
 		if( actor is Agent )
 		{
-			mvc = ( actor as Agent ).MovementController;
-            if(mvc != null)
+			movementController = ( actor as Agent ).MovementController;
+            if(movementController != null)
             {
-                mvc.PathPrefab = path.transform;
+                movementController.PathPrefab = path.transform;
             }
 		}
 
@@ -278,8 +278,8 @@ public sealed class Shador : NPC {
 			// Aiming is skipped when there is no living player.
 			if( player == null || player.IsDead )
 				yield break;
-            if ( mvc != null )
-			    mvc.Aim( player.Transform.position );
+            if ( movementController != null )
+			    movementController.Aim( player.Transform.position );
 		}
 	}
 

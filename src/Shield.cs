@@ -101,12 +101,12 @@ public class Shield : Actor, IActorItem
 
 	private IEnumerator PushBack( Actor other )
 	{
-		MovementController mc = other.GetComponent< MovementController >();
+		MovementController movementController = other.GetComponent< MovementController >();
 
 		float pushBackTime = 0f;
         // Pushes along the path from the shield outward; the coroutine assumes the other actor has
         // a MovementController.
-        Vector3 startPosition = mc.GetPathPosition();
+        Vector3 startPosition = movementController.GetPathPosition();
 		Vector3 pushDirection = ( startPosition - m_Transform.position ).normalized;
 		Vector3 desiredPosition = startPosition + ( pushDirection * m_PushStats.EnemyPushLenght );
 
@@ -117,7 +117,7 @@ public class Shield : Actor, IActorItem
 
             // With a push length of 2 and time of 0.5, the enemy moves 1 unit after 0.25 seconds.
             Vector3 actualPosition = Vector3.Lerp( startPosition, desiredPosition, pushBackTime / m_PushStats.EnemyPushTime );
-			mc.MovePath( actualPosition.x, actualPosition.y );
+			movementController.MovePath( actualPosition.x, actualPosition.y );
 
 			pushBackTime += Time.deltaTime;
 			yield return null;

@@ -63,8 +63,8 @@ public sealed class VoidHole : Spell {
 		else
 			if( other is Agent )
 			{
-				Agent bullet = other as Agent;
-				bullet.TakeDamage( m_FinalDamageToAgents );
+				Agent agent = other as Agent;
+				agent.TakeDamage( m_FinalDamageToAgents );
 			}
 
 		return true;

@@ -157,10 +157,10 @@ using System.Collections.Generic;
         /// Reuses one list to avoid allocation; None returns null, so SpawnBullets must accept no
         /// targets.
         /// </summary>
-        private List<Agent> GetTargets(TargetType m_TargetType)
+        private List<Agent> GetTargets(TargetType targetType)
         {
             m_Targets.Clear();
-            switch (m_TargetType)
+            switch (targetType)
             {
                 case TargetType.Player:
                     m_Targets.Add(FlightController.ActorManager.Player);
@@ -211,16 +211,16 @@ using System.Collections.Generic;
 
 		private void ApplyItemsModificators()
 		{
-			BonusValues map = Game.User.GetUserStats();
+			BonusValues bonuses = Game.User.GetUserStats();
 
-			m_WeaponData.Damage += map.Damage.All + map.Damage.Normal;
+			m_WeaponData.Damage += bonuses.Damage.All + bonuses.Damage.Normal;
 			// Percent applies after the flat bonus: damage 10, flat +2, 50% gives 12 + 6 = 18.
-			m_WeaponData.Damage += m_WeaponData.Damage * ( map.DamagePercent.All + map.DamagePercent.Normal ) * 0.01f;
+			m_WeaponData.Damage += m_WeaponData.Damage * ( bonuses.DamagePercent.All + bonuses.DamagePercent.Normal ) * 0.01f;
 
-			m_WeaponData.RangeDamage += map.Damage.All + map.Damage.Explosive;
-			m_WeaponData.RangeDamage += m_WeaponData.RangeDamage * ( map.DamagePercent.All + map.DamagePercent.Explosive ) * 0.01f;
+			m_WeaponData.RangeDamage += bonuses.Damage.All + bonuses.Damage.Explosive;
+			m_WeaponData.RangeDamage += m_WeaponData.RangeDamage * ( bonuses.DamagePercent.All + bonuses.DamagePercent.Explosive ) * 0.01f;
 
-			m_WeaponData.CriticalChance += map.BaseVals.CriticalChance;
+			m_WeaponData.CriticalChance += bonuses.BaseVals.CriticalChance;
 		}
 
 		private void ApplyOwnersModificators()
