@@ -333,7 +333,7 @@ public sealed class ActorManager : MonoBehaviour
         m_PriorizedAgents.Sort(PriorizedAgent.PriorityComparer);
         // Appends up to searchedCount agents, in nearest-first order; when fewer candidates were
         // found, fewer are added.
-        for (int i = m_PriorizedAgents.Count, k = 0; k < i && k < searchedCount; k++)
+        for (int count = m_PriorizedAgents.Count, k = 0; k < count && k < searchedCount; k++)
         {
             toFill.Add(m_PriorizedAgents[k].Agent);
         }
@@ -362,17 +362,17 @@ public sealed class ActorManager : MonoBehaviour
         m_Player.BodyControllStollen = true;
         BackgroundInfiniteMover.Active = false;
 
-        Vector3 m_StartPosition = m_Player.Transform.position;
-        float m_CurrentTime = 0f;
-        float progress = m_CurrentTime / m_Player._Stats.FlyInTime;
+        Vector3 startPosition = m_Player.Transform.position;
+        float currentTime = 0f;
+        float progress = currentTime / m_Player._Stats.FlyInTime;
 
         while (progress < 0.85f)
         {
-            m_Player.Transform.position = Vector3.Lerp(m_StartPosition, Markers.PlayerStartPos, progress);
+            m_Player.Transform.position = Vector3.Lerp(startPosition, Markers.PlayerStartPos, progress);
 
             yield return null;
-            m_CurrentTime += Time.deltaTime;
-            progress = m_CurrentTime / m_Player._Stats.FlyInTime;
+            currentTime += Time.deltaTime;
+            progress = currentTime / m_Player._Stats.FlyInTime;
         }
 
         m_Player.BodyControllStollen = false;

@@ -11,12 +11,12 @@ public static class AngleUtil
     {
         // C# % keeps the sign of the dividend. For example, -30 % 360 is -30, which the step below
         // shifts to 330.
-        float tempAngle = angle % 360.0f;
+        float normalizedAngle = angle % 360.0f;
 
-        if (tempAngle < 0.0f)
-            tempAngle += 360.0f;
+        if (normalizedAngle < 0.0f)
+            normalizedAngle += 360.0f;
 
-        return tempAngle;
+        return normalizedAngle;
     }
 
     /// <summary>
@@ -24,9 +24,9 @@ public static class AngleUtil
     /// </summary>
     public static bool IsForwardAngle(float angle)
     {
-        float tempAngle = GetNormalizedAngle(angle);
+        float normalizedAngle = GetNormalizedAngle(angle);
         // The bounds are strict, so exactly 90 or 270 does not count as forward.
-        return tempAngle < 270.0f && tempAngle > 90.0f;
+        return normalizedAngle < 270.0f && normalizedAngle > 90.0f;
     }
 
 

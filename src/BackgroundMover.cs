@@ -51,15 +51,15 @@ using UnityEngine;
             if (-offset / (textureWidth * m_Transform.localScale.x) >= textureShifts)
             {
                 textureShifts++;
-                Transform m_TransformChild = m_Transform.GetChild(nextShiftChild);
-                int temp = m_Transform.childCount;
-                Vector3 tempSize = m_TransformChild.localPosition;
+                Transform shiftedChild = m_Transform.GetChild(nextShiftChild);
+                int childCount = m_Transform.childCount;
+                Vector3 childPosition = shiftedChild.localPosition;
                 // With 3 tiles of width 10, a tile at x 0 jumps to x 30, just past the last one.
-                tempSize.x += temp * textureWidth;
-                m_TransformChild.localPosition = tempSize;
+                childPosition.x += childCount * textureWidth;
+                shiftedChild.localPosition = childPosition;
 
                 spriteRenderers[nextShiftChild].sprite = layerTextures[Random.Range(0, layerTextures.Length)];
-                nextShiftChild = (nextShiftChild + 1) % temp;
+                nextShiftChild = (nextShiftChild + 1) % childCount;
             }
 
             Vector3 newPosition = m_Transform.position;

@@ -172,11 +172,11 @@ public sealed class FlightController : MonoBehaviour
                 // children are left in place.
                 for (int i = count - 1; i >= 0; --i)
                 {
-                    var act = holder.GetChild(i).GetComponent<Actor>();
-                    if (act != null)
+                    var actor = holder.GetChild(i).GetComponent<Actor>();
+                    if (actor != null)
                     {
-                        act.OnLeave();
-                        Destroy(act.gameObject);
+                        actor.OnLeave();
+                        Destroy(actor.gameObject);
                     }
                 }
             }

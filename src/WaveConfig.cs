@@ -100,19 +100,19 @@ public class WaveConfig : ScriptableObject
         {
             // Each pre-cached copy is used at most once; its slot is set to null, so a wave cannot
             // be replayed without pre-caching again.
-            GameObject pref     = current._ActorPrefabs[currentStack];
-            Transform  t        = pref.transform;
+            GameObject instance     = current._ActorPrefabs[currentStack];
+            Transform  t        = instance.transform;
             
             t.position   = position;
             current._ActorPrefabs[currentStack] = null;
 
-            var act = pref.GetComponent<Actor>();
-            if (act != null)
+            var actor = instance.GetComponent<Actor>();
+            if (actor != null)
             {
-                act.OnEnter();
-                var a = act as Agent;
-                if (a != null) 
-                    a.WaveIndex = current.Index;
+                actor.OnEnter();
+                var agent = actor as Agent;
+                if (agent != null) 
+                    agent.WaveIndex = current.Index;
             }
 
             // Moving the copy out of the holder puts it under the actor container, which is

@@ -83,7 +83,7 @@ public class WaveController : MonoBehaviour
         var childSpawnPoints = transform.Find("spawn_points");
         if (childSpawnPoints != null)
         {
-            for (int i = childSpawnPoints.childCount, j = 0; j < i; j++)
+            for (int count = childSpawnPoints.childCount, j = 0; j < count; j++)
             { _SpawnPoints.Add(childSpawnPoints.GetChild(j).gameObject); }
         }
 
