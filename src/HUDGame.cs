@@ -250,7 +250,7 @@ public class HUDGame : MonoBehaviour
 
 	private void AnimateHealthBar(Agent actor, UI2DSprite healthBar, UILabel healthBarLabel)
 	{
-		float funnelFill = actor != null ? actor.Health / actor.m_InnerData.StartHitPoints : 0.0f;
+		float targetFill = actor != null ? actor.Health / actor.m_InnerData.StartHitPoints : 0.0f;
 
 		if (healthBarLabel != null && healthBarLabel.gameObject.activeSelf)
 		{
@@ -264,13 +264,13 @@ public class HUDGame : MonoBehaviour
 			}
 		}
 
-		if (healthBar.fillAmount != funnelFill)
+		if (healthBar.fillAmount != targetFill)
 		{
 			// The speed is at least 5/10 = 0.5 fill per second. A bigger gap makes it faster: a
 			// gap of 6 gives 0.6 per second.
-			float deltaSpeed = Mathf.Max(Mathf.Abs(healthBar.fillAmount - funnelFill), ANIMATE_HEATLH_BAR_MIN_SPEED) / 10.0f;
+			float deltaSpeed = Mathf.Max(Mathf.Abs(healthBar.fillAmount - targetFill), ANIMATE_HEATLH_BAR_MIN_SPEED) / 10.0f;
 			float deltaMove = Time.deltaTime * deltaSpeed;
-			if (healthBar.fillAmount > funnelFill)
+			if (healthBar.fillAmount > targetFill)
 			{
 				deltaMove *= -1.0f;
 			}
@@ -278,9 +278,9 @@ public class HUDGame : MonoBehaviour
 			healthBar.fillAmount += deltaMove;
 			// Snapping within 0.01 stops the bar from overshooting back and forth around the
 			// target.
-			if (Mathf.Abs(healthBar.fillAmount - funnelFill) < 0.01)
+			if (Mathf.Abs(healthBar.fillAmount - targetFill) < 0.01)
 			{
-				healthBar.fillAmount = funnelFill;
+				healthBar.fillAmount = targetFill;
 			}
 		}
 	}

@@ -360,10 +360,10 @@ public sealed class Player : Agent {
 
     public void SetMana (E_FireFlyClan tribe, float value)
     {
-        int indx = (int)tribe;
+        int index = (int)tribe;
         // Adds value to the pool rather than setting it, clamped to 0..MAX_MANA; e.g. 90 + 25
         // gives 100.
-        m_SpellManaPool[indx] = Mathf.Clamp(m_SpellManaPool[indx] + value, 0, MAX_MANA);
+        m_SpellManaPool[index] = Mathf.Clamp(m_SpellManaPool[index] + value, 0, MAX_MANA);
     }
 
     internal void FollowerCollected(E_FireFlyClan clan )
@@ -581,11 +581,11 @@ public sealed class Player : Agent {
             Color effectColor = Color.white;
             if (time < 1.5f)
             {
-                float now = (time / 1.50f);
-                rimValue = Mathf.Lerp(0f,1f,now);
-                effectColor.r = Mathf.Lerp(startColor.r, inColor.r, now);
-                effectColor.g = Mathf.Lerp(startColor.g, inColor.g, now);
-                effectColor.b = Mathf.Lerp(startColor.b, inColor.b, now);
+                float progress = (time / 1.50f);
+                rimValue = Mathf.Lerp(0f,1f,progress);
+                effectColor.r = Mathf.Lerp(startColor.r, inColor.r, progress);
+                effectColor.g = Mathf.Lerp(startColor.g, inColor.g, progress);
+                effectColor.b = Mathf.Lerp(startColor.b, inColor.b, progress);
             }
             else if (time < 2.1f)
             {
@@ -594,11 +594,11 @@ public sealed class Player : Agent {
             }
             else
             {
-                float now = ((time-2.10f) / 0.90f);
-                rimValue = Mathf.Lerp(1f,0f,now);
-                effectColor.r = Mathf.Lerp(inColor.r, 1f, now);
-                effectColor.g = Mathf.Lerp(inColor.g, 1f, now);
-                effectColor.b = Mathf.Lerp(inColor.b, 1f, now);
+                float progress = ((time-2.10f) / 0.90f);
+                rimValue = Mathf.Lerp(1f,0f,progress);
+                effectColor.r = Mathf.Lerp(inColor.r, 1f, progress);
+                effectColor.g = Mathf.Lerp(inColor.g, 1f, progress);
+                effectColor.b = Mathf.Lerp(inColor.b, 1f, progress);
             }
 
             m_MainSkin.SetFloat("_Rim", rimValue);
@@ -621,13 +621,13 @@ public sealed class Player : Agent {
 
     private void FireFlyPickedUp ( Drop drop)
     {
-        DropFireFly dff = drop as DropFireFly;
+        DropFireFly fireflyDrop = drop as DropFireFly;
         
-        if (dff == null) {
+        if (fireflyDrop == null) {
             return;
         }
         
-        FollowerCollected(dff.FireflyClan);
+        FollowerCollected(fireflyDrop.FireflyClan);
 
         // Takes the first free anchor; when all three are taken, the mana is still granted but no
         // wingman is attached.
@@ -640,7 +640,7 @@ public sealed class Player : Agent {
             return;
         }
 
-        Follower follower = dff.Follower;
+        Follower follower = fireflyDrop.Follower;
         if (follower == null)
         {
             return;
@@ -695,13 +695,13 @@ public sealed class Player : Agent {
 
             // The spell instance is a child of the player and shares its clan; weapons also get
             // the player as owner.
-            Actor spellPrefab = Instantiate( spell.GetCurrentSpellGO(), m_Transform.position, Quaternion.identity ).GetComponent<Actor>();
-            spellPrefab.Transform.parent = m_Transform;
-            spellPrefab.Clan = this.Clan;            
-            if (spellPrefab is WeaponBase) {
-                (spellPrefab as WeaponBase).Owner = this;
+            Actor spellInstance = Instantiate( spell.GetCurrentSpellGO(), m_Transform.position, Quaternion.identity ).GetComponent<Actor>();
+            spellInstance.Transform.parent = m_Transform;
+            spellInstance.Clan = this.Clan;            
+            if (spellInstance is WeaponBase) {
+                (spellInstance as WeaponBase).Owner = this;
             }
-            m_ManualSpells[startIndex + activeSpellIndx] = new ManualSpell((spellPrefab as IActorItem), (int)clan, spell.GetCurrentSpell().ManaCost, spell.GetCurrentSpell().Cooldown, spell);
+            m_ManualSpells[startIndex + activeSpellIndx] = new ManualSpell((spellInstance as IActorItem), (int)clan, spell.GetCurrentSpell().ManaCost, spell.GetCurrentSpell().Cooldown, spell);
             activeSpellIndx += 1;
             // At most two selected spells per clan, matching the two slots reserved in Awake.
             if (activeSpellIndx==2)

@@ -187,7 +187,7 @@ public class ScoreManager : MonoBehaviour
     /// </summary>
     private int ApplyMultiHitCoef(int scoreDiff)
     {
-        int tmpCount = m_HitTimes.Count;
+        int previousCount = m_HitTimes.Count;
 
         // The current time is added before pruning, so the list never empties and m_HitTimes[0] is
         // always valid in the loop.
@@ -204,7 +204,7 @@ public class ScoreManager : MonoBehaviour
         {
             // The message shows only when a tier is first reached, not on every kill inside it.
             // Example: the third kill within 1.5 s scores 3x and shows the triple-hit text once.
-            if(tmpCount < 7)
+            if(previousCount < 7)
             {
                 EventHappend(DIVINE);
             }
@@ -212,7 +212,7 @@ public class ScoreManager : MonoBehaviour
         }
         else if (curCount >= 4)
         {
-            if (tmpCount < 4)
+            if (previousCount < 4)
             {
                 EventHappend(FEEL_THE_LIGHT);
             }
@@ -220,7 +220,7 @@ public class ScoreManager : MonoBehaviour
         }
         else if (curCount >= 3)
         {
-            if (tmpCount < 3)
+            if (previousCount < 3)
             {
                 EventHappend(TRIPLE_HIT);
             }
@@ -228,7 +228,7 @@ public class ScoreManager : MonoBehaviour
         }
         else if (curCount >= 2)
         {
-            if (tmpCount < 2)
+            if (previousCount < 2)
             {
                 EventHappend(DOUBLE_HIT);
             }
