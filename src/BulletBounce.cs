@@ -31,9 +31,7 @@ public sealed class BulletBounce : Bullet3D
 
     protected override bool OnCollision(Actor actor)
     {
-        var result = false;
-
-        result = base.OnCollision(actor);
+        var result = base.OnCollision(actor);
 
         if (result)
         {

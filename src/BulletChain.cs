@@ -59,8 +59,7 @@ public sealed class BulletChain : Bullet3D
 
     protected override bool OnCollision(Actor actor)
     {
-        var result = false;
-        result = base.OnCollision(actor);
+        var result = base.OnCollision(actor);
 
         if (result)
         {

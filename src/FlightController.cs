@@ -100,8 +100,7 @@ public sealed class FlightController : MonoBehaviour
         }
         public static TimeModifier AddTimeModifier(float time, bool muteSound, bool muteMusic)
         {
-            TimeModifier modifier = new TimeModifier(time, muteSound, muteMusic);
-            return AddTimeModifier(modifier);
+            return AddTimeModifier(new TimeModifier(time, muteSound, muteMusic));
 
         }
         public static void RemoveTimeModifier(params TimeModifier[] modifiers)

@@ -66,9 +66,7 @@ public class MobileSpawn : MonoBehaviour, IMagicItem
 
         agentGo.transform.parent = FlightController.ActorContainer;
 
-        Agent agent = agentGo.GetComponent<Agent>(); 
-
-        m_SpawnCache.Push(agent);
+        m_SpawnCache.Push(agentGo.GetComponent<Agent>());
         }
 
         m_Inactive = true;

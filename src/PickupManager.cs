@@ -50,8 +50,7 @@ public class PickupManager : MonoBehaviour
     {
         if ((drop as DropItem) != null)
         {
-            DropItem pickedItem = (drop as DropItem);
-            m_PickedItems.Add(pickedItem.DroppedItem);
+            m_PickedItems.Add((drop as DropItem).DroppedItem);
         }
         else if ((drop as DropSpellPart) != null)
         {

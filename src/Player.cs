@@ -182,8 +182,7 @@ public sealed class Player : Agent {
         for (int i = 0; i < numClans; i++)
         {
             m_SpellManaPool.Add(0);
-            E_FireFlyClan tribe = (E_FireFlyClan)i;
-            Game.Spells.GetSpells(tribe);
+            Game.Spells.GetSpells((E_FireFlyClan)i);
         }
 
         // Accessing .material makes an instance of the material for this renderer, so the elixir
@@ -631,10 +630,7 @@ public sealed class Player : Agent {
 
         // Takes the first free anchor; when all three are taken, the mana is still granted but no
         // wingman is attached.
-        WingmanAnchor anchor = m_WingmansPositions.Find(item => {
-            bool result = true;
-            return item.IsFree == result;
-        });
+        WingmanAnchor anchor = m_WingmansPositions.Find(item => item.IsFree);
         if (anchor == null)
         {
             return;

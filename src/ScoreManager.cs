@@ -165,16 +165,14 @@ public class ScoreManager : MonoBehaviour
         }
 
         Agent agent = actor as Agent;
-        Agent.InnerData data = agent.m_InnerData;
-        int scoreDiff = data.KillScore;
+        int scoreDiff = agent.m_InnerData.KillScore;
 
         scoreDiff = ApplyMultiHitCoef(scoreDiff);
 
         m_Collected[ActionType.DarkFireflyDefeat] += scoreDiff;
         AddScore(scoreDiff);
 
-        Agent tmpAgent = actor as Agent;
-        if (tmpAgent != null && tmpAgent.IsEnemy)
+        if (agent != null && agent.IsEnemy)
         {
             m_Killed++;
         }
