@@ -573,7 +573,7 @@ public sealed class Player : Agent {
         Color startColor = m_MainSkin.GetColor("_Color");
         // 3 s tint: fade in over 1.5 s, hold until 2.1 s, fade back to white over 0.9 s, then an
         // exact reset.
-        while ( (Time.timeSinceLevelLoad - startTime) < 3f)
+        while ( (Time.timeSinceLevelLoad - startTime) < ELIXIR_EFFECT_DURAION)
         {
             float time = (Time.timeSinceLevelLoad - startTime); 
             float rimValue = 0f;

@@ -109,7 +109,7 @@ using System.Collections.Generic;
                 m_FireConfInstance.OnFirstFire += FirstFire;
             }
 
-            m_Targets = new List<Agent>(4);
+            m_Targets = new List<Agent>(MAX_TARGETS);
 		}
 
 	    protected override void Start()
