@@ -98,9 +98,9 @@ public sealed class FlightController : MonoBehaviour
             UpdateTime();
             return modifier;
         }
-        public static TimeModifier AddTimeModifier(float time, bool muteSound, bool muteMusic)
+        public static TimeModifier AddTimeModifier(float timeScale, bool muteSound, bool muteMusic)
         {
-            return AddTimeModifier(new TimeModifier(time, muteSound, muteMusic));
+            return AddTimeModifier(new TimeModifier(timeScale, muteSound, muteMusic));
 
         }
         public static void RemoveTimeModifier(params TimeModifier[] modifiers)
