@@ -60,12 +60,12 @@ public sealed class FireConfig : ScriptableObject
             if (m_BulletConfInstance == null)
                 return;
 
-            foreach (var blt in m_BulletConfInstance)
+            foreach (var config in m_BulletConfInstance)
             {
-                if (blt == null)
+                if (config == null)
                     continue;
 
-                Destroy(blt);
+                Destroy(config);
             }
         }
 
