@@ -68,7 +68,7 @@ public sealed class BulletChain : Bullet3D
             if (m_ActorIndex == -1)
             {
                 m_ActorsToKill.Clear();
-                m_ActorsToKill = FlightController.ActorManager.GetNearestForwardAgents(this, Clan == ActorClan.Friendly ? true : false, ref m_ActorsToKill, m_DamagedEnemies + 1);
+                m_ActorsToKill = FlightController.ActorManager.GetNearestForwardAgents(this, Clan == ActorClan.Friendly, ref m_ActorsToKill, m_DamagedEnemies + 1);
                 m_ActorsToKill.Remove(actor as Agent);
 
                 // The speed is doubled once per flight; OnEnter puts it back to the configured

@@ -70,7 +70,7 @@ public class ElixirEffect : MonoBehaviour, IActorItem
 
     #endregion
 
-    #region IActorItem Members
+    #region Properties
 
     public Player Player { get; set; }
 

@@ -18,7 +18,7 @@ public class GuiSpellBar : MonoBehaviour
     private Transform m_RightSpellBarPosition;
 	
 	#endregion
-    #region Private Methods
+    #region Methods
     
     public void SetLeftSpellBar( E_FireFlyClan clan, int spell1, int spell2, Player player )
     {
